@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class UIMatchWidgetScale : MonoBehaviour
+{
+	public UIWidget m_source;
+	public Vector2 m_originalSize;
+
+	public Transform m_target;
+	
+	private Vector2 m_v;
+	
+	void Update()
+	{
+		// The size checks prevent division by zero before an original size is set.
+		if(m_source != null && m_target != null && m_originalSize.x > 0 && m_originalSize.y > 0)
+		{
+			m_v = new Vector2(m_source.width / m_originalSize.x, m_source.height / m_originalSize.y);
+			// X and Y follow the size ratio. Z is the ratio vector's length times the constant, so
+			// ratios of 1 and 1 give z ≈ 1.
+			m_target.localScale = new Vector3(m_v.x, m_v.y, m_v.magnitude * ManagerConstants.rootOfTwoOverTwo);
+		}
+	}
+}
