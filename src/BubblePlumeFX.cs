@@ -287,3 +287,12 @@ public class BubblePlumeFX : MonoBehaviour
         m_allPlumes.Remove(this);
     }
 }
+
+/// <summary>
+/// What a prize bubble holds.
+/// </summary>
+public enum BubblePrizeType
+{
+    Sticker,
+    Key,
+}

@@ -7,7 +7,7 @@ public class CardInfo
    	/// <summary>
    	/// The deck position seeds both deckIndex and deckPos, so both start equal.
    	/// </summary>
-   	public CardInfo(ActionPower power, int count, int deckPos, bool isNew = false)
+   	public CardInfo(ActionPower power, int count, int deckPos = 0, bool isNew = false)
 	{
 		actionPower = power;
 		this.count = count;

@@ -749,3 +749,47 @@ public class ChatAI
   //-------------------------
   //=========================
 }
+
+/// <summary>
+/// Moment of the match the computer's chat reacts to.
+/// </summary>
+public enum ChatContext
+{
+    Null,
+    GameStart,
+    ComputerRoundStart,
+    OpponentRoundStart,
+    OpponentAim,
+    ComputerAfterMoveGood,
+    ComputerAfterMoveOk,
+    ComputerAfterMoveBad,
+    ComputerAfterMoveMiss,
+    OpponentAfterMoveGood,
+    OpponentAfterMoveOk,
+    OpponentAfterMoveBad,
+    LastRoundVictory,
+    LastRoundDefeat,
+}
+
+/// <summary>
+/// How much the computer chats; drawn at random over 0 to Length - 1, so the values are contiguous
+/// from 0.
+/// </summary>
+public enum ChatPersona_A
+{
+    Random,
+    Quiet,
+    Responsive,
+    Active,
+    Chatter,
+}
+
+/// <summary>
+/// The tone of the computer's chat; drawn like ChatPersona_A.
+/// </summary>
+public enum ChatPersona_B
+{
+    Good,
+    Neutral,
+    Evil,
+}

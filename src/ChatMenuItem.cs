@@ -42,3 +42,8 @@ public class ChatMenuItem : MonoBehaviour
         }
     }
 }
+
+/// <summary>
+/// A chat menu item was pressed.
+/// </summary>
+public delegate void ButtonChatItem(ChatItemType type);

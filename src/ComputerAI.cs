@@ -19,7 +19,7 @@ public class ComputerAI : MonoBehaviour {
 	[HideInInspector] protected PowerType[] m_forbiddenPowers = new PowerType[0];
 	[HideInInspector] public PowerType[] m_availablePowers = null;
 	[HideInInspector] public int[] m_maxEnergy = null;
-	[HideInInspector] public ArcherModel m_archerModel = null;
+	[HideInInspector] public ArcherModel m_archerModel;
 	[HideInInspector] public Item[] m_forbiddenItems = null;
 	[HideInInspector] public Item[] m_obligatoryItems = null;
 	[HideInInspector] public GameColor[] m_forbiddenColors = null;

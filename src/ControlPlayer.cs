@@ -77,7 +77,7 @@ public class ControlPlayer : ControlEntity
     [HideInInspector]
 	public ControlWarp m_playerWarp;
 	[HideInInspector]
-	public ControlBlock m_playerBlock;
+	public ControlTargetBlock m_playerBlock;
 	[HideInInspector]
 	public int m_currTurnCounter;
 
@@ -1573,4 +1573,12 @@ public class ControlPlayer : ControlEntity
             m_archer.PlayVersusAnimation();
         }
     }
+}
+
+/// <summary>
+/// Kind of arrow a player shoots.
+/// </summary>
+public enum ArrowType
+{
+    Normal,
 }

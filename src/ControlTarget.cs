@@ -1275,7 +1275,7 @@ public class ControlTarget : ControlEntity {
 	/// <summary>
 	/// A target with no place is already dying or off board, so a second kill is ignored.
 	/// </summary>
-	public override void Die(ControlPlayer ctrlPlayer, bool isRecursing = false) {
+	public override void Die(ControlPlayer ctrlPlayer = null, bool isRecursing = false) {
         if (m_targetPlace == null)
         {
             return;

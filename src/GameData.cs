@@ -290,7 +290,7 @@ public class GameData
     /// Always reads PlayerProfile.gameData, not this instance. Custom parameters come first,
     /// followed by the 16 common ones.
     /// </summary>
-    public static Firebase.Analytics.Parameter[] GetFirebaseParams(Firebase.Analytics.Parameter[] customParams = null)
+    public static Firebase.Analytics.Parameter[] GetFirebaseParams(params Firebase.Analytics.Parameter[] customParams)
     {
         Firebase.Analytics.Parameter[] paramsData = new Firebase.Analytics.Parameter[]
         {

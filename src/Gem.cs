@@ -5,6 +5,11 @@ using System;
 public class Gem {
 	public const int m_valueMin = 1;
 	public const int m_valueMax = 10;
+	/// <summary>
+	/// One gem type per regular colour (the first three GameColor values); they size the score arrays.
+	/// </summary>
+	public const int m_numGemTypes = 3;
+	public const int m_numRegularColorTypes = 3;
 
 	public int m_value;
 	public GameColor m_color;

@@ -42,7 +42,7 @@ public class ItemPlumeFX : MonoBehaviour
     private bool m_decSeedsCount = false;
 
 
-    public void InitItemPlumeFX(Vector3 position, Vector3 scale, int playerIndex, Gem gem, float startDelay)
+    public void InitItemPlumeFX(Vector3 position, Vector3 scale, int playerIndex, Gem gem, float startDelay = -1)
     {
         m_startDelay = startDelay;
 

@@ -124,3 +124,13 @@ public class ManagerBoot : MonoBehaviour
 		}		
 	}
 }
+
+/// <summary>
+/// Step of the boot sequence.
+/// </summary>
+public enum BootState
+{
+    Null,
+    LoadMainMenu,
+    ActivateScene,
+}

@@ -37,3 +37,21 @@ public class GameEvent
 
 	public int bestScore = 0;
 }
+
+/// <summary>
+/// Kind of event.
+/// </summary>
+public enum GameEventType
+{
+    None,
+}
+
+/// <summary>
+/// Where now lies against the event's dates.
+/// </summary>
+public enum GameEventWhen
+{
+    Before,
+    Inside,
+    After,
+}

@@ -62,3 +62,29 @@ public class Team
 			badgeColor[i] = Color.blue;
 	}
 }
+
+/// <summary>
+/// Part of a team badge; each part has an image and a colour.
+/// </summary>
+public enum BadgePart
+{
+    Background,
+    Frame,
+    Symbol,
+}
+
+/// <summary>
+/// Nation of a team.
+/// </summary>
+public enum CountryCode
+{
+    None,
+}
+
+/// <summary>
+/// Kind of team.
+/// </summary>
+public enum TeamType
+{
+    None,
+}

@@ -794,3 +794,26 @@ internal static class g_FacebookUserPictureCache
 
     public static MonoBehaviour m_monoBehaviour = null;
 }
+
+/// <summary>Facebook finished initialising.</summary>
+public delegate void FacebookInitOk();
+/// <summary>Facebook failed to initialise.</summary>
+public delegate void FacebookInitError();
+/// <summary>The game was hidden or shown by a Facebook dialog.</summary>
+public delegate void FacebookOnAppFocusChange(bool isGameShown);
+/// <summary>The logged-in player's id and name.</summary>
+public delegate void FacebookOnPlayerInfo(ManagerFacebook.User player);
+/// <summary>The player's friends who have the game installed.</summary>
+public delegate void FacebookOnFriendsInfo(List<ManagerFacebook.User> friends);
+/// <summary>The login and the friends request succeeded.</summary>
+public delegate void FacebookLoginOk();
+/// <summary>The login or one of its requests failed.</summary>
+public delegate void FacebookLoginError();
+/// <summary>A link was shared; the post id, or empty when Facebook gives none.</summary>
+public delegate void FacebookShareLinkOk(string postId);
+/// <summary>Sharing a link failed or the user cancelled it.</summary>
+public delegate void FacebookShareLinkErrorOrCancel(bool cancelled);
+/// <summary>An app invite was sent.</summary>
+public delegate void FacebookAppInviteOk();
+/// <summary>An app invite failed or the user cancelled it.</summary>
+public delegate void FacebookAppInviteErrorOrCancel(bool cancelled);

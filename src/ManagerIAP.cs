@@ -207,3 +207,14 @@ public class ManagerIAP : MonoBehaviour, IStoreListener
         Debug.Log("Purchase deferred: " + item.definition.id);
     }
 }
+
+/// <summary>
+/// A completed purchase: the receipt's payload and transaction id (Base64); returns whether the game
+/// accepted it.
+/// </summary>
+public delegate bool PurchaseResultOk(string payload, string transactionId);
+
+/// <summary>
+/// A failed purchase, with the error code.
+/// </summary>
+public delegate void PurchaseResultError(string errorCode);

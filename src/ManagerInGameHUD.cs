@@ -454,7 +454,7 @@ public class ManagerInGameHUD : MonoBehaviour
         }
     }
 
-    public bool AllowSendMsg(int playerIndex)
+    public bool AllowSendMsg(int playerIndex = 0)
     {
         // Only indices 0 and 1 are valid.
         if (playerIndex < 0 || playerIndex > 1)
@@ -506,4 +506,18 @@ public class ManagerInGameHUD : MonoBehaviour
             m_ingameHUDBar.TogglePlayerCheckIcon(playerIndex + 1, option);
         }
     }
+}
+
+/// <summary>
+/// Feedback plume after a shot; the name builds the localization key "Feedback_&lt;name&gt;" and the
+/// sound name.
+/// </summary>
+public enum FeedbackPlumeType
+{
+    Good1,
+    Good2,
+    Good3,
+    Good4,
+    BadNoPoints,
+    TimeOut,
 }

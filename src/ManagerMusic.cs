@@ -100,3 +100,13 @@ public class ManagerMusic : MonoBehaviour
         m_songMuteTimer -= Time.deltaTime;
     }
 }
+
+/// <summary>
+/// Which song plays.
+/// </summary>
+public enum SongType
+{
+    None,
+    MainMenu,
+    Gameplay,
+}

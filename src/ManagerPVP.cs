@@ -708,3 +708,17 @@ public class ManagerPVP
         }
     }
 }
+
+/// <summary>
+/// PvP status of the local player.
+/// </summary>
+public enum PVPState
+{
+    UNAVAILABLE,
+    AVAILABLE,
+    WAIT_REQUEST_RESPONSE,
+    CONNECTING_TO_PLAYER,
+    ENTERING_GAME,
+    INGAME,
+    ABORTED,
+}

@@ -241,3 +241,19 @@ public class ManagerScenes : MonoBehaviour
         return result;
     }
 }
+
+/// <summary>
+/// The scenes a ManagerScenes loads; the value indexes its loaded flags. Base and World have scenes to
+/// load, Level (a level inside a world scene) has none of its own.
+/// </summary>
+public enum SceneType
+{
+    Base,
+    World,
+    Level,
+}
+
+/// <summary>
+/// Called once every scene of a level load is in.
+/// </summary>
+public delegate void LoadLevelCallback(bool ok);

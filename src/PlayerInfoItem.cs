@@ -249,3 +249,14 @@ public class PlayerInfoItem : MonoBehaviour
         NGUITools.SetActive(m_buttonGoOnline.gameObject, true);
     }
 }
+
+/// <summary>
+/// The PvP status values of PlayerInfo.pvpStatus: 1 available for a match, 0 registered but
+/// unavailable, -1 offline or not on PvP (the field's default).
+/// </summary>
+public static class FUSE_STATUS
+{
+    public const int ONLINE = 1;
+    public const int UNAVAILABLE = 0;
+    public const int OFFLINE = -1;
+}

@@ -481,3 +481,15 @@ public class PlayerProgress
         return null;
     }
 }
+
+/// <summary>
+/// Board option of a stage, parsed by name from the server's progression data: items, sticker
+/// bubbles, stones or flowers on the targets (as ControlTarget.SetItems/SetStickers/SetStones/SetFlower).
+/// </summary>
+public enum StageMode
+{
+    Items,
+    Stickers,
+    Stones,
+    Flowers,
+}

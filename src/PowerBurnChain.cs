@@ -129,7 +129,7 @@ public class PowerBurnChain : ActionPower {
         }
 
 		// An AI override fall mode wins; otherwise gems fall without respawn.
-		BoardAIFallMode fallMode = currStateAI.m_computer.m_ai.m_overrideFallMode ?? BoardAIFallMode.NoRespawn;
+		BoardAIFallMode fallMode = ((ControlPlayerComputer)currStateAI.m_computer).m_ai.m_overrideFallMode ?? BoardAIFallMode.NoRespawn;
         TargetPlaceAI.SimulateTargetFall(state.m_boardPlaces, fallMode);
 
         GameStateAI newStateAI = new GameStateAI(currStateAI.m_computer, currStateAI.m_enemy, state, currStateAI.m_isComputerTurn, BoardAIFallMode.FullRespawn, true, currStateAI.m_forceChain);

@@ -119,3 +119,8 @@ public class ScreenBarBottomConfirm : ScreenBase
 	}
 	#endregion
 } //END OF CLASS
+
+/// <summary>
+/// The confirm (true) or cancel (false) button of the card picker's bottom bar.
+/// </summary>
+public delegate void CardPickerConfirm(bool ok);

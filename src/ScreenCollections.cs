@@ -865,3 +865,13 @@ public class ScreenCollections : ScreenBase {
 		CloseScreen();
 	}
 }
+
+/// <summary>
+/// View of the collections screen.
+/// </summary>
+public enum CollectionsState
+{
+    Null,
+    Main,
+    ViewTrophy,
+}

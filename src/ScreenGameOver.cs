@@ -86,7 +86,7 @@ public class ScreenGameOver : ScreenBase
 
             // Training stages show the fixed OURDEJA portrait; boss stages show that stage's boss.
             portrait.SetupPortrait(results.m_stage.IsTrainingStage() == true ?
-                Computer.ComputerEnemyType.OURDEJA :
+                ComputerEnemyType.OURDEJA :
                 results.m_stage.GetStageBossType());
         }
         else

@@ -276,3 +276,16 @@ public class ScreenStartLevelFeedback : ScreenBase {
         }
     }
 }
+
+/// <summary>
+/// Step of the level feedback animation.
+/// </summary>
+public enum LevelFeedbackState
+{
+    Null,
+    FadeIn,
+    Idle,
+    CountPoints,
+    LevelComplete,
+    FadeOut,
+}

@@ -38,7 +38,7 @@ public class ScreenTutorialBox : ScreenBase
     {
         // The hint text is refreshed every frame only while the tutorial is on and the box is
         // shown.
-        if (ManagerTutorial.instance.GetCurStatus() == TutorialStatus.On && m_tutorial.m_position != TutorialRectBoxPosition.Off) {
+        if (ManagerTutorial.instance.GetCurStatus() == TutorialStatus.On && m_tutorial.m_position != BoxPosition.None) {
 			m_label.text = ManagerTutorial.instance.GetTutorialLocalization();
 		}
     }
@@ -93,7 +93,7 @@ public class ScreenTutorialBox : ScreenBase
     public void DoShake()
     {
         m_magnitude = 2f;
-        if (m_tutorial.m_position != TutorialRectBoxPosition.Off) {
+        if (m_tutorial.m_position != BoxPosition.None) {
             ManagerSounds.Play("Hint show");
         }
         

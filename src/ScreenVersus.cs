@@ -381,3 +381,13 @@ public class ScreenVersus : ScreenBase
 		base.ButtonCloseClick();
     }
 }
+
+/// <summary>
+/// Step of the versus screen: waiting for the opponent, then showing both.
+/// </summary>
+public enum VersusState
+{
+    Null,
+    Waiting,
+    Versus,
+}

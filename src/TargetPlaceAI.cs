@@ -523,7 +523,7 @@ public class TargetPlaceAI : TargetPlace
             }
         }
 
-        // Null mode leaves empty cells empty after the fall.
+        // Null and NoRespawn modes leave empty cells empty after the fall.
         switch (fallMode)
         {
             case BoardAIFallMode.FullRespawn:
@@ -672,4 +672,5 @@ public enum BoardAIFallMode
     Null,
     FullRespawn,
     NoItems,
+    NoRespawn,
 }

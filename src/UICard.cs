@@ -999,3 +999,14 @@ public class UICard : MonoBehaviour
     #endregion
     #endregion
 }
+
+/// <summary>
+/// Animation state of a card.
+/// </summary>
+public enum CardState
+{
+    Null,
+    Idle,
+    Turn,
+    TurnLoop,
+}

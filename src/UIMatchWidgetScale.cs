@@ -21,3 +21,15 @@ public class UIMatchWidgetScale : MonoBehaviour
 		}
 	}
 }
+
+/// <summary>
+/// Constants shared by the managers.
+/// </summary>
+public static class ManagerConstants
+{
+	/// <summary>
+	/// The square root of 2 over 2 (1 over the square root of 2), so a vector of two 1s has a
+	/// scaled length of 1.
+	/// </summary>
+	public const float rootOfTwoOverTwo = 0.70710678f;
+}

@@ -151,7 +151,7 @@ public class UITarget : MonoBehaviour
     }
 
     // @brief Sets the outline active and also has a fade in/out effect
-    public void SetOutline(bool option, float time)
+    public void SetOutline(bool option, float time = 0f)
     {
         if (m_outline)
         {

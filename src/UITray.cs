@@ -145,3 +145,13 @@ public class UITray : MonoBehaviour
         return false;
     }
 }
+
+/// <summary>
+/// Fill state of a tray.
+/// </summary>
+public enum TrayState
+{
+    Incomplete,
+    Complete,
+    Feedback,
+}

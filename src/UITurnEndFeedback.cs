@@ -148,7 +148,7 @@ public class UITurnEndFeedback : MonoBehaviour
 
             // Show contribution from first group of gems
             case UITurnEndFeedbackState.S2:
-                if(m_comboInfo.m_gemCombination.m_type != GemCombination.CombinationType.None)
+                if(m_comboInfo.m_gemCombination.m_type != GemCombinationType.None)
                 {
                     // Counts the label up from the base score at m_ptsTgtVal per second and stops
                     // at the target. With a target of 200 and a state shorter than one second, the
@@ -371,7 +371,7 @@ public class UITurnEndFeedback : MonoBehaviour
 
                 m_lblPoints.gameObject.SetActive(true);
                 m_lblPoints.alpha = 0f;
-                if (m_comboInfo.m_gemCombination.m_type != GemCombination.CombinationType.None)
+                if (m_comboInfo.m_gemCombination.m_type != GemCombinationType.None)
                 {
                     foreach (UITarget h in m_comboInfo.m_uiHexagons)
                     {

@@ -14,7 +14,7 @@ public static class g_Misc
     /// the gap; with dt 0.5 it covers 33%. Once within minPoints it snaps to tgt, so the approach
     /// ends.
     /// </summary>
-    public static float InterpolPoints(float cur, float tgt, float speed, float dt, float minPoints)
+    public static float InterpolPoints(float cur, float tgt, float speed, float dt, float minPoints = 1f)
     {
         cur += (tgt - cur) * Mathf.Min(1.0f, Mathf.Min(dt, 0.033333335f) * speed);
         if (Mathf.Abs(tgt - cur) < minPoints)

@@ -1,0 +1,9 @@
+/// <summary>
+/// Layout of the bottom bar.
+/// </summary>
+public enum BarState
+{
+    None,
+    Menu,
+    InGame,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// How the board moves between turns.
+/// </summary>
+public enum BoardMode
+{
+    Normal,
+    Rotating,
+}

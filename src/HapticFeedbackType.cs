@@ -1,0 +1,9 @@
+/// <summary>
+/// Strength of a haptic pulse.
+/// </summary>
+public enum HapticFeedbackType
+{
+    Tiny,
+    Light,
+    Strong,
+}

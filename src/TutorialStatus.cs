@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether the tutorial is running.
+/// </summary>
+public enum TutorialStatus
+{
+    Off,
+    On,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of board wall.
+/// </summary>
+public enum WallType
+{
+    Normal,
+    LimitsSide,
+    LimitsBottom,
+}

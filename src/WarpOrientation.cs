@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a warp sends the arrow on as it came in or mirrored.
+/// </summary>
+public enum WarpOrientation
+{
+    Normal,
+    Inverted,
+}
