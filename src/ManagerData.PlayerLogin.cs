@@ -19,6 +19,10 @@ public class PlayerLogin
     /// Holds the player's info.
     /// </summary>
     public PlayerInfo info = new PlayerInfo();
+    /// <summary>
+    /// The tutorial step reached (ManagerTutorial), kept with the save; -1 when none was saved.
+    /// </summary>
+    public int tutorialStep = -1;
 
     // Constructor
     public PlayerLogin()

@@ -24,7 +24,7 @@ public class UILocalize : MonoBehaviour
     public void OnLocalize()
     {
         if (string.IsNullOrEmpty(mKey)) return;
-        UILabel label = NGUITools.Get<UILabel>(gameObject);
+        UILabel label = GetComponent<UILabel>();
         if (label != null) label.text = Localization.Get(mKey);
     }
 }

@@ -25,7 +25,7 @@ public class UIScrollView : MonoBehaviour
     bool mDragStarted;
 
     /// <summary>The panel on the same object.</summary>
-    public UIPanel panel { get { return NGUITools.Get<UIPanel>(gameObject); } }
+    public UIPanel panel { get { return GetComponent<UIPanel>(); } }
 
     /// <summary>Moves the content by a local offset, keeping the panel's area in place.</summary>
     internal void MoveRelative(Vector3 relative)

@@ -4,4 +4,3 @@ namespace UI { internal static class NamespaceMarker { } }
 namespace Core { internal static class NamespaceMarker { } }
 namespace IgnoranceIsBliss.Text { internal static class NamespaceMarker { } }
 namespace Utils { internal static class NamespaceMarker { } }
-namespace Troschuetz.Random.Generators { internal static class NamespaceMarker { } }

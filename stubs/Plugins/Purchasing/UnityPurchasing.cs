@@ -1,10 +1,10 @@
 // Stand-in for Unity IAP's UnityPurchasing: initializes the stand-in store with the configured products, one frame later.
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
     public enum PurchaseProcessingResult { Complete, Pending }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { ExistingPurchasePending, ProductUnavailable, PaymentDeclined }
 
     /// <summary>The game's side of the store: told of initialization, purchases and failures.</summary>
     public interface IStoreListener

@@ -10,7 +10,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return m_enabled; }
-            set { if (m_enabled == value) return; m_enabled = value; if (m_gameObject != null) EngineLoop.Refresh(m_gameObject); }
+            set { if (m_enabled == value) return; m_enabled = value; EngineLoop.Refresh(this); }
         }
         /// <summary>Enabled and its game object active in the hierarchy.</summary>
         public bool isActiveAndEnabled { get { return m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }

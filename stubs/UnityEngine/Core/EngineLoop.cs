@@ -170,6 +170,12 @@ namespace UnityEngine
                     if (!c.m_destroyed && !(c is Transform)) Sync(c, go.activeInHierarchy);
         }
 
+        /// <summary>Brings one script in step with its flags (after AddComponent or a change of enabled).</summary>
+        internal static void Refresh(Component c)
+        {
+            if (s_deferred.Count == 0 && !c.m_destroyed && c.m_gameObject != null) Sync(c, c.m_gameObject.activeInHierarchy);
+        }
+
         static void Sync(Component c, bool active)
         {
             Magic m = MagicOf(c.GetType());

@@ -78,7 +78,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
             EngineLoop.Register(c);
-            EngineLoop.Refresh(this);
+            EngineLoop.Refresh(c);
             return c;
         }
         /// <summary>Adds a component of type T.</summary>

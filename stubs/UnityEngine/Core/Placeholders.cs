@@ -93,7 +93,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(t))
             {
                 List<Object> found = EngineLoop.FindObjects(t, true).FindAll(o => o is Component c && !c.m_gameObject.InAsset);
-                if (found.Count == 1 || (t.IsAbstract && found.Count > 0)) return found[0];
+                if (found.Count == 1) return found[0];
                 if (t.IsAbstract || depth >= MaxDepth) return null;
                 GameObject child = BlankChild(owner, name, depth + 1);
                 return t == typeof(Transform) ? child.transform : child.AddComponent(t);

@@ -7,6 +7,8 @@ namespace UnityEngine
     {
         /// <summary>Every layer but "Ignore Raycast".</summary>
         public const int DefaultRaycastLayers = ~(1 << 2);
+        /// <summary>Do ray queries that start inside a collider hit it (a setting of the project's 2D physics)?</summary>
+        public static bool queriesStartInColliders = true;
 
         // The enabled colliders on active objects in the mask, by increasing z as Unity sorts overlap results.
         private static List<Collider2D> Candidates(int layerMask)
@@ -30,7 +32,7 @@ namespace UnityEngine
             return Candidates(layerMask).FindAll(c => c.OverlapCircle(point, radius)).ToArray();
         }
 
-        /// <summary>The nearest collider along the ray within distance; a collider holding the origin is hit there, with the normal against the ray.</summary>
+        /// <summary>The nearest collider along the ray within distance; a collider holding the origin is hit there, with the normal against the ray, unless queriesStartInColliders is off.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             Vector2 dir = direction.normalized;
@@ -39,7 +41,7 @@ namespace UnityEngine
             foreach (Collider2D c in Candidates(layerMask))
             {
                 float d; Vector2 n;
-                if (c.OverlapPoint(origin)) { d = 0f; n = -dir; }
+                if (c.OverlapPoint(origin)) { if (!queriesStartInColliders) continue; d = 0f; n = -dir; }
                 else if (!c.Raycast(origin, dir, distance, out d, out n)) continue;
                 if (d >= bestDist) continue;
                 bestDist = d;
