@@ -391,7 +391,7 @@ public class ManagerGame : MonoBehaviour
 
     /// <summary>
     /// Builds the selected level's board (with the online match's shared seed and the stage's board
-    /// options) and lets it fall in.
+    /// options) and lets it fall in. A world scene may carry the board; otherwise it is made here.
     /// </summary>
     private void BuildMatchBoard()
     {
@@ -399,8 +399,7 @@ public class ManagerGame : MonoBehaviour
         m_board = FindObjectOfType<ControlBoard>();
         if (m_board == null)
         {
-            Console.LogWarning("ManagerGame: the world scene has no board, one is made");
-            m_board = m_ownBoard = CreateBoard();
+            m_board = m_ownBoard != null ? m_ownBoard : (m_ownBoard = CreateBoard());
         }
         if (m_status != null)
         {
@@ -429,10 +428,10 @@ public class ManagerGame : MonoBehaviour
         ControlBoard board = root.AddComponent<ControlBoard>();
         board.m_allTargetsPivot = new GameObject("TargetsPivot").transform;
         board.m_allTargetsPivot.SetParent(root.transform, false);
-        board.m_boardTop = CreateLimit(root, "BoardTop", g_Globals.m_layerWallTop, new Vector3(40f, 2f, 1f));
-        board.m_boardBottom = CreateLimit(root, "BoardBottom", g_Globals.m_layerWallBottom, new Vector3(40f, 2f, 1f));
-        board.m_boardLeft = CreateLimit(root, "BoardLeft", g_Globals.m_layerWall, new Vector3(2f, 80f, 1f));
-        board.m_boardRight = CreateLimit(root, "BoardRight", g_Globals.m_layerWall, new Vector3(2f, 80f, 1f));
+        board.m_boardTop = CreateLimit(root, "BoardTop", WallType.Normal, g_Globals.m_layerWallTop, new Vector3(40f, 2f, 1f));
+        board.m_boardBottom = CreateLimit(root, "BoardBottom", WallType.LimitsBottom, g_Globals.m_layerWallBottom, new Vector3(40f, 2f, 1f));
+        board.m_boardLeft = CreateLimit(root, "BoardLeft", WallType.LimitsSide, g_Globals.m_layerWall, new Vector3(2f, 80f, 1f));
+        board.m_boardRight = CreateLimit(root, "BoardRight", WallType.LimitsSide, g_Globals.m_layerWall, new Vector3(2f, 80f, 1f));
         board.m_rotationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
         board.m_movementCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
         // The colour cycling runs while the curve is above 0, so it rises and comes back.
@@ -440,12 +439,20 @@ public class ManagerGame : MonoBehaviour
         return board;
     }
 
-    private static Collider2D CreateLimit(GameObject root, string name, int layer, Vector3 size)
+    /// <summary>
+    /// A limit of the board: a wall the arrows bounce off (or stop at, at the bottom).
+    /// </summary>
+    private static Collider2D CreateLimit(GameObject root, string name, WallType type, int layer, Vector3 size)
     {
         GameObject limit = new GameObject(name);
         limit.layer = layer;
         limit.transform.SetParent(root.transform, false);
         limit.transform.localScale = size;
+        ControlWall wall = limit.AddComponent<ControlWall>();
+        wall.m_type = type;
+        wall.m_visual = new GameObject("Visual").transform;
+        wall.m_visual.SetParent(limit.transform, false);
+        wall.m_visual.gameObject.AddComponent<MeshRenderer>();
         return limit.AddComponent<PolygonCollider2D>();
     }
 

@@ -37,7 +37,11 @@ public static class GameScenes
 	/// </summary>
 	static void BuildSplash()
 	{
-		Root<ManagerBoot>("ManagerBoot");
+		ManagerBoot boot = Root<ManagerBoot>("ManagerBoot");
+		GameObject fade = new GameObject("FadeOut");
+		fade.transform.SetParent(boot.transform, false);
+		fade.AddComponent<MeshRenderer>();
+		boot.m_fadeOut = fade.transform;
 	}
 
 	/// <summary>
