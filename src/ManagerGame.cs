@@ -116,6 +116,10 @@ public class ManagerGame : MonoBehaviour
         m_playerNetwork = CreatePlayer<ControlPlayerNetwork>("PlayerNetwork");
         PrepareComputer(m_playerComputer);
         m_players = new ControlPlayer[] { m_singlePlayer };
+        foreach (ArcherModel model in Enum.GetValues(typeof(ArcherModel)))
+        {
+            LoadArcher(model);
+        }
         foreach (Type type in m_powerTypes)
         {
             ActionPower power = (ActionPower)Instantiate(Resources.Load(m_prefabsPath + "Powers/" + type.Name, type), transform);
@@ -144,6 +148,17 @@ public class ManagerGame : MonoBehaviour
         player.name = name;
         player.gameObject.SetActive(false);
         return player;
+    }
+
+    /// <summary>
+    /// Preloads the archer prefab of a model (Resources "Archers/&lt;model&gt;", as ControlPlayer and the
+    /// versus load it) as its own kind of archer: Bo and Kikki, Paws, Muu, the mangos; Paco is plain.
+    /// </summary>
+    private static void LoadArcher(ArcherModel model)
+    {
+        Type type = model == ArcherModel.BoAndKikki ? typeof(ControlArcherBoAndKikki) : model == ArcherModel.Enemy01_Paws ? typeof(ControlArcherPaws)
+            : model == ArcherModel.Boss02_Muu ? typeof(ControlArcherMuu) : model == ArcherModel.Boss01_Paco ? typeof(ControlArcher) : typeof(ControlArcherMango);
+        Resources.Load("Archers/" + model, type);
     }
 
     /// <summary>

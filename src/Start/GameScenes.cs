@@ -61,9 +61,9 @@ public static class GameScenes
 		Root<ManagerTutorial>("ManagerTutorial");
 		Root<ManagerGame>("ManagerGame");
 
-		Camera main = Root<Camera>("Main Camera");
-		main.tag = "MainCamera";
-		main.gameObject.AddComponent<CameraMan>();
+		Camera camera = Root<Camera>("Main Camera");
+		camera.tag = "MainCamera";
+		camera.gameObject.AddComponent<CameraMan>();
 		Root<PlayerMainMenu>("PlayerMainMenu");
 
 		UIRoot uiRoot = Root<UIRoot>("UI Root");
@@ -78,7 +78,31 @@ public static class GameScenes
 		hud.AddComponent<ManagerInGameHUD>();
 		GameObject ui = new GameObject("ManagerUIMain");
 		ui.transform.SetParent(uiRoot.transform, false);
-		ui.AddComponent<ManagerUIMain>();
+		ManagerUIMain main = ui.AddComponent<ManagerUIMain>();
+		foreach (FieldInfo field in typeof(ManagerUIMain).GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (typeof(ScreenBase).IsAssignableFrom(field.FieldType) && field.GetValue(main) == null)
+			{
+				field.SetValue(main, Screen(field.FieldType, field.Name, ui.transform));
+			}
+		}
+	}
+
+	/// <summary>
+	/// A screen as the scenes hold one: its UIWindow beside it and its UIPanel below it, so that hiding the
+	/// window deactivates the screen with everything on it.
+	/// </summary>
+	static ScreenBase Screen(Type type, string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		UIWindow window = go.AddComponent<UIWindow>();
+		GameObject panel = new GameObject("Panel");
+		panel.transform.SetParent(go.transform, false);
+		ScreenBase screen = (ScreenBase)go.AddComponent(type);
+		screen.m_uiWindow = window;
+		screen.m_panel = panel.AddComponent<UIPanel>();
+		return screen;
 	}
 
 	/// <summary>

@@ -61,11 +61,12 @@ namespace Game.Tests
                 RedirectStandardError = true,
                 UseShellExecute = false,
             };
+            info.Environment["GAME_SPEED"] = "5";
             return Process.Start(info);
         }
 
-        /// <summary>Runs the start against the server with the player's data folder and the script's commands.</summary>
-        public static string Run(ServerProcess server, string dataFolder, string script)
+        /// <summary>Runs the start against the server with the player's data folder and the script's commands; gives what the console printed and the log.</summary>
+        public static (string Output, string Log) Run(ServerProcess server, string dataFolder, string script)
         {
             using (Process game = Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\""))
             {
@@ -76,7 +77,7 @@ namespace Game.Tests
                 game.StandardInput.Close();
                 string output = game.StandardOutput.ReadToEnd();
                 if (!game.WaitForExit(300000)) game.Kill(true);
-                lock (log) return output + "\n--- log ---\n" + log;
+                lock (log) return (output, log.ToString());
             }
         }
     }

@@ -25,9 +25,18 @@ namespace UnityEngine
         /// <summary>While not empty (a scene's builder or an Instantiate runs), Awake and OnEnable wait; the last list collects the new components.</summary>
         static readonly List<List<Component>> s_deferred = new List<List<Component>>();
 
-        /// <summary>Runs one frame of 1/30 s.</summary>
+        /// <summary>How many times faster than real time the frames may run (the environment variable GAME_SPEED, default 1): like a device, the player does not outrun the clock, so network replies and time-outs keep their real proportions.</summary>
+        public static float Speed = float.TryParse(Environment.GetEnvironmentVariable("GAME_SPEED"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float speed) && speed > 0f ? speed : 1f;
+        static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
+        static double s_gameSeconds;
+
+        /// <summary>Runs one frame of 1/30 s, waiting first until the clock has caught up with the frames run.</summary>
         public static void Step()
         {
+            s_gameSeconds += Time.FrameLength / Speed;
+            double ahead = s_gameSeconds - s_clock.Elapsed.TotalSeconds;
+            if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            else if (ahead < -0.5) s_gameSeconds = s_clock.Elapsed.TotalSeconds;
             Time.BeginFrame();
             SceneManager.ProcessLoads(false);
             ProcessDestroys();

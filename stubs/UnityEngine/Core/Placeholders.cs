@@ -85,14 +85,14 @@ namespace UnityEngine
             return RuntimeHelpers.GetUninitializedObject(t);
         }
 
-        /// <summary>What an unset reference field gets: the one object of the type in the loaded scenes, else a blank child carrying it; an asset gets a blank instance.</summary>
+        /// <summary>What an unset reference field gets: the one object of the type in the loaded scenes (blank placeholders made for other fields do not count), else a blank child carrying it; an asset gets a blank instance.</summary>
         static Object Resolve(Type t, string name, GameObject owner, int depth)
         {
             if (t == typeof(Object) || t.IsInterface) return null;
             if (t == typeof(GameObject)) return depth < MaxDepth ? BlankChild(owner, name, depth + 1) : null;
             if (typeof(Component).IsAssignableFrom(t))
             {
-                List<Object> found = EngineLoop.FindObjects(t, true).FindAll(o => o is Component c && !c.m_gameObject.InAsset);
+                List<Object> found = EngineLoop.FindObjects(t, true).FindAll(o => o is Component c && !c.m_gameObject.InAsset && !c.m_gameObject.m_placeholder);
                 if (found.Count == 1) return found[0];
                 if (t.IsAbstract || depth >= MaxDepth) return null;
                 GameObject child = BlankChild(owner, name, depth + 1);

@@ -1,0 +1,20 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The boot job: from the splash to the main menu, signed in to the server stand-in.</summary>
+    public class BootTests
+    {
+        [Fact]
+        public void StartReachesTheMainMenuWithThePlayersDataFromTheServer()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), "wait 20\nshow");
+                Assert.Contains("Player data loaded", run.Log);
+                Assert.Contains("<ButtonSettings>", run.Output);
+                Assert.Contains("\"30\"", run.Output);
+            }
+        }
+    }
+}
