@@ -26,14 +26,16 @@ public class FuseMaps : MonoBehaviour
 	private void Collect()
 	{
 		string[] paths = Directory.GetDirectories(inputPath);
+		// Folders and files are taken in name order (GetFiles gives no order on every file system).
+		System.Array.Sort(paths, System.StringComparer.Ordinal);
 		fsystem = new FuseMapsStruct[paths.Length];
 		for(int i = 0; i < paths.Length; i++)
 		{
 			fsystem[i] = new FuseMapsStruct();
 			fsystem[i].path = paths[i];
-			// Files are later matched across folders by array position, which depends on the order
-			// GetFiles returns.
+			// Files are later matched across folders by array position, that is by name order.
 			fsystem[i].files = Directory.GetFiles(paths[i], "*.png");
+			System.Array.Sort(fsystem[i].files, System.StringComparer.Ordinal);
 			for(int f = 0; f < fsystem[i].files.Length; f++)
 			{
 				fsystem[i].files[f] = Path.GetFileName(fsystem[i].files[f]);

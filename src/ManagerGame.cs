@@ -550,8 +550,9 @@ public class ManagerGame : MonoBehaviour
         switch (m_gameState)
         {
             case GameState.None:
+                // The versus/intro is over once the UI is in the match with the versus screen gone.
                 if (m_boardBuilt && m_board != null && ControlBoard.IsBoardResolved(false) && uiState == UIState.InGame
-                    && m_managerHUD.m_ingameHUDBar.IsVisible() && (m_gameMode != GameMode.OnlineMultiplayer || m_onlineReady))
+                    && !ManagerUIMain.instance.m_screenVersus.IsVisible() && (m_gameMode != GameMode.OnlineMultiplayer || m_onlineReady))
                 {
                     BeginMatch();
                 }

@@ -500,6 +500,8 @@ public class ManagerTutorial : MonoBehaviour
             {
                 ManagerUIMain.instance.m_windowLevelSelector.FillStagesGridMainMenu();
             }
+            // The bottom bar's cards and chest buttons are gated by the step: set them again for it.
+            ManagerUIMain.instance.m_screenBarBottom.SetupBarBottom(BarState.Menu);
         }
     }
 

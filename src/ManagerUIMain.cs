@@ -140,6 +140,10 @@ public class ManagerUIMain : MonoBehaviour
 	private bool m_backPending;
 	private UIState m_backState;
 	private int m_selectedWorld = 1;
+	/// <summary>
+	/// The first-purchase offer is shown once a run, on the menu.
+	/// </summary>
+	private bool m_firstPurchaseOfferShown;
 
 	private void Awake()
 	{
@@ -186,6 +190,14 @@ public class ManagerUIMain : MonoBehaviour
 	private void Update()
 	{
 		UpdateBackKey();
+
+		// While the server's first-purchase offer runs, the full menu shows it once, when nothing else is open.
+		if (!m_firstPurchaseOfferShown && m_uiState == UIState.MainMenu && ManagerNetwork.m_isPlayerDataLoaded && ScreenBase.m_modalDialogActiveCounter == 0
+			&& !m_loadingOverlay.IsVisible() && PlayerProfile.gameData.FindOffer("FIRSTBUY", 1) != null)
+		{
+			m_firstPurchaseOfferShown = true;
+			EnterState(UIState.FirstPurchaseOffer);
+		}
 
 		// A dialog asked for while another was open comes up once that one has closed.
 		if (m_dialogQueue.Count > 0 && !m_dialogConfirm.IsVisible())

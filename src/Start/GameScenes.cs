@@ -86,13 +86,16 @@ public static class GameScenes
 				field.SetValue(main, Screen(field.FieldType, field.Name, ui.transform));
 			}
 		}
+		MenuSceneData.Build(main);
+		ShopScenes.Build(main);
+		DebugScenes.Build(main);
 	}
 
 	/// <summary>
 	/// A screen as the scenes hold one: its UIWindow beside it and its UIPanel below it, so that hiding the
 	/// window deactivates the screen with everything on it.
 	/// </summary>
-	static ScreenBase Screen(Type type, string name, Transform parent)
+	internal static ScreenBase Screen(Type type, string name, Transform parent)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent, false);

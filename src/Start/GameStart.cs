@@ -12,6 +12,9 @@ using Common.Cryptography;
 ///   --master URL   or GAME_MASTER_URL: the master server's base URL ("ms.php" is appended), default
 ///                  http://127.0.0.1:8080/ (the server stand-in's default HTTP port).
 ///   --data DIR     or GAME_DATA_PATH: the folder of PlayerPrefs and persistentDataPath.
+///   --debug        or GAME_DEBUG=1: a development build (Debug.isDebugBuild), which shows the debug screens.
+///   --editor DIR   or GAME_EDITOR_PATH: the editor's project folder; the Base scene then carries the editor
+///                  tools (DebugScenes) and Application.dataPath is DIR/Assets, as in the editor.
 /// </summary>
 public static class GameStart
 {
@@ -24,10 +27,13 @@ public static class GameStart
 	{
 		string master = Environment.GetEnvironmentVariable("GAME_MASTER_URL");
 		string data = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		Debug.SetDebugBuild(Array.IndexOf(args, "--debug") >= 0 || Environment.GetEnvironmentVariable("GAME_DEBUG") == "1");
+		DebugScenes.m_editorPath = Environment.GetEnvironmentVariable("GAME_EDITOR_PATH");
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--master") master = args[++i];
 			else if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--editor") DebugScenes.m_editorPath = args[++i];
 		}
 		Configure(master, data);
 		GameScenes.Register();

@@ -26,7 +26,7 @@ public class UIInput : MonoBehaviour
             string v = value ?? "";
             if (mValue == v) return;
             mValue = v;
-            UILabel label = GetComponentInChildren<UILabel>();
+            UILabel label = GetComponentInChildren<UILabel>(true);
             if (label != null) label.text = v;
             Run(onChange);
         }

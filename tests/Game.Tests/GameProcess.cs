@@ -65,10 +65,10 @@ namespace Game.Tests
             return Process.Start(info);
         }
 
-        /// <summary>Runs the start against the server with the player's data folder and the script's commands; gives what the console printed and the log.</summary>
-        public static (string Output, string Log) Run(ServerProcess server, string dataFolder, string script)
+        /// <summary>Runs the start against the server with the player's data folder, the script's commands and other settings (args); gives what the console printed and the log.</summary>
+        public static (string Output, string Log) Run(ServerProcess server, string dataFolder, string script, string args = "")
         {
-            using (Process game = Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\""))
+            using (Process game = Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\" " + args))
             {
                 StringBuilder log = new StringBuilder();
                 game.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };

@@ -30,8 +30,11 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         /// <summary>True: the game is playing.</summary>
         public static bool isPlaying { get { return true; } }
-        /// <summary>The folder of the player's data (the program's folder).</summary>
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+        static string s_dataPath;
+        /// <summary>The folder of the player's data: the program's folder, or the one SetDataPath chose.</summary>
+        public static string dataPath { get { return s_dataPath ?? AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+        /// <summary>Host hook of the stand-in: chooses dataPath (the editor's Assets folder when the start stands in for the editor).</summary>
+        public static void SetDataPath(string path) { s_dataPath = path; }
         /// <summary>The writable data folder: set by SetPersistentDataPath, else $GAME_DATA_PATH, else ./GameData (created on use).</summary>
         public static string persistentDataPath
         {

@@ -6,8 +6,11 @@ namespace UnityEngine
     /// <summary>The engine's log.</summary>
     public static class Debug
     {
-        /// <summary>False: the headless player stands in for the shipped (release) build.</summary>
-        public static bool isDebugBuild { get { return false; } }
+        static bool s_debugBuild;
+        /// <summary>False unless the start makes a development build (SetDebugBuild): the headless player stands in for the shipped (release) build.</summary>
+        public static bool isDebugBuild { get { return s_debugBuild; } }
+        /// <summary>Makes the player a development build, as Unity's "Development Build" option does (the start's --debug setting).</summary>
+        public static void SetDebugBuild(bool debugBuild) { s_debugBuild = debugBuild; }
         /// <summary>Logs a message.</summary>
         public static void Log(object message) { System.Console.Error.WriteLine(message); }
         /// <summary>Logs a warning.</summary>

@@ -93,7 +93,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(t))
             {
                 List<Object> found = EngineLoop.FindObjects(t, true).FindAll(o => o is Component c && !c.m_gameObject.InAsset && !c.m_gameObject.m_placeholder);
-                if (found.Count == 1) return found[0];
+                if (found.Count == 1 && !owner.InAsset) return found[0]; // a prefab never points into a scene
                 if (t.IsAbstract || depth >= MaxDepth) return null;
                 GameObject child = BlankChild(owner, name, depth + 1);
                 return t == typeof(Transform) ? child.transform : child.AddComponent(t);

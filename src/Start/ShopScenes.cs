@@ -1,0 +1,165 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Scene data of the shop, garden, chest and deck screens of the Base scene that the engine's placeholder
+/// rules can't give: array sizes, the button numbers that pick each offer, the right vase's side, and objects
+/// deeper than the placeholders reach. Everything else on these screens is left to those rules.
+/// </summary>
+public static class ShopScenes
+{
+	/// <summary>
+	/// Fills in the screens of ManagerUIMain before the Base scene loads.
+	/// </summary>
+	public static void Build(ManagerUIMain main)
+	{
+		// The offer buttons read their offer by number (1-based) from the server's price lists.
+		for (int i = 1; i <= 4; i++)
+		{
+			Set(main.m_windowPackOffers, "m_buttonOffer" + i, Child<UIBuyButtonPacks>(main.m_windowPackOffers, "m_buttonOffer" + i)).m_buttonNum = i;
+			Set(main.m_windowTokenOffers, "m_buttonOffer" + i, Child<UIBuyButtonTokens>(main.m_windowTokenOffers, "m_buttonOffer" + i)).m_buttonNum = i;
+		}
+
+		// The pack animation with its five state clips (Idle, Zoom, Open, OpenLoop, End), on the pack opening
+		// window, as the offers window closes when the opening starts. One pack: the window closes as soon as
+		// any of its packs is idle, so each pack number (clamped to the array) plays this one.
+		WindowPackAnims anims = Child<WindowPackAnims>(main.m_windowOpenPacks, "m_animPacks");
+		main.m_windowPackOffers.m_animPacks = anims;
+		UICardPack pack = Child<UICardPack>(anims, "Pack");
+		pack.m_animations = new AnimationClip[5];
+		for (int c = 0; c < pack.m_animations.Length; c++)
+		{
+			pack.m_animations[c] = new AnimationClip { name = "Pack_" + c };
+		}
+		anims.m_packs = new[] { pack };
+
+		// The garden: the right vase is slot 2; each vase's flower (below the placeholders' reach) has a
+		// particle material per Elemental.
+		main.m_screenStartSeedsRight.m_slotSide = ScreenElementSide.Right;
+		foreach (ScreenStartSeeds seeds in new[] { main.m_screenStartSeedsLeft, main.m_screenStartSeedsRight })
+		{
+			seeds.m_button = Child<UIButtonSeed>(seeds, "m_button");
+			seeds.m_button.m_flower = Flower(seeds.m_button);
+		}
+		main.m_screenSeedsReward.m_flower = Flower(main.m_screenSeedsReward);
+
+		// The power card prefab of the card selector, the card picker and the chest: a colour set per
+		// Elemental it paints (Fire, Ice, Magic) and the last one for a card with none left.
+		GameObject card = Resources.Load<GameObject>("Start/PowerCard");
+		UICard power = card.GetComponent<UICard>();
+		if (power.m_cardColors.Length == 0)
+		{
+			power.m_cardColors = new[] { new UICard.UICardColors(), new UICard.UICardColors(), new UICard.UICardColors(), new UICard.UICardColors() };
+			// The ice effect is sized from the anchored widget of the effects' position set, and drawn by a
+			// mesh with its material.
+			power.m_fxPosition = Child<UIPositionWidgets>(power, "m_fxPosition");
+			power.m_fxPosition.m_widget = Child<UIWidget>(power.m_fxPosition, "m_widget");
+			power.m_fxPosition.PopulateAnchors();
+			power.m_fxSetIceMeshRenderer = Child<MeshRenderer>(power, "m_fxSetIceMeshRenderer");
+			power.m_fxSetIceMeshRenderer.sharedMaterial = new Material() { name = "CardIce" };
+			// The card's own button picks it (card selector, chest).
+			UIWidget face = Child<UIWidget>(power, "ButtonSelf");
+			face.depth = 10;
+			power.m_selfButton = face.gameObject.AddComponent<UIButton>();
+			SceneClick.Link(power.m_selfButton, power, "ButtonPressSelf");
+		}
+		main.m_powerCardPrefab = card.transform;
+		main.m_windowCardPicker.m_prefab = power;
+		Set(main.m_screenChestOpen, "m_cardPrefab", power);
+		// The cards that fly into the picker's slots and turn over in the pack opening are such cards.
+		main.m_windowCardPicker.m_cardAnim = Card(card, main.m_windowCardPicker, "m_cardAnim");
+		main.m_windowOpenPacks.m_cardFrontFake = Card(card, main.m_windowOpenPacks, "m_cardFrontFake");
+		main.m_windowOpenPacks.m_cardFrontAnim = Card(card, main.m_windowOpenPacks, "m_cardFrontAnim");
+
+		// The card selector's list: a grid of cards in a scroll view (its panel clips the list); the card
+		// nearest the middle is the one a tap picks.
+		ScreenCardSelector selector = main.m_windowCardSelector;
+		selector.m_scrollview = Child<UIScrollView>(selector, "m_scrollview");
+		if (selector.m_scrollview.GetComponent<UIPanel>() == null)
+		{
+			selector.m_scrollview.gameObject.AddComponent<UIPanel>();
+		}
+		selector.m_gridCards = Child<UIGridCards>(selector.m_scrollview, "m_gridCards");
+
+		// The card picker's three slots (Fire, Ice, Magic), each with its plume of cards used.
+		ScreenCardPicker picker = main.m_windowCardPicker;
+		picker.m_cardSlots = new Transform[3];
+		picker.m_plumes = new Transform[3];
+		for (int i = 0; i < picker.m_cardSlots.Length; i++)
+		{
+			picker.m_cardSlots[i] = Node(picker, "CardSlot" + (Elemental)i);
+			picker.m_plumes[i] = Node(picker, "Plume" + (Elemental)i);
+		}
+
+		// The chest button of the bottom bar opens the chest.
+		main.m_screenBarBottom.m_chestButton = Child<UIBottomBarButton>(main.m_screenBarBottom, "m_chestButton");
+		main.m_screenBarBottom.m_chestButton.m_button = Child<UIButton>(main.m_screenBarBottom.m_chestButton, "m_button");
+		SceneClick.Link(main.m_screenBarBottom.m_chestButton.m_button, main.m_screenBarBottom, "OpenChestButton");
+
+		// The harvest's icon and seed plumes, by Elemental (Fire, Ice, Magic).
+		ScreenSeedsReward reward = main.m_screenSeedsReward;
+		reward.m_seedIconSpriteName = new[] { "Seed_Fire", "Seed_Ice", "Seed_Magic" };
+		reward.m_seedsPlumeFX = new ItemPlumeFX[3];
+		for (int i = 0; i < reward.m_seedsPlumeFX.Length; i++)
+		{
+			reward.m_seedsPlumeFX[i] = Child<ItemPlumeFX>(reward, "SeedPlume_" + (Elemental)i);
+		}
+	}
+
+	/// <summary>
+	/// A flower with its particles and a particle material per Elemental.
+	/// </summary>
+	static UIFlower Flower(Component parent)
+	{
+		UIFlower flower = Child<UIFlower>(parent, "m_flower");
+		flower.m_particles = Child<ParticleSystem>(flower, "m_particles");
+		flower.m_particles.gameObject.AddComponent<ParticleSystemRenderer>();
+		Material[] materials = new Material[Enum.GetValues(typeof(Elemental)).Length];
+		for (int i = 0; i < materials.Length; i++)
+		{
+			materials[i] = new Material() { name = "Seeds_" + (Elemental)i };
+		}
+		Set(flower, "m_particleMaterials", materials);
+		return flower;
+	}
+
+	/// <summary>
+	/// A copy of the card prefab in the scene, under parent.
+	/// </summary>
+	static UICard Card(GameObject prefab, Component parent, string name)
+	{
+		GameObject go = UnityEngine.Object.Instantiate(prefab, parent.transform);
+		go.name = name;
+		return go.GetComponent<UICard>();
+	}
+
+	/// <summary>
+	/// A new empty child object of the parent, named name.
+	/// </summary>
+	static Transform Node(Component parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go.transform;
+	}
+
+	/// <summary>
+	/// A new child object of the parent, named name, carrying a T.
+	/// </summary>
+	static T Child<T>(Component parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Sets a serialized field (public or private) as the scene file does; gives the value back.
+	/// </summary>
+	static T Set<T>(object target, string field, T value)
+	{
+		target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+		return value;
+	}
+}
