@@ -682,13 +682,13 @@ public class ManagerGame : MonoBehaviour
         {
             m_board.PrepareBoard(m_playerTurnCounter);
         }
+        m_isBoardReadyToFall = true;
+        m_turnStartPending = true;
+        m_gameState = GameState.Wait;
         if (m_board.RemoveTargetEffects(curr, m_playerTurnCounter))
         {
             m_managerHUD.UpdateScoreBars();
         }
-        m_isBoardReadyToFall = true;
-        m_turnStartPending = true;
-        m_gameState = GameState.Wait;
     }
 
     private void BeginPlayerTurn()
@@ -705,6 +705,7 @@ public class ManagerGame : MonoBehaviour
                 player.BlockPlayer();
             }
         }
+        m_gameState = GameState.PlayerTurn;
         TimeBasedBase.SetTimerPause(false);
         curr.ResetMove();
         curr.StartTurn();
@@ -716,7 +717,6 @@ public class ManagerGame : MonoBehaviour
         {
             m_board.ActivateComboHelp();
         }
-        m_gameState = GameState.PlayerTurn;
     }
 
     /// <summary>
@@ -741,14 +741,14 @@ public class ManagerGame : MonoBehaviour
             return;
         }
         Console.Log("ManagerGame: turn " + m_playerTurnCounter + " timed out");
-        if (curr == m_singlePlayer)
-        {
-            m_managerHUD.CreateFeedbackPlumeFX(FeedbackPlumeType.TimeOut);
-            ManagerUIMain.instance.HideCardSelector(false);
-        }
+        EndTurn();
         CancelPower(curr);
         curr.StopPlayer();
-        EndTurn();
+        if (curr == m_singlePlayer)
+        {
+            ManagerUIMain.instance.HideCardSelector(false);
+            m_managerHUD.CreateFeedbackPlumeFX(FeedbackPlumeType.TimeOut);
+        }
     }
 
     /// <summary>
@@ -785,11 +785,11 @@ public class ManagerGame : MonoBehaviour
             m_gameState = GameState.PlayerTurn;
             return;
         }
+        EndTurn();
         if (m_simIsShot && curr == m_singlePlayer)
         {
             ShotFeedback(curr.m_score.GetCurrRoundPoints());
         }
-        EndTurn();
     }
 
     /// <summary>
@@ -820,36 +820,48 @@ public class ManagerGame : MonoBehaviour
         m_gameState = GameState.Wait;
     }
 
+    /// <summary>
+    /// The board has settled after a turn: the next player's turn, or at the end of the round the
+    /// points are committed and the emptied colours go. The HUD is told last, after the match moved on.
+    /// </summary>
     private void FinishTurn()
     {
         ControlPlayer curr = GetCurrPlayer();
         m_isBoardReadyToFall = false;
         curr.BlockPlayer();
-        if (m_players.Length > 1)
-        {
-            m_managerHUD.TogglePlayerCheckIcon(curr, true);
-        }
         m_turnsInRound++;
-        if (m_turnsInRound < m_players.Length)
-        {
-            EnterPlayerAnnounce((m_currPlayerIndex + 1) % m_players.Length);
-            return;
-        }
-        // End of the round: the points are committed and the emptied colours go.
-        if (m_players.Length > 1)
+        bool roundOver = m_turnsInRound >= m_players.Length;
+        if (roundOver && m_players.Length > 1)
         {
             foreach (ControlPlayer player in m_players)
             {
                 player.m_score.EndRound();
-                if (player.m_score.GetDeadColors() >= Gem.m_numRegularColorTypes - 1)
-                {
-                    m_managerHUD.SetPortraitDesperate(player);
-                }
             }
-            m_managerHUD.EndRoundVisualUpdate();
-            m_managerHUD.UpdatePlayerCheckIcons();
         }
-        EnterRoundAnnounce();
+        if (roundOver)
+        {
+            EnterRoundAnnounce();
+        }
+        else
+        {
+            EnterPlayerAnnounce((m_currPlayerIndex + 1) % m_players.Length);
+        }
+        if (m_players.Length > 1)
+        {
+            m_managerHUD.TogglePlayerCheckIcon(curr, true);
+            if (roundOver)
+            {
+                foreach (ControlPlayer player in m_players)
+                {
+                    if (player.m_score.GetDeadColors() >= Gem.m_numRegularColorTypes - 1)
+                    {
+                        m_managerHUD.SetPortraitDesperate(player);
+                    }
+                }
+                m_managerHUD.EndRoundVisualUpdate();
+                m_managerHUD.UpdatePlayerCheckIcons();
+            }
+        }
     }
 
     private bool IsMatchOver()
@@ -953,8 +965,8 @@ public class ManagerGame : MonoBehaviour
     {
         Console.Log("ManagerGame: match over after round " + m_currRound + (opponentQuit ? ", the opponent quit" : string.Empty));
         m_opponentQuit = opponentQuit;
-        StopPlay();
         m_stateTimer = m_gameOverSeconds;
+        StopPlay();
         m_managerHUD.SetTimerLabel(GetCurrPlayer(), -1f);
         if (m_players.Length > 1)
         {

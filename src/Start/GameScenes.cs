@@ -71,7 +71,10 @@ public static class GameScenes
 		uiRoot.gameObject.AddComponent<UIAppleFixer>().m_root = uiRoot;
 		GameObject front = new GameObject("Camera_front");
 		front.transform.SetParent(uiRoot.transform, false);
-		front.AddComponent<Camera>().orthographic = true;
+		Camera frontCamera = front.AddComponent<Camera>();
+		frontCamera.orthographic = true;
+		// As NGUI sets up a 2D UI camera: its rays start in front of the widgets at the root's depth.
+		frontCamera.nearClipPlane = -10f;
 		front.AddComponent<UICamera>();
 		GameObject hud = new GameObject("ManagerInGameHUD");
 		hud.transform.SetParent(uiRoot.transform, false);

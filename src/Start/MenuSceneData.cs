@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The scene data of the settings menu's windows (settings, languages, credits, how to play, help and
-/// support, level up) that the engine's placeholder rules can't give: a nested screen, prefabs whose
-/// buttons are wired in their inspector, arrays whose size the code relies on, the credits text file and
-/// the help entries' localization tags.
+/// support, player profile, level up) and of the ranked coat that the engine's placeholder rules can't
+/// give: a nested screen, prefabs whose buttons are wired in their inspector, arrays whose size the code
+/// relies on, the credits text file, the help entries' localization tags, and the lists and tables
+/// (explicit, as an unset one would point at another window's when the scenes hold a single one).
 /// </summary>
 public static class MenuSceneData
 {
@@ -36,10 +37,7 @@ public static class MenuSceneData
 		main.m_screenCredits.m_ender = ender;
 
 		// How to play: the rules text of the window's prefab.
-		GameObject rules = new GameObject("Rules");
-		rules.transform.SetParent(main.m_windowHowToPlay.m_panel.transform, false);
-		rules.AddComponent<UILabel>();
-		rules.AddComponent<UILocalize>().key = "HowToPlay_Rules";
+		Add<UILabel>(main.m_windowHowToPlay.m_panel.transform, "Rules").gameObject.AddComponent<UILocalize>().key = "HowToPlay_Rules";
 
 		WindowHelpAndSupport help = main.m_windowHelpAndSupport;
 		help.m_scrollview = Add<UIScrollView>(help.m_panel.transform, "m_scrollview");
@@ -51,7 +49,7 @@ public static class MenuSceneData
 		help.m_localizeTagsDescriptions = System.Array.ConvertAll(m_helpTags, t => "HelpAndSupport_Desc_" + t);
 
 		// Player profile: the name field with the label it shows its text on, and the colour carousel
-		// (a clipped scroll view whose grid wraps its items).
+		// (a clipped scroll view whose grid wraps its items, a cell apart).
 		ScreenPlayerProfile profile = main.m_screenPlayerProfile;
 		profile.m_playerName = Add<UIInput>(profile.m_panel.transform, "m_playerName");
 		profile.m_playerName.gameObject.AddComponent<BoxCollider>();
@@ -59,9 +57,32 @@ public static class MenuSceneData
 		UIScrollView carousel = Add<UIScrollView>(profile.m_panel.transform, "m_colorsScrollview");
 		carousel.gameObject.AddComponent<UIPanel>();
 		UIGrid grid = Add<UIGrid>(carousel.transform, "m_colorsGrid");
-		grid.gameObject.AddComponent<UIWrapContent>();
+		grid.gameObject.AddComponent<UIWrapContent>().itemSize = Mathf.RoundToInt(grid.cellWidth);
 		SetField(profile, "m_colorsScrollview", carousel);
 		SetField(profile, "m_colorsGrid", grid);
+		// A colour option is dragged by its container, which the finger touches.
+		UIWhatColor option = Resources.Load<UIWhatColor>("Start/ColorOption");
+		option.m_masterContainer.gameObject.AddComponent<BoxCollider>();
+		SetField(profile, "m_colorsPrefab", option);
+
+		// The ranked coat of the carousel: the rows of the player's place and its neighbours (four, as
+		// UpdateRankingElements fills), the background colours of a row and of the player's own, the
+		// colours of the place's arrow (up, down, same).
+		UICoatRankedMatches ranked = Resources.Load<UICoatRankedMatches>("Start/CoatRanked");
+		ranked.m_backColors = new[] { Color.white, new Color(1f, 0.9f, 0.3f, 1f) };
+		ranked.m_spriteUpDownColors = new[] { new Color(0.2f, 0.8f, 0.2f, 1f), new Color(0.9f, 0.2f, 0.2f, 1f), Color.white };
+		ranked.m_rankElements = new UICoatRankedMatches.UICoatRankedMatchesElement[4];
+		for (int i = 0; i < ranked.m_rankElements.Length; i++)
+		{
+			Transform row = Child(ranked.m_rankElementsContainer, "Rank" + i).transform;
+			ranked.m_rankElements[i] = new UICoatRankedMatches.UICoatRankedMatchesElement
+			{
+				m_container = row, m_order = Add<UILabel>(row, "m_order"), m_playerNameLabel = Add<UILabel>(row, "m_playerNameLabel"),
+				m_levelLabel = Add<UILabel>(row, "m_levelLabel"), m_position = Add<UILabel>(row, "m_position"),
+				m_upDown = Add<UISprite>(row, "m_upDown"), m_background = Add<UISprite>(row, "m_background"), m_portrait = Add<UITexture>(row, "m_portrait")
+			};
+		}
+		main.m_coatRankedPrefab = ranked.transform;
 
 		// Level up: one bar, plus and minus button and counter per colour (GameColor order), the
 		// buttons being the ones their handlers are wired to, as is the confirm button.

@@ -82,6 +82,18 @@ public static class ShopScenes
 		}
 		selector.m_gridCards = Child<UIGridCards>(selector.m_scrollview, "m_gridCards");
 
+		// The collections' sticker strip: a centring grid in a scroll view (its panel), listing the exchange
+		// button and a sticker stack per figure; each one's button calls its ButtonPressed.
+		ScreenCollections collections = main.m_screenCollections;
+		UIScrollView strip = Set(collections, "m_scrollviewCaps", Child<UIScrollView>(collections, "m_scrollviewCaps"));
+		if (strip.GetComponent<UIPanel>() == null)
+		{
+			strip.gameObject.AddComponent<UIPanel>();
+		}
+		Set(collections, "m_gridCaps", Child<UIGrid>(strip, "m_gridCaps")).gameObject.AddComponent<UICenterOnChild>();
+		Set(collections, "m_prefabCap", CapPrefab<UICapItem>("Start/CapItem", "ButtonSticker"));
+		Set(collections, "m_prefabFirstButton", CapPrefab<UICapFirstButton>("Start/CapFirstButton", "ButtonExchange"));
+
 		// The card picker's three slots (Fire, Ice, Magic), each with its plume of cards used.
 		ScreenCardPicker picker = main.m_windowCardPicker;
 		picker.m_cardSlots = new Transform[3];
@@ -91,6 +103,17 @@ public static class ShopScenes
 			picker.m_cardSlots[i] = Node(picker, "CardSlot" + (Elemental)i);
 			picker.m_plumes[i] = Node(picker, "Plume" + (Elemental)i);
 		}
+
+		// The chest's three cards to choose from (ScreenChestOpen deals three): their places and counters.
+		Transform[] places = new Transform[3];
+		UILabel[] counters = new UILabel[3];
+		for (int i = 0; i < places.Length; i++)
+		{
+			places[i] = Node(main.m_screenChestOpen, "CardPosition" + i);
+			counters[i] = Child<UILabel>(main.m_screenChestOpen, "CardCounter" + i);
+		}
+		Set(main.m_screenChestOpen, "m_cardPositions", places);
+		Set(main.m_screenChestOpen, "m_cardCounters", counters);
 
 		// The chest button of the bottom bar opens the chest.
 		main.m_screenBarBottom.m_chestButton = Child<UIBottomBarButton>(main.m_screenBarBottom, "m_chestButton");
@@ -122,6 +145,21 @@ public static class ShopScenes
 		}
 		Set(flower, "m_particleMaterials", materials);
 		return flower;
+	}
+
+	/// <summary>
+	/// A sticker strip prefab (a T) whose button, named button, calls its ButtonPressed.
+	/// </summary>
+	static T CapPrefab<T>(string path, string button) where T : UICapItemBase
+	{
+		GameObject prefab = Resources.Load<GameObject>(path);
+		T item = prefab.GetComponent<T>();
+		if (item.m_button == null || item.m_button.name != button)
+		{
+			item.m_button = Child<UIWidget>(item, button).gameObject.AddComponent<UIButton>();
+			SceneClick.Link(item.m_button, item, "ButtonPressed");
+		}
+		return item;
 	}
 
 	/// <summary>

@@ -2,6 +2,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -91,19 +92,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AProfileNameIsRefusedWhenEmptyAndKeptWhenTheServerTakesIt()
+        public void AProfileNameIsRefusedWhenEmptyAndTheNameAndColourAreKeptWhenTheServerTakesThem()
         {
             using (ServerProcess server = new ServerProcess())
             {
                 string data = GameRun.NewDataFolder();
                 var run = GameRun.Run(server, data, Menu + "click ButtonLevelUp\nwait 2\ntype m_playerName \nclick ButtonOkPressed\nwait 2\nshow\n"
-                    + "click ButtonClickYes\nwait 1\ntype m_playerName Robin Hood\nclick ButtonOkPressed\nwait 2");
+                    + "click ButtonClickYes\nwait 1\ntype m_playerName Robin Hood\n"
+                    // the colour carousel dragged a cell (125 screen pixels) right, which shows the last of the 6 colours, then three cells left: colour 2
+                    + "touch 360 640\ndrag 485 640\nwait 0.2\ndrag 360 640\nwait 0.2\ndrag 235 640\nwait 0.2\ndrag 110 640\nwait 0.2\nrelease\n"
+                    + "click ButtonOkPressed\nwait 2");
                 Assert.Contains("\"That name is not valid.  |  | (E:E03/", run.Output);
                 Assert.Contains("SetPlayerInfo: Error = E03", run.Log);
                 Assert.Contains("SetPlayerInfo: OK.", run.Log);
                 var again = GameRun.Run(server, data, Menu + "click ButtonLevelUp\nwait 2\nshow");
                 Assert.Contains("Player data loaded: Robin Hood (", again.Log);
                 Assert.Contains("\"Robin Hood\"", again.Output);
+                Assert.Equal(2, SavedLogin(data).info.gameColor);
             }
         }
 
@@ -160,6 +165,68 @@ namespace Game.Tests
                 var again = GameRun.Run(server, data, Menu + "show");
                 Assert.Contains("<m_uiPlayerPortrait>\n    \"160\"\n    \"1\"", again.Output);
                 Assert.Equal(1, new PlayerInfo { xp = 160 }.LevelUpsAvail());
+            }
+        }
+
+        [Fact]
+        public void TheRankedCoatShowsThePlayersPlaceOnceRankedIsUnlocked()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                string data = GameRun.NewDataFolder();
+                GameRun.Run(server, data, Menu + "click ButtonLevelUp\nwait 2\ntype m_playerName Robin\nclick ButtonOkPressed\nwait 2");
+                PlayerLogin login = SavedLogin(data);
+                const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
+                // stages L001-L014 won, reported as the game reports a finished match (MEND): Ranked unlocks with L014
+                for (int n = 1, rid = 1; n <= 14; n++)
+                    for (int win = 0; win < 3; win++, rid++)
+                        Send(server, rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
+                var run = GameRun.Run(server, data, Menu + "show");
+                // the ranked coat's row of the player: place, name, level, places moved since the last time
+                Assert.Contains("<m_button>\n  \"1\"\n  \"Robin\"\n  \"1\"\n  \"1\"\n", run.Output);
+            }
+        }
+
+        [Fact]
+        public void LevelUpPointsGoToTheColoursWithinTheLimitsAndConfirmWaitsUntilAllAreSpent()
+        {
+            lock (typeof(PlayerProfile))
+            {
+                PlayerProfile.gameData = new GameData();
+                PlayerProfile.gameData.info.xp = 160;
+                PlayerProfile.gameData.info.energy = new[] { 9, 5, 5 };
+                PlayerProfile.gameData.gameVars.gameMinEnergy = 5;
+                PlayerProfile.gameData.gameVars.gameMaxEnergy = 10;
+                PlayerProfile.gameData.gameVars.gameExtraEnergyPerLevel = 3;
+                new GameObject("ManagerTutorial").AddComponent<ManagerTutorial>();
+                ScreenLevelUp screen = new GameObject("ScreenLevelUp").AddComponent<ScreenLevelUp>();
+                screen.m_ringAnimation = screen.gameObject.AddComponent<Animation>();
+                screen.m_level = screen.m_message = screen.m_maxLevelCounter = screen.m_confirmButtonLabel = screen.gameObject.AddComponent<UILabel>();
+                screen.m_barContainer = new GameObject("Bars").transform;
+                screen.m_confirmButton = new GameObject("Confirm").AddComponent<UIButton>();
+                screen.m_bars = new UIIngameHUDBar[3];
+                screen.m_plusButtons = new UIButton[3];
+                screen.m_minusButtons = new UIButton[3];
+                for (int i = 0; i < 3; i++)
+                {
+                    screen.m_bars[i] = new GameObject("Bar").AddComponent<UIIngameHUDBar>();
+                    screen.m_plusButtons[i] = new GameObject("Plus").AddComponent<UIButton>();
+                    screen.m_minusButtons[i] = new GameObject("Minus").AddComponent<UIButton>();
+                }
+                screen.SetupLevelUp();
+                Assert.Equal("Confirm", screen.m_confirmButtonLabel.text);
+                Assert.False(screen.m_confirmButton.gameObject.activeSelf);
+                screen.ButtonPressedPlusYellow();
+                screen.ButtonPressedPlusYellow();
+                screen.ButtonPressedPlusRed();
+                screen.ButtonPressedMinusBlue();
+                screen.ButtonPressedMinusBlue();
+                Assert.Equal(new[] { 10, 5, 6 }, PlayerProfile.gameData.info.energy);
+                screen.ButtonPressedConfirm();
+                Assert.Equal(new[] { 10, 5, 6 }, PlayerProfile.gameData.info.energy);
+                screen.ButtonPressedPlusBlue();
+                Assert.Equal(new[] { 10, 6, 6 }, PlayerProfile.gameData.info.energy);
+                Assert.Throws<System.NullReferenceException>(() => screen.ButtonPressedConfirm()); // all spent: it goes to the server (none here)
             }
         }
 

@@ -27,14 +27,70 @@ namespace Game.Tests
             return data;
         }
 
+        /// <summary>The part of a show's output before the card selector's list (the screens of the UI root).</summary>
+        static string Screens(string show)
+        {
+            int list = show.IndexOf("[UI Root/ManagerUIMain/m_windowCardSelector");
+            return list < 0 ? show : show.Substring(0, list);
+        }
+
+        /// <summary>The outputs of the show commands of a run, in order.</summary>
+        static string[] Shows(string output)
+        {
+            return output.Split("[UI Root]\n", System.StringSplitOptions.None);
+        }
+
         [Fact]
-        public void Explore()
+        public void TheDeckTakesACardOfEachElementLosesOneAndACardWithNoCopiesOpensThePacks()
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, PlayerPastTutorial(server), System.IO.File.ReadAllText("/tmp/menuB-script.txt"));
-                System.IO.File.WriteAllText("/tmp/menuB-explore-out.txt", run.Output);
-                System.IO.File.WriteAllText("/tmp/menuB-explore-log.txt", run.Log);
+                string put = "wait 1\nclick m_gridCards/00_{0}/ButtonSelf\nwait 1\n";
+                var run = GameRun.Run(server, PlayerPastTutorial(server), Menu + "click ButtonOk\nwait 1\nclick ButtonCards\nwait 2\nshow\n"
+                    + "click ButtonSlotPressedFire\nwait 1\nshow\n" + put.Replace("{0}", "Fire")
+                    + "click ButtonSlotPressedIce\nwait 1\nclick ButtonSlotPressedIce\n" + put.Replace("{0}", "Ice")
+                    + "click ButtonSlotPressedMagic\nwait 1\nclick ButtonSlotPressedMagic\n" + put.Replace("{0}", "Magic") + "show\n"
+                    + "click ButtonSlotPressedMagic\nwait 1\nclick ButtonConfirm\nwait 2\nclick ButtonCards\nwait 2\nshow\n"
+                    + "touch 360 640\nwait 0.1\ndrag 235 640\nwait 0.1\nrelease\nwait 1\nclick m_gridCards/01_Magic/ButtonSelf\nwait 2\nshow");
+                string[] shows = Shows(run.Output);
+                Assert.Equal(6, shows.Length);
+                foreach (string card in new[] { "Burn Color", "Freeze Color", "Cycle Chain Colors" }) Assert.Contains(card, Screens(shows[1]));
+                Assert.DoesNotContain("Burn Color", Screens(shows[2]));
+                foreach (string card in new[] { "Burn Color", "Freeze Color", "Cycle Chain Colors" }) Assert.Contains(card, Screens(shows[3]));
+                Assert.Contains("Freeze Color", Screens(shows[4]));
+                Assert.DoesNotContain("Cycle Chain Colors", Screens(shows[4]));
+                Assert.Contains("Cycle Chain Colors", shows[4].Substring(Screens(shows[4]).Length));
+                Assert.Contains("\"3 cards and 1 stickers\"", shows[5]);
+                Assert.Contains("<ButtonOffer4Click>", shows[5]);
+            }
+        }
+
+        [Fact]
+        public void TheChestAsksForItsKeysAndStaysShutWithout()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                string data = GameRun.NewDataFolder();
+                var tutorial = GameRun.Run(server, data, Menu + "click m_chestButton/m_button");
+                Assert.Contains("no such button m_chestButton/m_button", tutorial.Output);
+                var run = GameRun.Run(server, PlayerPastTutorial(server), Menu + "click ButtonOk\nwait 1\nclick m_chestButton/m_button\nwait 2\nshow");
+                Assert.Contains("clicked UI Root/ManagerUIMain/m_screenBarBottom/m_chestButton/m_button", run.Output);
+                Assert.Contains("\"You need 10 keys to open the chest.\"", run.Output);
+            }
+        }
+
+        [Fact]
+        public void TheFirstPurchaseOfferCountsDownOnTheMenuUntilClosed()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var run = GameRun.Run(server, PlayerPastTutorial(server), Menu + "show\nwait 3\nshow\nclick ButtonOk\nwait 1\nshow");
+                string[] shows = Shows(run.Output);
+                Assert.Contains("\"Special offer for your first purchase: only $49.99!\"", shows[1]);
+                Assert.Matches("\"Ends in 71h 59m 5[0-9]s\"", shows[1]);
+                Assert.Matches("\"Ends in 71h 59m [45][0-9]s\"", shows[2]);
+                Assert.NotEqual(System.Text.RegularExpressions.Regex.Match(shows[1], "Ends in [^\"]*").Value, System.Text.RegularExpressions.Regex.Match(shows[2], "Ends in [^\"]*").Value);
+                Assert.DoesNotContain("Special offer", shows[3]);
             }
         }
 
@@ -44,26 +100,39 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 string data = GameRun.NewDataFolder();
+                string tap = "touch 360 640\nwait 0.1\nrelease\nwait 2\nshow\n";
                 var run = GameRun.Run(server, data, Menu + "click m_screenStartButtonShop/ButtonPressed\nwait 2\nshow\nclick ButtonOffer1Click\nwait 3\n"
-                    + "touch 400 300\nwait 0.1\ndrag 440 300\nwait 0.1\nrelease\nwait 2\nshow");
-                Assert.Contains("\"3 cards and 1 stickers\"", run.Output);
+                    + "touch 360 640\nwait 0.1\ndrag 400 640\nwait 0.1\nrelease\nwait 3\nshow\n" + tap + tap + tap + tap);
+                string[] shows = Shows(run.Output);
+                Assert.Contains("\"3 cards and 1 stickers\"", shows[1]);
                 Assert.Contains("spend_virtual_currency {currency=seeds, item_id=S1, price=30", run.Log);
-                Assert.Contains("\"x3\"", run.Output);
-                Assert.Contains("\"x1\"", run.Output);
-                Assert.Contains("<m_closeButton>", run.Output);
+                Assert.Contains("\"x3\"", shows[2]);
+                Assert.Contains("\"x1\"", shows[2]);
+                int revealed = 0;
+                for (int i = 2; i <= 4; i++)
+                    if (System.Text.RegularExpressions.Regex.IsMatch(shows[i], "\"(Burn Color|Freeze Color|Cycle Chain Colors)\"")) revealed++;
+                Assert.True(revealed >= 1, "no card was revealed"); // the pack's three cards, alike ones shown once
+                Assert.DoesNotContain("\"x3\"", shows[6]);
                 var again = GameRun.Run(server, data, Menu + "show");
                 Assert.Contains("\"30\"\n  \"10\"\n  \"10\"\n  \"10\"", again.Output);
             }
         }
 
         [Fact]
-        public void APackBeyondTheTokensGivesTheNotEnoughDialog()
+        public void PacksBeyondTheSeedsOrTokensGiveTheNotEnoughDialogAndTheTokensOneLeadsToTheTokenOffers()
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartButtonShop/ButtonPressed\nwait 2\nclick ButtonOffer4Click\nwait 3\nshow");
+                string buy = "click m_screenStartButtonShop/ButtonPressed\nwait 2\nclick ButtonOffer1Click\nwait 3\nclick m_windowOpenPacks/ButtonCloseClick\nwait 2\n";
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + buy + buy + "click m_screenStartButtonShop/ButtonPressed\nwait 2\nclick ButtonOffer1Click\nwait 3\nshow\n"
+                    + "click ButtonClickYes\nwait 1\nclick ButtonOffer4Click\nwait 3\nshow\nclick ButtonClickYes\nwait 2\nshow");
+                string[] shows = Shows(run.Output);
+                Assert.Contains("ERROR BUY OFFER S1: E10", run.Log);
+                Assert.Contains("\"30\"\n  \"0\"\n  \"0\"\n  \"0\"", shows[1]);
+                Assert.Contains("\"Not enough seeds!\"", shows[1]);
                 Assert.Contains("ERROR BUY OFFER XL1: E10", run.Log);
-                Assert.Contains("\"Not enough tokens!\"", run.Output);
+                Assert.Contains("\"Not enough tokens!\"", shows[2]);
+                Assert.Contains("\"$0.99\"", shows[3]);
             }
         }
 
@@ -83,29 +152,42 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASeedPlantedInTheGardenIsCollectedNowForTokens()
+        public void SeedsPlantedInBothVasesGrowAndOneIsCollectedNowForTokens()
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartSeedsLeft/ButtonCollect\nwait 2\nshow\nclick ButtonFire\nwait 3\nshow\n"
+                string data = GameRun.NewDataFolder();
+                var run = GameRun.Run(server, data, Menu + "click m_screenStartSeedsLeft/ButtonCollect\nwait 2\nshow\nclick ButtonFire\nwait 3\n"
+                    + "click m_screenStartSeedsRight/ButtonCollect\nwait 2\nclick ButtonIce\nwait 3\nshow\n"
                     + "click m_screenStartSeedsLeft/ButtonCollect\nwait 2\nshow\nclick ButtonClickYes\nwait 3\nshow");
-                Assert.Contains("\"Plant a seed and collect 15 to 30 new seeds later.\"", run.Output);
-                Assert.Contains("\"119m5", run.Output);
-                Assert.Contains("\"Collect your seeds now for 1 token?\"", run.Output);
-                string last = run.Output.Substring(run.Output.LastIndexOf("[UI Root]"));
-                Assert.Contains("\"20\"\n  \"20\"\n  \"10\"\n  \"20\"", last);
-                Assert.Matches("\"(1[5-9]|2[0-9]|30)\"\n  <ButtonCloseClick>\n\\[ManagerTutorial\\]", last);
+                string[] shows = Shows(run.Output);
+                Assert.Contains("\"Plant a seed and collect 15 to 30 new seeds later.\"", shows[1]);
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(shows[2], "\"119m5[0-9]s\"").Count);
+                Assert.Contains("\"Collect your seeds now for 1 token?\"", shows[3]);
+                Assert.Contains("<m_buttonGetTokens>\n  \"20\"", shows[4]);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(shows[4], "\"119m[0-9]+s\""));
+                Assert.Matches("\"(1[5-9]|2[0-9]|30)\"\n  <ButtonCloseClick>\n\\[ManagerTutorial\\]", shows[4]);
+                var again = GameRun.Run(server, data, Menu + "show");
+                Assert.Matches("<m_buttonGetTokens>\n  \"20\"\n  \"20\"\n  \"(2[5-9]|3[0-9]|40)\"\n  \"10\"", again.Output); // tokens, magic, fire, ice
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(again.Output, "\"119m[0-9]+s\""));
             }
         }
 
         [Fact]
-        public void CollectionsShowTheFiguresWithTheirStickers()
+        public void AStickerFromAPackIsStuckToItsFigureAndTheTradeWaitsForRepeatedStickers()
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartButtonCollections/ButtonPressed\nwait 3\nshow");
-                Assert.Contains("\"Paws\"\n  \"0/4\"", run.Output);
-                Assert.Contains("<m_buttonCloseCollections>", run.Output);
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartButtonCollections/ButtonPressed\nwait 3\nshow\nclick m_screenCollections/ButtonCloseClick\nwait 1\n"
+                    + "click m_screenStartButtonShop/ButtonPressed\nwait 2\nclick ButtonOffer1Click\nwait 3\nclick m_windowOpenPacks/ButtonCloseClick\nwait 2\n"
+                    + "click m_screenStartButtonCollections/ButtonPressed\nwait 3\nshow\nclick 01_item/ButtonSticker\nwait 3\nshow\nclick 000_firstItem/ButtonExchange");
+                string[] shows = Shows(run.Output);
+                Assert.Contains("\"Paws\"\n  \"0/4\"", shows[1]);
+                Assert.DoesNotContain("<ButtonSticker>", shows[1]);
+                Assert.Contains("<ButtonSticker>", shows[2]);
+                Assert.Contains("\"Paws\"\n  \"1/4\"", shows[3]);
+                Assert.Contains("figurine_unlocked {item_id=Paws", run.Log);
+                Assert.Contains("button 000_firstItem/ButtonExchange is disabled", run.Output);
             }
         }
 
