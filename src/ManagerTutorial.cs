@@ -502,6 +502,11 @@ public class ManagerTutorial : MonoBehaviour
             }
             // The bottom bar's cards and chest buttons are gated by the step: set them again for it.
             ManagerUIMain.instance.m_screenBarBottom.SetupBarBottom(BarState.Menu);
+            // The event carousel lists the event stages of the new progress.
+            if (ManagerUIMain.instance.m_screenStartEventSelector.isActiveAndEnabled)
+            {
+                ManagerUIMain.instance.m_screenStartEventSelector.FillEventsList();
+            }
         }
     }
 

@@ -68,7 +68,7 @@ public class ScreenStartEventSelector: ScreenBase {
     }
 
     //
-    void FillEventsList() {
+    public void FillEventsList() {
         m_stages.Clear();
         // Only non-training event stages whose id appears in g_Globals.m_availableChallenges are
         // kept; an id listed twice adds the stage twice.

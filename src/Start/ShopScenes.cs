@@ -71,6 +71,12 @@ public static class ShopScenes
 		main.m_windowCardPicker.m_cardAnim = Card(card, main.m_windowCardPicker, "m_cardAnim");
 		main.m_windowOpenPacks.m_cardFrontFake = Card(card, main.m_windowOpenPacks, "m_cardFrontFake");
 		main.m_windowOpenPacks.m_cardFrontAnim = Card(card, main.m_windowOpenPacks, "m_cardFrontAnim");
+		// The pack opening's upgrade offer, a set that the window keeps hidden, with its buttons.
+		WindowOpenPacks open = main.m_windowOpenPacks;
+		open.m_upgradeSet = Node(open, "m_upgradeSet");
+		open.m_upgradeButton = Child<UIButton>(open.m_upgradeSet, "m_upgradeButton");
+		open.m_upgradeBuyButton = Child<UIBuyButtonPacks>(open.m_upgradeSet, "m_upgradeBuyButton");
+		open.m_upgradeSet.gameObject.SetActive(false);
 
 		// The card selector's list: a grid of cards in a scroll view (its panel clips the list); the card
 		// nearest the middle is the one a tap picks.
@@ -93,6 +99,12 @@ public static class ShopScenes
 		Set(collections, "m_gridCaps", Child<UIGrid>(strip, "m_gridCaps")).gameObject.AddComponent<UICenterOnChild>();
 		Set(collections, "m_prefabCap", CapPrefab<UICapItem>("Start/CapItem", "ButtonSticker"));
 		Set(collections, "m_prefabFirstButton", CapPrefab<UICapFirstButton>("Start/CapFirstButton", "ButtonExchange"));
+
+		// The event carousel's page dots (their scroll bar's widgets lie below the placeholders' reach).
+		main.m_screenStartEventSelector.m_dots = Child<UIPageDotsScrollBar>(main.m_screenStartEventSelector, "m_dots");
+		// The event carousel's and the event list's entries are prefabs, not entries of the screens.
+		main.m_screenStartEventSelector.m_prefab = Resources.Load<GameObject>("Start/EventStartElement").GetComponent<UIEventStartElement>();
+		Set(main.m_screenEvents, "m_prefab", Resources.Load<GameObject>("Start/EventItem").GetComponent<UIEventItem>());
 
 		// The card picker's three slots (Fire, Ice, Magic), each with its plume of cards used.
 		ScreenCardPicker picker = main.m_windowCardPicker;

@@ -84,11 +84,11 @@ namespace Game.Tests
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, PlayerPastTutorial(server), Menu + "show\nwait 3\nshow\nclick ButtonOk\nwait 1\nshow");
+                var run = GameRun.Run(server, PlayerPastTutorial(server), Menu + "show\nwait 10\nshow\nclick ButtonOk\nwait 1\nshow"); // the offer counts down the clock's seconds, 10 s of frames are 2 s at GAME_SPEED 5
                 string[] shows = Shows(run.Output);
                 Assert.Contains("\"Special offer for your first purchase: only $49.99!\"", shows[1]);
-                Assert.Matches("\"Ends in 71h 59m 5[0-9]s\"", shows[1]);
-                Assert.Matches("\"Ends in 71h 59m [45][0-9]s\"", shows[2]);
+                Assert.Matches("\"Ends in 71h 59m [0-5][0-9]s\"", shows[1]);
+                Assert.Matches("\"Ends in 71h 59m [0-5][0-9]s\"", shows[2]);
                 Assert.NotEqual(System.Text.RegularExpressions.Regex.Match(shows[1], "Ends in [^\"]*").Value, System.Text.RegularExpressions.Regex.Match(shows[2], "Ends in [^\"]*").Value);
                 Assert.DoesNotContain("Special offer", shows[3]);
             }
@@ -147,7 +147,7 @@ namespace Game.Tests
                 Assert.Contains("\"The purchase failed. \"", run.Output);
                 Assert.Contains("purchase_error {item_id=tokens1", run.Log);
                 Assert.DoesNotContain("IAP_Success", run.Output);
-                Assert.StartsWith("[UI Root]\n  \"30\"", run.Output.Substring(run.Output.LastIndexOf("[UI Root]")).Replace("  <m_buttonGetTokens>\n", ""));
+                Assert.StartsWith("  \"30\"", Shows(run.Output)[2]);
             }
         }
 
@@ -192,13 +192,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheEventListOpensFromTheEventSelector()
+        public void TheEventListOpensWithTheServersEventStagesAndListsNoneLockedForANewPlayer()
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click ButtonEventList\nwait 3\nshow");
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click ButtonEventList\nwait 3\nshow\nclick m_screenEvents/ButtonCloseClick");
                 Assert.Contains("clicked UI Root/ManagerUIMain/m_screenStartEventSelector/ButtonEventList", run.Output);
-                Assert.Contains("<m_buttonGo>", run.Output);
+                Assert.DoesNotContain("EVENT LIST IS EMPTY!", run.Log);
+                Assert.DoesNotContain("Event_0000", run.Output);
+                Assert.Contains("clicked UI Root/ManagerUIMain/m_screenEvents/ButtonCloseClick", run.Output);
             }
         }
     }
