@@ -232,11 +232,8 @@ public class ManagerGame : MonoBehaviour
         }
         Console.Log("ManagerGame: " + mode + " match on stage " + (stage != null ? stage.m_id : "none"));
 
-        if (mode == GameMode.Singleplayer)
-        {
-            PreparePlayers(null);
-        }
-        else if (mode == GameMode.Multiplayer || IsComputerStage(stage))
+        // The opponent is set up now when it is known here; online, the server's answer sets it (again).
+        if (mode == GameMode.Multiplayer || (mode == GameMode.OnlineMultiplayer && IsComputerStage(stage)))
         {
             SetupComputer(stage != null ? stage.GetStageBossType() : ComputerEnemyType.Player, -1f, -1);
             PreparePlayers(m_playerComputer);
@@ -246,7 +243,11 @@ public class ManagerGame : MonoBehaviour
             PreparePlayers(null);
         }
 
-        if (mode == GameMode.OnlineMultiplayer)
+        if (mode == GameMode.OnlineMultiplayer && stage == null)
+        {
+            OnMatchFailed(m_matchSerial, "no stage for an online match");
+        }
+        else if (mode == GameMode.OnlineMultiplayer)
         {
             int serial = m_matchSerial;
             ManagerNetwork.instance.m_player = m_singlePlayer;
