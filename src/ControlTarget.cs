@@ -42,7 +42,7 @@ public class ControlTarget : ControlEntity {
 
     public GameObject m_bubbleParticles = null;
 
-    private float[] m_highlightAlpha = new float[] { 0.25f, 0.15f, 0.2f, 0.15f };
+    private float[] m_highlightAlpha = new float[] { 0.25f, 0.15f, 0.2f, 0.15f, 0.15f };
 	private float m_highlightIntensity = 1.0f;
 	private GameColor m_highlightColor = GameColor.Null;
 
@@ -2106,7 +2106,7 @@ public class ControlTarget : ControlEntity {
     float m_highlightAlphaTarget;
     
     void UpdateHighlight(float dt) {
-        // The alpha table has four entries, indexed by gem colour.
+        // The alpha table has an entry per gem colour, Null (cycle gems) included.
         m_highlightAlphaTarget = m_highlightAlpha[(int)GetGem().m_color];
         if (m_highlightState != HighlightState.Off)
         {

@@ -146,6 +146,17 @@ public class ManagerGame : MonoBehaviour
     {
         T player = Instantiate(Resources.Load<T>(m_prefabsPath + name), transform);
         player.name = name;
+        // A player's run-time references (opponent, armed power, warp hole, block) start unset: drop what the
+        // prefab's placeholder filled in.
+        foreach (Component held in new Component[] { player.m_opponentPlayer, player.m_currPowerAction, player.m_playerWarp, player.m_playerBlock })
+        {
+            if (held != null) DestroyImmediate(held.gameObject);
+        }
+        player.m_opponentPlayer = null;
+        player.m_currPowerAction = null;
+        player.m_playerWarp = null;
+        player.m_playerBlock = null;
+        player.m_playerNetworkStatus = null;
         player.gameObject.SetActive(false);
         return player;
     }
@@ -258,11 +269,12 @@ public class ManagerGame : MonoBehaviour
     }
 
     /// <summary>
-    /// Training and Regular stages are played against their boss, run on this device.
+    /// Training, Regular and boss stages (the event challenges: the HUD and the results show the boss) are
+    /// played against their boss, run on this device.
     /// </summary>
     private static bool IsComputerStage(UnlockableStage stage)
     {
-        return stage != null && (stage.IsTrainingStage() || stage.m_type == StageType.Regular);
+        return stage != null && (stage.IsTrainingStage() || stage.m_type == StageType.Regular || stage.IsBossStage());
     }
 
     private void LoadLevel(UnlockableStage stage)
@@ -992,8 +1004,9 @@ public class ManagerGame : MonoBehaviour
     }
 
     /// <summary>
-    /// The results: online the server's, against the computer here computed and applied to the
-    /// player's data; then the after-match screens. A single player match just goes back.
+    /// The results: a stage's from the server, else (or when it can't be reached) computed here and,
+    /// for a match played here, applied to the player's data; then the after-match screens. A single
+    /// player match just goes back.
     /// </summary>
     private void HandOverResults()
     {
@@ -1007,16 +1020,19 @@ public class ManagerGame : MonoBehaviour
         bool isWinner;
         bool isDraw;
         GetOutcome(out isWinner, out isDraw);
-        if (m_gameMode == GameMode.OnlineMultiplayer && m_onlineReady)
+        // A stage's results are the server's, which keeps the player's wins, unlocks, seeds and XP, also for a
+        // stage played here against the computer (a training match); without the server they are made here.
+        if (m_stageSelected != null && (m_onlineReady || m_gameMode != GameMode.OnlineMultiplayer))
         {
             GameColor[] colors = m_singlePlayer.m_score.GetEarnedStarColors();
             int serial = m_matchSerial;
+            bool local = m_gameMode != GameMode.OnlineMultiplayer;
             ManagerNetwork.instance.EndOnlineMatch(m_stageSelected, isWinner, isDraw, false, colors.Length, colors,
                 results => ShowResults(serial, results),
                 code =>
                 {
                     Console.LogError("ManagerGame: results not reported: " + code);
-                    ShowResults(serial, GetLocalResults(isWinner, isDraw, false));
+                    ShowResults(serial, GetLocalResults(isWinner, isDraw, local));
                 });
         }
         else
@@ -1030,14 +1046,20 @@ public class ManagerGame : MonoBehaviour
     /// </summary>
     private void GetOutcome(out bool isWinner, out bool isDraw)
     {
+        GetOutcome(m_singlePlayer.m_score, m_singlePlayer.m_opponentPlayer.m_score, m_opponentQuit, out isWinner, out isDraw);
+    }
+
+    /// <summary>
+    /// The end-of-match decision between the local player's score (mine) and the opponent's (theirs).
+    /// </summary>
+    public static void GetOutcome(PlayerScore mine, PlayerScore theirs, bool opponentQuit, out bool isWinner, out bool isDraw)
+    {
         isDraw = false;
-        if (m_opponentQuit)
+        if (opponentQuit)
         {
             isWinner = true;
             return;
         }
-        PlayerScore mine = m_singlePlayer.m_score;
-        PlayerScore theirs = m_singlePlayer.m_opponentPlayer.m_score;
         int myStars = mine.GetEarnedStarsCount();
         int theirStars = theirs.GetEarnedStarsCount();
         if (myStars != theirStars)

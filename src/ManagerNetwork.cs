@@ -196,7 +196,8 @@ public class ManagerNetwork : MonoBehaviour
     /// <summary>Set by the game to have the rankings loaded again.</summary>
     public static bool m_refreshPlayerRankings = false;
 
-    /// <summary>The local (human) player; in an online match it carries the opponent's PlayerNetworkStatus.</summary>
+    /// <summary>The local (human) player; in an online match it carries the opponent's PlayerNetworkStatus. Set at run time, not scene data.</summary>
+    [System.NonSerialized]
     public ControlPlayer m_player;
     public ClientPlayerProfile m_clientPlayerProfile;
     public ClientMatchmaking m_clientMatchmaking;
@@ -393,6 +394,8 @@ public class ManagerNetwork : MonoBehaviour
         m_state = NetState.Ready;
         m_refreshPlayerRankings = false;
         m_isPlayerDataLoaded = true;
+        // Signed in: the player polls for PvP as available (ManagerPVP starts UNAVAILABLE).
+        m_managerPVP.ResumePVP();
         Console.Log("Player data loaded: " + data.info.gameName + " (" + data.login.id + ")");
     }
 
@@ -638,7 +641,7 @@ public class ManagerNetwork : MonoBehaviour
                 data.ApplyUnlocks(ref unlocks);
                 Rewards rewards = new Rewards(0);
                 if (r.rewards != null) { rewards.fire = r.rewards.fire; rewards.ice = r.rewards.ice; rewards.magic = r.rewards.magic; }
-                data.ApplyRewards(rewards, r.earnedXP);
+                // The seeds and XP reach the pocket as ScreenEndGame counts them (its totals are the pocket plus the reward).
                 stage.m_curWins = r.wins;
                 bool pvp = stage.m_type == StageType.PvP;
                 if (pvp && !string.IsNullOrEmpty(r.opponentToken))

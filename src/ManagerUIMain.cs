@@ -990,7 +990,8 @@ public class ManagerUIMain : MonoBehaviour
 	/// <summary>
 	/// The challenge fell through (declined, timed out or cancelled by the other player): the
 	/// challenge dialog, the card picker or the versus are left for the state the challenge started
-	/// from and the message is shown. Returns false, to be asked again, once the match is running.
+	/// from and the message is shown; closing it makes the player available again (ManagerPVP leaves
+	/// ABORTED). Returns false, to be asked again, once the match is running.
 	/// </summary>
 	public bool TimeoutPvpRequest(string msg)
 	{
@@ -1006,7 +1007,8 @@ public class ManagerUIMain : MonoBehaviour
 		{
 			EnterState(m_pvpExitState);
 		}
-		ShowDialogGeneric(DialogType.Information, string.Empty, msg);
+		// The player is available for challenges again once he has read why this one fell through.
+		ShowDialogGeneric(DialogType.Information, string.Empty, msg, op => ManagerNetwork.instance.ResumePVP());
 		return true;
 	}
 

@@ -172,7 +172,7 @@ public class PowerVolcanoShuffle : ActionPower
             }
         }
         int longestChainforComputer = 0;
-        int colorTgts = targetAmout[(int)bestColor] + targetAmout[(int)GameColor.Null];
+        int colorTgts = targetAmout[(int)bestColor] + targetAmout[3]; // slot 3 counts the cycle items (GetTargetAmount)
         if (chains.Count > 0)
         {
             foreach (TargetPlaceAIChain chain in chains)

@@ -448,7 +448,7 @@ public class ScreenInGameHUDBar : ScreenBase
 			}
 		}
 
-		for(int i = 0 ; i < System.Enum.GetNames(typeof(GameColor)).Length - 1; i++)
+		for(int i = 0 ; i < Gem.m_numGemTypes; i++)
 		{
 			m_p1Stars.m_stars[i] = false;
 			m_p2Stars.m_stars[i] = false;
@@ -730,7 +730,7 @@ public class ScreenInGameHUDBar : ScreenBase
 
 	private void ApplyStackToFill(bool endTurn)
 	{
-		for(int i = 0 ; i < System.Enum.GetNames(typeof(GameColor)).Length - 1; i++)
+		for(int i = 0 ; i < Gem.m_numGemTypes; i++)
 		{
 			m_p1Bars[i].m_filled += m_p1Bars[i].m_stacked;
 			m_p1Bars[i].m_stacked = 0;
@@ -748,7 +748,7 @@ public class ScreenInGameHUDBar : ScreenBase
 			return;
 		}
 		
-		for (int i = 0 ; i < System.Enum.GetNames(typeof(GameColor)).Length - 1; i++)
+		for (int i = 0 ; i < Gem.m_numGemTypes; i++)
 		{
 			if(deadColorsP1[i])
 			{

@@ -328,7 +328,7 @@ public class UIIngameHUDCombo : MonoBehaviour {
 	void Start () {
 		m_deltatime=0.0f;
 		m_isChangingColors=false;
-		m_newColor=(int) m_color;
+		SetColors();
 		m_oldColor=0;
 		
 		SetColorSetArrays();

@@ -92,6 +92,10 @@ public static class GameScenes
 		MenuSceneData.Build(main);
 		ShopScenes.Build(main);
 		DebugScenes.Build(main);
+		MatchScenes.Build(main);
+		PowerScenes.Build(main);
+		PvpScenes.Build(main);
+		StageScenes.Build(main);
 	}
 
 	/// <summary>

@@ -231,15 +231,24 @@ namespace GameServer
 
         /// <summary>
         /// The computer opponent of a stage: about the player's level, with the energy of that level, one card per element
-        /// (stronger cards in later stages), harder in later stages and in qualifiers, cups and events.
+        /// (stronger cards in later stages), harder in later stages and in qualifiers and cups; an event's is its boss.
         /// </summary>
         private MatchOpponent ComputerOpponent(Player p, Progression stage)
         {
             int n = Catalogue.Number(stage.stage), level = Math.Max(0, p.m_info.level + m_rand.Next(-1, 2));
-            float difficulty = stage.type == "Ranked" ? 0.3f + 0.02f * level : 0.15f + 0.025f * n + (stage.type == "Qualifiers" ? 0.1f : stage.type == "Cup" || stage.type == "Event" ? 0.2f : 0f);
+            float difficulty = stage.type == "Ranked" ? 0.3f + 0.02f * level : 0.15f + 0.025f * n + (stage.type == "Qualifiers" ? 0.1f : stage.type == "Cup" ? 0.2f : 0f);
             MatchOpponent o = new MatchOpponent { token = "CPU", gameName = Catalogue.RandomName(m_rand), gameColor = m_rand.Next(6), level = level, energy = ComputerEnergy(level), isComputer = true, difficulty = Math.Min(1f, difficulty) };
             int maxCard = Math.Min(Catalogue.NumCards - 1, n / 6);
             for (int e = 0; e < 3; ++e) o.selCardIds[e] = Catalogue.Code(e, m_rand.Next(maxCard + 1));
+            if (stage.type == "Event")
+            {
+                // The event challenges are the boss stages of Paco and Muu, fought against the boss himself: his name,
+                // his powers (ComputerAI.GetBossPowers: Paco's Burn Color F0) and energy (ComputerAI/MuuAI.Init).
+                o.gameName = Catalogue.CollectionIds[Catalogue.BossItem(stage.stage)];
+                o.selCardIds = new[] { o.gameName == "Paco" ? "F0" : "0", "0", "0" };
+                o.energy = new[] { 25, 25, 25 };
+                o.difficulty = 1f;
+            }
             return o;
         }
 

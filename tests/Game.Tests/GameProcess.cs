@@ -4,6 +4,10 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
+// The engine stand-in and the game keep static state (PlayerPrefs' folder, PlayerProfile), so the tests that call
+// them in-process must not overlap: the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Game.Tests
 {
     /// <summary>
@@ -35,6 +39,65 @@ namespace Game.Tests
         {
             if (!m_process.HasExited) m_process.Kill(true);
             m_process.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// A game run as its own process whose console is fed over time, for two players playing at once: Begin
+    /// writes commands, End waits until the game has run them and gives what they printed.
+    /// </summary>
+    public sealed class LiveGame : IDisposable
+    {
+        readonly Process m_game;
+        readonly StringBuilder m_output = new StringBuilder(), m_log = new StringBuilder();
+        int m_marks, m_read;
+
+        public LiveGame(ServerProcess server, string dataFolder)
+        {
+            m_game = GameRun.Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\"");
+            m_game.OutputDataReceived += (s, e) => { lock (m_output) { m_output.Append(e.Data).Append('\n'); Monitor.PulseAll(m_output); } };
+            m_game.ErrorDataReceived += (s, e) => { lock (m_log) m_log.AppendLine(e.Data); };
+            m_game.BeginOutputReadLine();
+            m_game.BeginErrorReadLine();
+        }
+
+        /// <summary>The log so far.</summary>
+        public string Log { get { lock (m_log) return m_log.ToString(); } }
+
+        /// <summary>Writes the commands; a click on a button that does not exist marks their end in the output.</summary>
+        public void Begin(string script)
+        {
+            m_game.StandardInput.Write(script.Replace("\r", "") + "\nclick ~end" + (++m_marks) + "\n");
+            m_game.StandardInput.Flush();
+        }
+
+        /// <summary>Waits until the game has run the commands of the last Begin; gives what they printed.</summary>
+        public string End()
+        {
+            string mark = "no such button ~end" + m_marks + "\n";
+            lock (m_output)
+            {
+                int at;
+                while ((at = m_output.ToString().IndexOf(mark, m_read, StringComparison.Ordinal)) < 0)
+                    if (!Monitor.Wait(m_output, 120000)) throw new TimeoutException("the game did not answer: " + Log);
+                string printed = m_output.ToString(m_read, at - m_read);
+                m_read = at + mark.Length;
+                return printed;
+            }
+        }
+
+        /// <summary>Runs the commands and gives what they printed.</summary>
+        public string Do(string script)
+        {
+            Begin(script);
+            return End();
+        }
+
+        public void Dispose()
+        {
+            try { m_game.StandardInput.Write("quit\n"); m_game.StandardInput.Close(); } catch (IOException) { }
+            if (!m_game.WaitForExit(20000)) m_game.Kill(true);
+            m_game.Dispose();
         }
     }
 
@@ -75,9 +138,10 @@ namespace Game.Tests
                 game.BeginErrorReadLine();
                 game.StandardInput.Write(script.Replace("\r", "") + "\nquit\n");
                 game.StandardInput.Close();
-                string output = game.StandardOutput.ReadToEnd();
-                if (!game.WaitForExit(300000)) game.Kill(true);
-                lock (log) return (output, log.ToString());
+                var output = game.StandardOutput.ReadToEndAsync();
+                if (!game.WaitForExit(240000)) game.Kill(true);
+                game.WaitForExit();
+                lock (log) return (output.Result, log.ToString());
             }
         }
     }

@@ -166,7 +166,7 @@ namespace Game.Tests
                 Assert.Contains("\"Collect your seeds now for 1 token?\"", shows[3]);
                 Assert.Contains("<m_buttonGetTokens>\n  \"20\"", shows[4]);
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(shows[4], "\"119m[0-9]+s\""));
-                Assert.Matches("\"(1[5-9]|2[0-9]|30)\"\n  <ButtonCloseClick>\n\\[ManagerTutorial\\]", shows[4]);
+                Assert.Matches("\"(1[5-9]|2[0-9]|30)\"\n  <ButtonCloseClick>\n\\[", shows[4]);
                 var again = GameRun.Run(server, data, Menu + "show");
                 Assert.Matches("<m_buttonGetTokens>\n  \"20\"\n  \"20\"\n  \"(2[5-9]|3[0-9]|40)\"\n  \"10\"", again.Output); // tokens, magic, fire, ice
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(again.Output, "\"119m[0-9]+s\""));

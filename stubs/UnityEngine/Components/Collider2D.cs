@@ -59,11 +59,13 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>First crossing of the ray with the shape's edge within maxDistance: the distance and the outward normal there.</summary>
+        /// <summary>First crossing of the ray into the shape through its edge within maxDistance: the distance and the outward normal there. As in Box2D, a ray leaving the shape (from inside or from its edge) does not hit it.</summary>
         internal bool Raycast(Vector2 origin, Vector2 dir, float maxDistance, out float distance, out Vector2 normal)
         {
             distance = float.PositiveInfinity; normal = Vector2.zero;
             List<Vector2> poly = WorldPolygon();
+            float area = 0f;
+            for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++) area += poly[j].x * poly[i].y - poly[i].x * poly[j].y;
             for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
             {
                 Vector2 a = poly[j], e = poly[i] - a;
@@ -72,9 +74,10 @@ namespace UnityEngine
                 Vector2 ao = a - origin;
                 float t = (ao.x * e.y - ao.y * e.x) / den, u = (ao.x * dir.y - ao.y * dir.x) / den;
                 if (t < 0f || t > maxDistance || u < 0f || u > 1f || t >= distance) continue;
+                Vector2 n = (area >= 0f ? new Vector2(e.y, -e.x) : new Vector2(-e.y, e.x)).normalized;
+                if (Vector2.Dot(n, dir) >= 0f) continue;
                 distance = t;
-                Vector2 n = new Vector2(e.y, -e.x).normalized;
-                normal = Vector2.Dot(n, dir) > 0f ? -n : n;
+                normal = n;
             }
             return !float.IsPositiveInfinity(distance);
         }

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// The scene data of the stages that the engine's placeholder rules can't give: the coat carousel (a clipped
+/// scroll view, whose panel the coats measure their centring against, and its centring grid), the play buttons of the
+/// regular, qualifier, championship and ranked coats of the carousel and the go button of an event of the event list,
+/// as their prefabs' inspector wires them.
+/// </summary>
+public static class StageScenes
+{
+	/// <summary>
+	/// Fills the coat prefabs and the event item of ManagerUIMain, after its screens are made.
+	/// </summary>
+	public static void Build(ManagerUIMain main)
+	{
+		ScreenStartLevelSelector selector = main.m_windowLevelSelector;
+		selector.m_scrollview = new GameObject("m_scrollview").AddComponent<UIScrollView>();
+		selector.m_scrollview.transform.SetParent(selector.m_panel.transform, false);
+		selector.m_scrollview.gameObject.AddComponent<UIPanel>();
+		selector.m_grid = new GameObject("m_grid").AddComponent<UIGrid>();
+		selector.m_grid.transform.SetParent(selector.m_scrollview.transform, false);
+		selector.m_grid.gameObject.AddComponent<UICenterOnChild>();
+		foreach (string name in new[] { "Regular", "Qualify", "Championship" })
+		{
+			UICoat coat = Resources.Load<UICoat>("Start/Coat" + name);
+			SceneClick.Link(coat.m_button, coat, "ButtonPlay");
+			typeof(ManagerUIMain).GetField("m_coat" + name + "Prefab").SetValue(main, coat.transform);
+		}
+		SceneClick.Link(main.m_coatRankedPrefab.GetComponent<UICoatRankedMatches>().m_button, main.m_coatRankedPrefab.GetComponent<UICoatRankedMatches>(), "ButtonPlay");
+		UIEventItem item = Resources.Load<GameObject>("Start/EventItem").GetComponent<UIEventItem>();
+		SceneClick.Link(item.m_buttonGo, item, "ButtonPressedGo");
+	}
+}

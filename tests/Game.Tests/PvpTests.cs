@@ -1,0 +1,174 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>PvP with a friend: two games on this machine against the same server stand-in, fed at the same time.</summary>
+    public class PvpTests
+    {
+        const string Menu = "wait 15\nclick ButtonOk\nwait 1\n";
+        const string PvpList = "click m_screenStartPvp/ButtonPressed\nwait 3\n";
+
+        /// <summary>
+        /// A player past the tutorial with the PvP stage unlocked, as a player gets there: a first run makes the
+        /// account; the save's tutorial step is put past the last step (and the device signed out of Google Play, so
+        /// that the cloud copy of the save is not read back); the five training stages are reported won to the server
+        /// as the game reports a finished match (MEND), the last one unlocking the PvP stage.
+        /// </summary>
+        static PlayerLogin PvpPlayer(ServerProcess server, string data)
+        {
+            GameRun.Run(server, data, "wait 15");
+            PlayerLogin login;
+            lock (typeof(PlayerProfile))
+            {
+                UnityEngine.Application.SetPersistentDataPath(data);
+                login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
+                login.tutorialStep = (int)TutorialStep.PVP + 1;
+                PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
+                Prime31.PlayGameServices.signOut();
+            }
+            for (int n = 1; n <= 5; n++)
+                Assert.StartsWith(n + "|OK|", Send(server, n + "|MEND|" + login.id + "|" + login.passcode + "||{\"stage\":\"L00" + n + "\",\"isWinner\":true}"));
+            return login;
+        }
+
+        /// <summary>Two such players, made at the same time; their data folders.</summary>
+        static (string A, string B, PlayerLogin LoginB) TwoPlayers(ServerProcess server)
+        {
+            string a = GameRun.NewDataFolder(), b = GameRun.NewDataFolder();
+            Task<PlayerLogin> first = Task.Run(() => PvpPlayer(server, a));
+            PlayerLogin loginB = PvpPlayer(server, b);
+            first.Wait();
+            return (a, b, loginB);
+        }
+
+        /// <summary>Sends one request datagram to the game server as the game's UDP clients do and gives its answer.</summary>
+        static string Send(ServerProcess server, string request)
+        {
+            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                udp.Client.ReceiveTimeout = 5000;
+                byte[] bytes = Encoding.ASCII.GetBytes(request);
+                udp.Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Loopback, server.UdpPort));
+                IPEndPoint from = null;
+                return Encoding.ASCII.GetString(udp.Receive(ref from));
+            }
+        }
+
+        /// <summary>Runs the commands on both games at once; gives what each printed.</summary>
+        static (string A, string B) Both(LiveGame a, LiveGame b, string script)
+        {
+            a.Begin(script);
+            b.Begin(script);
+            return (a.End(), b.End());
+        }
+
+        /// <summary>Runs the commands on both games at once, again and again, until what they printed passes the check.</summary>
+        static (string A, string B) Until(LiveGame a, LiveGame b, string script, Func<string, string, bool> check, int tries = 40)
+        {
+            for (int i = 0; i < tries; i++)
+            {
+                var printed = Both(a, b, script);
+                if (check(printed.A, printed.B)) return printed;
+            }
+            throw new Xunit.Sdk.XunitException("not reached in " + tries + " runs of: " + script + "\nA:\n" + Tail(a.Log) + "\nB:\n" + Tail(b.Log));
+        }
+
+        /// <summary>A adds B by B's PvP id from the PvP list; once B is online there, A challenges him.</summary>
+        static void AddAndChallenge(LiveGame a, LiveGame b, PlayerLogin loginB)
+        {
+            Both(a, b, Menu + PvpList);
+            string added = a.Do("click ButtonFriendPressed\nwait 1\ntype m_friendID " + loginB.info.pvpId + "\nclick ButtonAddPressed\nwait 2\nshow\nclick ButtonClickYes\nwait 1");
+            Assert.Contains("\"Friend added!\"", added);
+            var online = Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("<m_buttonPlay>"));
+            Assert.Contains("\"" + loginB.info.gameName + "\"\n  \"Online\"", online.A);
+            a.Do("click m_buttonPlay");
+            var challenged = Until(a, b, "wait 1\nshow", (sa, sb) => sb.Contains("\"New challenger!\""));
+            Assert.Contains("\"Awaiting reply\"", challenged.A);
+            Assert.DoesNotContain("<m_yes>", challenged.A);
+            Assert.Contains("<m_yes>", challenged.B);
+        }
+
+        [Fact]
+        public void AFriendAddedByIdIsChallengedAcceptsAndBothPlayTheSameMatch()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var players = TwoPlayers(server);
+                using (LiveGame a = new LiveGame(server, players.A))
+                using (LiveGame b = new LiveGame(server, players.B))
+                {
+                    AddAndChallenge(a, b, players.LoginB);
+                    b.Do("click m_yes");
+                    var picking = Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("<ButtonConfirm>") && sb.Contains("<ButtonConfirm>"));
+                    Assert.Contains("\"Play\"", picking.A);
+                    Both(a, b, "click ButtonConfirm");
+                    Until(a, b, "wait 1", (sa, sb) => a.Log.Contains("ManagerGame: match begins") && b.Log.Contains("ManagerGame: match begins"));
+                    foreach (LiveGame g in new[] { a, b }) Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L030", g.Log);
+                    string board = "MapLoader: selected ";
+                    Assert.Equal(Line(a.Log, board), Line(b.Log, board));
+                    Assert.NotEqual(Line(a.Log, "ManagerGame: match begins"), Line(b.Log, "ManagerGame: match begins"));
+                }
+            }
+        }
+
+        [Fact]
+        public void ARefusedChallengeTellsTheChallengerAndAPlayerGoneOfflineIsNoLongerOnline()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var players = TwoPlayers(server);
+                using (LiveGame a = new LiveGame(server, players.A))
+                using (LiveGame b = new LiveGame(server, players.B))
+                {
+                    AddAndChallenge(a, b, players.LoginB);
+                    b.Do("click m_no");
+                    var refused = Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("\"Your opponent gave up the challenge.\""));
+                    Assert.DoesNotContain("\"New challenger!\"", refused.B);
+                    a.Do("click ButtonClickYes");
+                    var again = Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("<m_buttonPlay>"));
+                    Assert.Contains("\"" + players.LoginB.info.gameName + "\"\n  \"Online\"", again.A);
+                    b.Do("click m_buttonGoOffline");
+                    // the server forgets a player who stopped polling after 15 s of the clock (75 s of the games)
+                    var offline = Until(a, b, "wait 5\nshow", (sa, sb) => sa.Contains("\"" + players.LoginB.info.gameName + "\"\n  \"Offline\""));
+                    Assert.DoesNotContain("<m_buttonPlay>", offline.A);
+                    Assert.Contains("<m_buttonGoOnline>", offline.B);
+                }
+            }
+        }
+
+        [Fact]
+        public void AFriendsIdIsRefusedWhenShortOrUnknown()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                string data = GameRun.NewDataFolder();
+                PvpPlayer(server, data);
+                string add = "click ButtonFriendPressed\nwait 1\ntype m_friendID {0}\nclick ButtonAddPressed\nwait 2\nshow\nclick ButtonClickYes\nwait 1\n";
+                var run = GameRun.Run(server, data, Menu + PvpList + string.Format(add, "ABC12") + string.Format(add, "ZZZZZZ"));
+                string[] shows = run.Output.Split("[UI Root]\n");
+                Assert.Contains("\"Please enter a player ID.\"", shows[1]);
+                Assert.Contains("\"Invalid player ID\"", shows[2]);
+                Assert.Contains("Server ADDFRIEND failed: E04", run.Log);
+            }
+        }
+
+        /// <summary>The end of a log, for a failure message.</summary>
+        static string Tail(string log)
+        {
+            return log.Length > 4000 ? log.Substring(log.Length - 4000) : log;
+        }
+
+        /// <summary>The first line of the log that starts with this text.</summary>
+        static string Line(string log, string start)
+        {
+            int at = log.IndexOf(start, StringComparison.Ordinal);
+            Assert.True(at >= 0, "no \"" + start + "\" in the log");
+            return log.Substring(at, log.IndexOf('\n', at) - at);
+        }
+    }
+}

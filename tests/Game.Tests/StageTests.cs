@@ -1,0 +1,225 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The stages' jobs: boss stages against the computer, tournament and ranked stages against the server's opponent,
+    /// event stages, and the debug level selector's three modes; and the rules of the computer's choices.
+    /// </summary>
+    public class StageTests
+    {
+        const string Menu = "wait 15\n";
+        const string Selector = "click m_screenStartTemp/ButtonCup\nwait 1\nclick W01_L01\nclick ButtonWindowDialog_Start\nwait 1\n";
+
+        /// <summary>
+        /// A player past the tutorial who has won the stages L001 to L(last), as the game reports a finished match
+        /// (MEND, three wins each); the tutorial step is put past the last one in his save and Google Play signed out
+        /// so that the cloud copy is not read back.
+        /// </summary>
+        static string PlayerWithStages(ServerProcess server, int last)
+        {
+            string data = GameRun.NewDataFolder();
+            GameRun.Run(server, data, Menu);
+            lock (typeof(PlayerProfile))
+            {
+                Application.SetPersistentDataPath(data);
+                PlayerLogin login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
+                const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
+                for (int n = 1, rid = 1; n <= last; n++)
+                    for (int win = 0; win < 3; win++, rid++)
+                        Send(server, rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
+                login.tutorialStep = (int)TutorialStep.PVP + 1;
+                PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
+                Prime31.PlayGameServices.signOut();
+            }
+            return data;
+        }
+
+        /// <summary>Sends one request datagram to the game server as the game's UDP clients do and gives its answer.</summary>
+        static string Send(ServerProcess server, string request)
+        {
+            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                udp.Client.ReceiveTimeout = 5000;
+                byte[] bytes = Encoding.ASCII.GetBytes(request);
+                udp.Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Loopback, server.UdpPort));
+                IPEndPoint from = null;
+                return Encoding.ASCII.GetString(udp.Receive(ref from));
+            }
+        }
+
+        /// <summary>A run of the start: the menu, the first-purchase offer closed, then the script.</summary>
+        static (string Output, string Log) Play(ServerProcess server, string data, string script, string args = "")
+        {
+            return GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\n" + script, args);
+        }
+
+        [Fact]
+        public void ARegularStageIsPlayedAgainstItsBoss()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                // L001-L005 won: the carousel centres on Paco's Regular stage L006, played against Paco (Burn Color, 25 energy).
+                var run = Play(server, PlayerWithStages(server, 5), "click 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L006", run.Log);
+                Assert.Contains("ManagerGame: match begins", run.Log);
+                Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"25\"\n  \"25\"\n  \"25\"", run.Output);
+            }
+        }
+
+        [Fact]
+        public void AQualifierIsPlayedAgainstTheOpponentTheServerGives()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var run = Play(server, PlayerWithStages(server, 6), "click 002_Group_Paco_L007/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L007", run.Log);
+                Assert.Contains("ManagerGame: match begins", run.Log);
+                // the opponent's energy is the server's (that of a player of about this level), not a boss's
+                Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"1", run.Output);
+                Assert.DoesNotContain("\"25\"\n  \"25\"\n  \"25\"", run.Output);
+            }
+        }
+
+        [Fact]
+        public void TheEventChallengeOfTheListIsFoughtAgainstItsBoss()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                // L007 done unlocks the challenge L008 (Paco's boss stage): the list's go button plays it against Paco.
+                var run = Play(server, PlayerWithStages(server, 7), "click ButtonEventList\nwait 3\nshow\nclick m_buttonGo\nwait 2\nshow\nwait 10\nshow");
+                Assert.Contains("<m_buttonGo>\n  \"Group_Paco\"\n  \"Stage_L008\"", run.Output);
+                // the versus: the server's opponent is the boss, then the HUD: Paco's energy and his Burn Color card
+                Assert.Contains("\"Waiting for the other player...\"", run.Output);
+                Assert.Contains("\"Paco\"", run.Output);
+                Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L008", run.Log);
+                Assert.Contains("\"25\"\n  \"25\"\n  \"25\"", run.Output);
+                Assert.Contains("\"Burn Color\"\n  \"x1\"", run.Output);
+            }
+        }
+
+        [Fact]
+        public void TheDebugLevelSelectorPlaysTheLevelInEachOfItsThreeModes()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                // The online mode plays the Ranked stage, which L014 unlocks.
+                string data = PlayerWithStages(server, 14);
+                string[] modes = { "OfflineSPConfirm", "OfflineMPConfirm", "OnlineConfirm" };
+                string[] expected = { "Singleplayer match on stage none", "Multiplayer match on stage L001", "OnlineMultiplayer match on stage L031" };
+                for (int i = 0; i < modes.Length; i++)
+                {
+                    var run = Play(server, data, Selector + "click ButtonWindowDialog_" + modes[i] + "\nwait " + (i < 2 ? 15 : 30) + "\nshow", "--debug");
+                    Assert.Contains("ManagerGame: " + expected[i], run.Log);
+                    Assert.DoesNotContain("online match not started", run.Log);
+                    Assert.Contains("ManagerGame: match begins", run.Log);
+                    // online, the selector enters InGame before the server's opponent is known: the HUD waits for "match" (see the report)
+                    if (i < 2) Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]", run.Output);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The server's stages played against their boss on the device (training, Regular, the boss stages of the events)
+        /// have a boss that ControlPlayerComputer.SetEnemyType gives an AI and an archer of his own: ComputerAI for
+        /// Paws ... Paco, MuuAI for Muu; no Regular stage has a boss without one (Baba ... Nuru).
+        /// </summary>
+        [Fact]
+        public void EveryStageTheGamePlaysAgainstItsBossHasABossWithAnAI()
+        {
+            lock (typeof(PlayerProfile))
+            {
+                PlayerProfile.gameData = new GameData();
+                new GameObject("ManagerTutorial").AddComponent<ManagerTutorial>();
+                ManagerGame.instance = new GameObject("ManagerGame").AddComponent<ManagerGame>();
+                ControlPlayerComputer computer = ManagerGame.instance.m_playerComputer;
+                int bossStages = 0;
+                foreach (GameServer.Progression p in GameServer.Catalogue.Stages)
+                {
+                    UnlockableStage stage = new UnlockableStage(p.stage) { m_type = (StageType)System.Enum.Parse(typeof(StageType), p.type) };
+                    Assert.False(stage.m_type == StageType.Regular && stage.GetStageBossType() > ComputerEnemyType.Muu, p.stage);
+                    if (!stage.IsTrainingStage() && stage.m_type != StageType.Regular && !(stage.IsBossStage() && stage.m_type == StageType.Event)) continue;
+                    bossStages++;
+                    ComputerEnemyType boss = stage.GetStageBossType();
+                    computer.m_ai = null;
+                    computer.m_archerModel = ArcherModel.BoAndKikki;
+                    computer.SetEnemyType(boss);
+                    Assert.Equal(boss, computer.m_ai.m_enemyType);
+                    Assert.Equal(boss == ComputerEnemyType.Muu, computer.m_ai is MuuAI);
+                    Assert.EndsWith(boss.ToString(), computer.m_archerModel.ToString());
+                }
+                Assert.Equal(9, bossStages);
+            }
+        }
+
+        /// <summary>
+        /// The bosses' settings (ComputerAI.Init): the training bosses aim loosely (difficulty 0.25) with few energy and at
+        /// most one power, Paco plays at full skill with Burn Color, Muu at full skill with no card (his move is his arrows).
+        /// </summary>
+        [Fact]
+        public void EachBossPlaysWithItsOwnSkillPowersAndEnergy()
+        {
+            lock (typeof(PlayerProfile))
+            {
+                PlayerProfile.gameData = new GameData();
+                GameObject go = new GameObject("AI");
+                ComputerAI ai = go.AddComponent<ComputerAI>();
+                var expected = new (ComputerEnemyType Boss, float Difficulty, PowerType[] Powers, int[] Energy)[]
+                {
+                    (ComputerEnemyType.Paws, 0.25f, new PowerType[0], new[] { 3, 3, 3 }),
+                    (ComputerEnemyType.SnowMango, 0.25f, new[] { PowerType.FreezeChain }, new[] { 3, 7, 3 }),
+                    (ComputerEnemyType.GhostMango, 0.25f, new[] { PowerType.Swap }, new[] { 7, 3, 3 }),
+                    (ComputerEnemyType.Paco, 1f, new[] { PowerType.BurnColor }, new[] { 25, 25, 25 }),
+                };
+                foreach (var e in expected)
+                {
+                    ai.m_enemyType = e.Boss;
+                    ai.Init();
+                    Assert.Equal(e.Difficulty, ai.m_difficultyLevel);
+                    Assert.Equal(1f - 0.6f * (1f - e.Difficulty), ai.m_aimLevel, 3);
+                    Assert.Equal(e.Powers, ai.m_availablePowers);
+                    Assert.Equal(e.Energy, ai.m_maxEnergy);
+                }
+                ai.m_enemyType = ComputerEnemyType.Player;
+                ai.Init();
+                Assert.Null(ai.m_availablePowers);
+                MuuAI muu = go.AddComponent<MuuAI>();
+                muu.Init();
+                Assert.Equal(1f, muu.m_difficultyLevel);
+                Assert.Empty(muu.m_availablePowers);
+                Assert.Equal(new[] { 25, 25, 25 }, muu.m_maxEnergy);
+            }
+        }
+
+        /// <summary>
+        /// Muu's move of two arrows: the first from the right (100..180 degrees, powers allowed: a power ends the move,
+        /// a shot doesn't), the second from the left (0..80, powers blocked), which ends it; then a new move.
+        /// </summary>
+        [Fact]
+        public void MuuOpensFromTheRightWithPowersThenShootsASecondArrowFromTheLeft()
+        {
+            lock (typeof(PlayerProfile))
+            {
+                PlayerProfile.gameData = new GameData();
+                MuuAI muu = new GameObject("Muu").AddComponent<MuuAI>();
+                muu.Init();
+                muu.GetBestAction(null, null, delegate { });
+                Assert.Equal((100f, 180f, 100f), (muu.GetMinAngle(), muu.GetMaxAngle(), muu.GetRestingAimAngle()));
+                Assert.True(muu.IsMoveDone("F0"));
+                muu.UpdateMove("F0");
+                muu.UpdateMove("0");
+                Assert.False(muu.IsMoveDone("0"));
+                muu.GetBestAction(null, null, delegate { });
+                Assert.Equal((0f, 80f, 80f), (muu.GetMinAngle(), muu.GetMaxAngle(), muu.GetRestingAimAngle()));
+                muu.UpdateMove("0");
+                Assert.True(muu.IsMoveDone("0"));
+                muu.ResetMove();
+                Assert.Equal(100f, muu.GetRestingAimAngle());
+            }
+        }
+    }
+}
