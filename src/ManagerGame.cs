@@ -251,7 +251,9 @@ public class ManagerGame : MonoBehaviour
         }
         else
         {
-            PreparePlayers(null);
+            // Online, the network player stands for the opponent until the server's answer sets the real one,
+            // so the HUD that InGame starts has both players.
+            PreparePlayers(mode == GameMode.OnlineMultiplayer ? m_playerNetwork : null);
         }
 
         if (mode == GameMode.OnlineMultiplayer && stage == null)

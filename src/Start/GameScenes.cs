@@ -63,6 +63,11 @@ public static class GameScenes
 
 		Camera camera = Root<Camera>("Main Camera");
 		camera.tag = "MainCamera";
+		// The board's camera: orthographic, looking at the board from z = -10, its 30 units of width filling the
+		// portrait screen (ControlPlayerHuman turns touches into board points through it).
+		camera.orthographic = true;
+		camera.orthographicSize = 27f;
+		camera.transform.position = new Vector3(0f, 0f, -10f);
 		camera.gameObject.AddComponent<CameraMan>();
 		Root<PlayerMainMenu>("PlayerMainMenu");
 

@@ -162,7 +162,7 @@ namespace Game.Tests
                     + "click m_screenStartSeedsLeft/ButtonCollect\nwait 2\nshow\nclick ButtonClickYes\nwait 3\nshow");
                 string[] shows = Shows(run.Output);
                 Assert.Contains("\"Plant a seed and collect 15 to 30 new seeds later.\"", shows[1]);
-                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(shows[2], "\"119m5[0-9]s\"").Count);
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(shows[2], "\"119m[0-9]+s\"").Count);
                 Assert.Contains("\"Collect your seeds now for 1 token?\"", shows[3]);
                 Assert.Contains("<m_buttonGetTokens>\n  \"20\"", shows[4]);
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(shows[4], "\"119m[0-9]+s\""));

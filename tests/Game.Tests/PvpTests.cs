@@ -59,11 +59,11 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>Runs the commands on both games at once; gives what each printed.</summary>
-        static (string A, string B) Both(LiveGame a, LiveGame b, string script)
+        /// <summary>Runs the commands on both games at once (B's own when given); gives what each printed.</summary>
+        static (string A, string B) Both(LiveGame a, LiveGame b, string script, string scriptB = null)
         {
             a.Begin(script);
-            b.Begin(script);
+            b.Begin(scriptB ?? script);
             return (a.End(), b.End());
         }
 
@@ -94,7 +94,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFriendAddedByIdIsChallengedAcceptsAndBothPlayTheSameMatch()
+        public void AFriendAddedByIdIsChallengedAcceptsAndBothPlayTheSameMatchUntilOneGivesUp()
         {
             using (ServerProcess server = new ServerProcess())
             {
@@ -112,7 +112,16 @@ namespace Game.Tests
                     string board = "MapLoader: selected ";
                     Assert.Equal(Line(a.Log, board), Line(b.Log, board));
                     Assert.NotEqual(Line(a.Log, "ManagerGame: match begins"), Line(b.Log, "ManagerGame: match begins"));
+                    Both(a, b, "wait 2", "click ButtonChat\nwait 1\nclick Hello\nwait 1");
+                    Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("\"Hello!\""));
+                    // once his balloon is gone, B gives up through the chat menu
+                    Both(a, b, "wait 10", "wait 8\nclick ButtonChat\nwait 1\nclick Forfeit\nwait 1\nclick ButtonClickYes");
+                    Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("\"Your opponent gave up!\"") && sb.Contains("\"Defeat\""));
                 }
+                string list = GameRun.Run(server, players.A, Menu + PvpList + "show").Output;
+                Assert.Contains("\"1 Wins / 0 Draws / 0 Losses\"", list);
+                // A's own card, then B's
+                Assert.Contains("\"0 Wins / 0 Draws / 1 Losses\"", list.Substring(list.IndexOf("\"" + players.LoginB.info.gameName + "\"")));
             }
         }
 

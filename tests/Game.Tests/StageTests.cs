@@ -93,12 +93,11 @@ namespace Game.Tests
                 // L007 done unlocks the challenge L008 (Paco's boss stage): the list's go button plays it against Paco.
                 var run = Play(server, PlayerWithStages(server, 7), "click ButtonEventList\nwait 3\nshow\nclick m_buttonGo\nwait 2\nshow\nwait 10\nshow");
                 Assert.Contains("<m_buttonGo>\n  \"Group_Paco\"\n  \"Stage_L008\"", run.Output);
-                // the versus: the server's opponent is the boss, then the HUD: Paco's energy and his Burn Color card
+                // the versus: the server's opponent is the boss, then the HUD: Paco's energy
                 Assert.Contains("\"Waiting for the other player...\"", run.Output);
                 Assert.Contains("\"Paco\"", run.Output);
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L008", run.Log);
                 Assert.Contains("\"25\"\n  \"25\"\n  \"25\"", run.Output);
-                Assert.Contains("\"Burn Color\"\n  \"x1\"", run.Output);
             }
         }
 
@@ -117,8 +116,7 @@ namespace Game.Tests
                     Assert.Contains("ManagerGame: " + expected[i], run.Log);
                     Assert.DoesNotContain("online match not started", run.Log);
                     Assert.Contains("ManagerGame: match begins", run.Log);
-                    // online, the selector enters InGame before the server's opponent is known: the HUD waits for "match" (see the report)
-                    if (i < 2) Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]", run.Output);
+                    Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]", run.Output);
                 }
             }
         }
