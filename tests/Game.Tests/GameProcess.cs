@@ -35,6 +35,19 @@ namespace Game.Tests
             m_process.StandardError.BaseStream.CopyToAsync(Stream.Null);
         }
 
+        /// <summary>Sends one request datagram to the game server as the game's UDP clients do and gives its answer.</summary>
+        public string Send(string request)
+        {
+            using (System.Net.Sockets.UdpClient udp = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+            {
+                udp.Client.ReceiveTimeout = 5000;
+                byte[] bytes = Encoding.ASCII.GetBytes(request);
+                udp.Send(bytes, bytes.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, UdpPort));
+                System.Net.IPEndPoint from = null;
+                return Encoding.ASCII.GetString(udp.Receive(ref from));
+            }
+        }
+
         public void Dispose()
         {
             if (!m_process.HasExited) m_process.Kill(true);
@@ -113,6 +126,24 @@ namespace Game.Tests
             string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>
+        /// Puts the player of this data folder past the tutorial, as its save keeps him: the save's tutorial step is put
+        /// past the last step through the game's own PlayerProfile, and the device is signed out of Google Play so
+        /// that the cloud copy of the save made during the tutorial is not read back. Gives the player's login.
+        /// </summary>
+        public static PlayerLogin PastTutorial(string dataFolder)
+        {
+            lock (typeof(PlayerProfile))
+            {
+                UnityEngine.Application.SetPersistentDataPath(dataFolder);
+                PlayerLogin login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
+                login.tutorialStep = (int)TutorialStep.PVP + 1;
+                PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
+                Prime31.PlayGameServices.signOut();
+                return login;
+            }
         }
 
         public static Process Start(string dll, string args)

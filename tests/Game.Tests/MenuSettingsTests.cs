@@ -160,8 +160,8 @@ namespace Game.Tests
                 Assert.Contains("<m_uiPlayerPortrait>\n    \"0\"\n    \"1\"", run.Output);
                 PlayerLogin login = SavedLogin(data);
                 const string won = "{\"stage\":\"L001\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}";
-                Assert.StartsWith("1|OK|", Send(server, "1|MEND|" + login.id + "|" + login.passcode + "||" + won));
-                Assert.StartsWith("2|OK|", Send(server, "2|MEND|" + login.id + "|" + login.passcode + "||" + won));
+                Assert.StartsWith("1|OK|", server.Send("1|MEND|" + login.id + "|" + login.passcode + "||" + won));
+                Assert.StartsWith("2|OK|", server.Send("2|MEND|" + login.id + "|" + login.passcode + "||" + won));
                 var again = GameRun.Run(server, data, Menu + "show");
                 Assert.Contains("<m_uiPlayerPortrait>\n    \"160\"\n    \"1\"", again.Output);
                 Assert.Equal(1, new PlayerInfo { xp = 160 }.LevelUpsAvail());
@@ -180,7 +180,7 @@ namespace Game.Tests
                 // stages L001-L014 won, reported as the game reports a finished match (MEND): Ranked unlocks with L014
                 for (int n = 1, rid = 1; n <= 14; n++)
                     for (int win = 0; win < 3; win++, rid++)
-                        Send(server, rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
+                        server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
                 var run = GameRun.Run(server, data, Menu + "show");
                 // the ranked coat's row of the player: place, name, level, places moved since the last time
                 Assert.Contains("<m_button>\n  \"1\"\n  \"Robin\"\n  \"1\"\n  \"1\"\n", run.Output);
@@ -237,19 +237,6 @@ namespace Game.Tests
             {
                 UnityEngine.Application.SetPersistentDataPath(data);
                 return PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
-            }
-        }
-
-        /// <summary>Sends one request datagram to the game server as the game's UDP clients do and gives its answer.</summary>
-        static string Send(ServerProcess server, string request)
-        {
-            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                udp.Client.ReceiveTimeout = 5000;
-                byte[] bytes = Encoding.ASCII.GetBytes(request);
-                udp.Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Loopback, server.UdpPort));
-                IPEndPoint from = null;
-                return Encoding.ASCII.GetString(udp.Receive(ref from));
             }
         }
 

@@ -16,14 +16,7 @@ namespace Game.Tests
         {
             string data = GameRun.NewDataFolder();
             GameRun.Run(server, data, Menu);
-            lock (typeof(PlayerProfile))
-            {
-                UnityEngine.Application.SetPersistentDataPath(data);
-                PlayerLogin login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
-                login.tutorialStep = (int)TutorialStep.PVP + 1;
-                PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
-                Prime31.PlayGameServices.signOut();
-            }
+            GameRun.PastTutorial(data);
             return data;
         }
 

@@ -22,17 +22,9 @@ namespace Game.Tests
         static PlayerLogin PvpPlayer(ServerProcess server, string data)
         {
             GameRun.Run(server, data, "wait 15");
-            PlayerLogin login;
-            lock (typeof(PlayerProfile))
-            {
-                UnityEngine.Application.SetPersistentDataPath(data);
-                login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
-                login.tutorialStep = (int)TutorialStep.PVP + 1;
-                PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
-                Prime31.PlayGameServices.signOut();
-            }
+            PlayerLogin login = GameRun.PastTutorial(data);
             for (int n = 1; n <= 5; n++)
-                Assert.StartsWith(n + "|OK|", Send(server, n + "|MEND|" + login.id + "|" + login.passcode + "||{\"stage\":\"L00" + n + "\",\"isWinner\":true}"));
+                Assert.StartsWith(n + "|OK|", server.Send(n + "|MEND|" + login.id + "|" + login.passcode + "||{\"stage\":\"L00" + n + "\",\"isWinner\":true}"));
             return login;
         }
 
@@ -44,19 +36,6 @@ namespace Game.Tests
             PlayerLogin loginB = PvpPlayer(server, b);
             first.Wait();
             return (a, b, loginB);
-        }
-
-        /// <summary>Sends one request datagram to the game server as the game's UDP clients do and gives its answer.</summary>
-        static string Send(ServerProcess server, string request)
-        {
-            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                udp.Client.ReceiveTimeout = 5000;
-                byte[] bytes = Encoding.ASCII.GetBytes(request);
-                udp.Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Loopback, server.UdpPort));
-                IPEndPoint from = null;
-                return Encoding.ASCII.GetString(udp.Receive(ref from));
-            }
         }
 
         /// <summary>Runs the commands on both games at once (B's own when given); gives what each printed.</summary>

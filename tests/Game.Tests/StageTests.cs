@@ -24,32 +24,12 @@ namespace Game.Tests
         {
             string data = GameRun.NewDataFolder();
             GameRun.Run(server, data, Menu);
-            lock (typeof(PlayerProfile))
-            {
-                Application.SetPersistentDataPath(data);
-                PlayerLogin login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
-                const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
-                for (int n = 1, rid = 1; n <= last; n++)
-                    for (int win = 0; win < 3; win++, rid++)
-                        Send(server, rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
-                login.tutorialStep = (int)TutorialStep.PVP + 1;
-                PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
-                Prime31.PlayGameServices.signOut();
-            }
+            PlayerLogin login = GameRun.PastTutorial(data);
+            const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
+            for (int n = 1, rid = 1; n <= last; n++)
+                for (int win = 0; win < 3; win++, rid++)
+                    server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
             return data;
-        }
-
-        /// <summary>Sends one request datagram to the game server as the game's UDP clients do and gives its answer.</summary>
-        static string Send(ServerProcess server, string request)
-        {
-            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                udp.Client.ReceiveTimeout = 5000;
-                byte[] bytes = Encoding.ASCII.GetBytes(request);
-                udp.Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Loopback, server.UdpPort));
-                IPEndPoint from = null;
-                return Encoding.ASCII.GetString(udp.Receive(ref from));
-            }
         }
 
         /// <summary>A run of the start: the menu, the first-purchase offer closed, then the script.</summary>
