@@ -776,6 +776,10 @@ public class ManagerGame : MonoBehaviour
         {
             return;
         }
+        if (!isShot && GetCurrPlayer().m_currPowerAction != null)
+        {
+            Console.Log("ManagerGame: " + GetCurrPlayer().m_name + " used " + GetCurrPlayer().m_currPowerAction.GetCode() + " on board " + BoardText());
+        }
         m_simKeepPlaying = keepPlaying;
         m_simIsShot = isShot;
         m_stateTimer = time;
@@ -789,6 +793,13 @@ public class ManagerGame : MonoBehaviour
             return;
         }
         ControlPlayer curr = GetCurrPlayer();
+        if (!m_simIsShot)
+        {
+            // The power has had its effect: it is put away, so the next touch aims again.
+            Console.Log("ManagerGame: the power leaves board " + BoardText());
+            CancelPower(curr);
+            curr.FinishCardAnimation();
+        }
         if (m_simKeepPlaying && curr.KeepPlaying())
         {
             m_turnTimeout = g_Globals.m_roundSeconds;
@@ -826,10 +837,16 @@ public class ManagerGame : MonoBehaviour
     }
 
     /// <summary>
-    /// The turn is over: the board refills, then FinishTurn.
+    /// The turn is over (logged with the scores, first player's first, and the board): the board refills, then FinishTurn.
     /// </summary>
     private void EndTurn()
     {
+        if (m_players.Length > 1)
+        {
+            ControlPlayer first = m_players[m_firstPlayerIndex];
+            Console.Log("ManagerGame: turn " + m_playerTurnCounter + " over, " + first.m_name + " " + first.m_score.m_scoreGems + ", "
+                + first.m_opponentPlayer.m_name + " " + first.m_opponentPlayer.m_score.m_scoreGems + ", board " + BoardText());
+        }
         m_isBoardReadyToFall = true;
         m_turnStartPending = false;
         m_gameState = GameState.Wait;
@@ -911,7 +928,7 @@ public class ManagerGame : MonoBehaviour
 
     /// <summary>
     /// Arms (or with None drops) a power: the local player's from the card selector, or shows the
-    /// power the opponent picked. Arming gives the turn the game's extra power seconds once.
+    /// power the opponent picked. Arming shows the card on the HUD and gives the turn the game's extra power seconds once.
     /// </summary>
     public void SetPlayerPowerMode(PowerType type)
     {
@@ -929,6 +946,11 @@ public class ManagerGame : MonoBehaviour
             return;
         }
         ((ControlPlayerHuman)m_singlePlayer).ActivatePowerMode(type);
+        if (type != PowerType.None)
+        {
+            // The armed card shows on the HUD (with its instruction) until it is used or dropped.
+            m_managerHUD.SetPowerLabel(m_singlePlayer, GetPower(type), false);
+        }
         if (type != PowerType.None && !m_powerTimeAdded && m_gameState == GameState.PlayerTurn && curr == m_singlePlayer)
         {
             m_powerTimeAdded = true;
@@ -1283,6 +1305,7 @@ public class ManagerGame : MonoBehaviour
     {
         ControlWarp warp = Instantiate(Resources.Load<ControlWarp>(m_prefabsPath + "WarpHole"), pos, Quaternion.identity);
         warp.name = "WarpHole";
+        Console.Log("ManagerGame: a warp hole opens at " + pos);
         warp.m_warpA.gameObject.layer = g_Globals.m_layerWarp;
         warp.m_warpB.gameObject.layer = g_Globals.m_layerWarp;
         return warp;
@@ -1305,6 +1328,30 @@ public class ManagerGame : MonoBehaviour
                 target.Die(null, true);
             }
         }
+    }
+
+    /// <summary>
+    /// The board for the log: its rows from the top, split by '/', each target its colour's initial ('*' rainbow
+    /// colour or item, 'o' none), in lower case when frozen, '#' under snow, '~' smoke, '+' holy water, '.' dead.
+    /// </summary>
+    private static string BoardText()
+    {
+        List<ControlTarget> targets = new List<ControlTarget>(ControlTarget.m_allTargets);
+        targets.Sort((a, b) => Mathf.RoundToInt(a.transform.position.y) != Mathf.RoundToInt(b.transform.position.y)
+            ? b.transform.position.y.CompareTo(a.transform.position.y) : a.transform.position.x.CompareTo(b.transform.position.x));
+        System.Text.StringBuilder text = new System.Text.StringBuilder();
+        for (int i = 0; i < targets.Count; i++)
+        {
+            ControlTarget t = targets[i];
+            if (i > 0 && Mathf.RoundToInt(t.transform.position.y) != Mathf.RoundToInt(targets[i - 1].transform.position.y))
+            {
+                text.Append('/');
+            }
+            Gem gem = t.GetGem();
+            char c = gem.m_item == Item.Rainbow ? '*' : "YBR*o"[(int)gem.m_color];
+            text.Append(!t.IsTargetAlive() ? '.' : t.IsSmoke() ? '~' : t.IsHiddenValue() ? '#' : t.IsHolyWater() ? '+' : t.IsFrozen() ? char.ToLower(c) : c);
+        }
+        return text.ToString();
     }
 
     /// <summary>

@@ -186,7 +186,7 @@ public class ManagerNetwork : MonoBehaviour
     [Serializable] private class SeqAnswer { public int seq; }
     [Serializable] private class MatchEvent { public int seq; public string type; public string code; public string data; }
     [Serializable] private class MatchPollAnswer { public MatchEvent[] events; public bool over; }
-    [Serializable] private class MatchReport { public string stage; public bool isWinner; public bool isDraw; public bool playerLeft; public int earnedStars; public int[] starColors; }
+    [Serializable] private class MatchReport { public string stage; public bool isWinner; public bool isDraw; public bool playerLeft; public int earnedStars; public int[] starColors; public int[] stickers; public int keys; }
     [Serializable] private class SeedsWire { public int fire; public int ice; public int magic; }
     [Serializable] private class MatchResults { public SeedsWire rewards; public string[] unlocks; public int earnedXP; public int earnedStars; public int[] starColors; public int[] opponentMaxEnergy; public bool isWinner; public bool isDraw; public bool stageDone; public bool opponentHasQuit; public string opponentToken; public int wins; }
 
@@ -628,7 +628,8 @@ public class ManagerNetwork : MonoBehaviour
         Action<EndOfMatchResults> onDone, PlayerProfileError onError)
     {
         if (!CheckSignedIn(onError)) return;
-        MatchReport report = new MatchReport { stage = stage.m_id, isWinner = isWinner, isDraw = isDraw, playerLeft = playerLeft, earnedStars = earnedStars };
+        PlayerScore found = ManagerGame.instance.m_singlePlayer.m_score; // the stickers (collection item indices) and keys the player found
+        MatchReport report = new MatchReport { stage = stage.m_id, isWinner = isWinner, isDraw = isDraw, playerLeft = playerLeft, earnedStars = earnedStars, stickers = found.m_stickers.ToArray(), keys = found.m_keys };
         report.starColors = new int[starColors != null ? starColors.Length : 0];
         for (int i = 0; i < report.starColors.Length; ++i) report.starColors[i] = (int)starColors[i];
         PlayerLogin login = PlayerProfile.gameData.login;
@@ -714,11 +715,15 @@ public class ManagerNetwork : MonoBehaviour
             });
     }
 
-    /// <summary>Sends an action of the local player (or of the computer opponent run here) to the match.</summary>
+    /// <summary>
+    /// Sends an action of the local player (or of the computer opponent run here) to the match. Its params end with the
+    /// match clock (TimeBasedBase) it was played at, "params;clock", so that cycle colours stand as the player saw them.
+    /// </summary>
     public void SendPlayerAction(string code, string param, bool fromComputer = false)
     {
         ControlPlayer actor = fromComputer ? Opponent() : m_player;
-        string wire = code == "0" ? ToInvariantAngle(param) : param;
+        float clock = TimeBasedBase.m_timeGlobal;
+        string wire = (code == "0" ? ToInvariantAngle(param) : param) + ";" + clock.ToString("R", CultureInfo.InvariantCulture);
         int turn = actor != null ? actor.m_currTurnCounter : 0;
         Relay("MACT|{match}|" + (fromComputer ? 1 : 0) + "|" + turn + "|" + code + "|" + wire, 3, () =>
         {
@@ -730,8 +735,8 @@ public class ManagerNetwork : MonoBehaviour
             }
             else if (actor.m_arrowStatus == ArrowStatus.WaitShootAck)
             {
-                // The human waited for the server's ack before playing his action.
-                ControlTarget.ForceUpdateAll();
+                // The human waited for the server's ack before playing his action, on the board as he aimed (the clock's setter refreshes the targets).
+                TimeBasedBase.m_timeGlobal = clock;
                 actor.DoPlayerAction(code, param);
                 if (code != "0") actor.EnterArrowStatus(ArrowStatus.Blocked);
             }
@@ -840,14 +845,14 @@ public class ManagerNetwork : MonoBehaviour
         }
     }
 
-    /// <summary>Applies the remote opponent's events in order; an action waits until it is his turn on this device.</summary>
+    /// <summary>Applies the remote opponent's events in order; an action waits until his turn has begun on this device (the board settled).</summary>
     private void ApplyEvents()
     {
         ControlPlayerNetwork opponent = Opponent();
         while (m_events.Count > 0 && opponent != null)
         {
             MatchEvent e = m_events.Peek();
-            bool hisTurn = ManagerGame.instance != null && ManagerGame.instance.GetCurrPlayer() == opponent;
+            bool hisTurn = ManagerGame.instance != null && ManagerGame.instance.GetCurrPlayer() == opponent && ManagerGame.instance.m_gameState == GameState.PlayerTurn;
             switch (e.type)
             {
                 case "AIM":
@@ -860,8 +865,12 @@ public class ManagerNetwork : MonoBehaviour
                     break;
                 case "ACT":
                     if (!hisTurn) return;
+                    int cut = e.data.LastIndexOf(';');
+                    float clock;
+                    if (cut >= 0 && float.TryParse(e.data.Substring(cut + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out clock)) TimeBasedBase.m_timeGlobal = clock;
+                    string param = cut >= 0 ? e.data.Substring(0, cut) : e.data;
                     ControlTarget.ForceUpdateAll();
-                    if (!opponent.DoPlayerAction(e.code, e.code == "0" ? ToLocalAngle(e.data) : e.data)) return;
+                    if (!opponent.DoPlayerAction(e.code, e.code == "0" ? ToLocalAngle(param) : param)) return;
                     break;
                 case "CHAT":
                     int msg;

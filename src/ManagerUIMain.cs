@@ -71,6 +71,7 @@ public class ManagerUIMain : MonoBehaviour
 	public WindowOpenPacks m_windowOpenPacks;
 	public WindowOpenPacksDebug m_windowOpenPacksDebug;
 	public WindowFirstPurchaseOffer m_windowFirstPurchaseOffer;
+	public WindowAskForReview m_windowAskForReview;
 
 	[Header("Match:", order = 4)]
 	public ManagerInGameHUD m_managerHUD;
@@ -175,7 +176,7 @@ public class ManagerUIMain : MonoBehaviour
 			m_screenStartButtons, m_screenStartTemp, m_windowCardPicker, m_windowCardSelector, m_windowSettings,
 			m_windowHowToPlay, m_windowHelpAndSupport, m_screenCredits, m_screenPlayerProfile, m_screenPVP, m_screenEvents,
 			m_screenCollections, m_screenChestOpen, m_screenSeedPlant, m_screenSeedsReward, m_windowTokenOffers,
-			m_windowPackOffers, m_windowOpenPacks, m_windowOpenPacksDebug, m_windowFirstPurchaseOffer, m_screenVersus,
+			m_windowPackOffers, m_windowOpenPacks, m_windowOpenPacksDebug, m_windowFirstPurchaseOffer, m_windowAskForReview, m_screenVersus,
 			m_screenIntroCupTutorial, m_screenIntroOnlineTutorial, m_screenEndGame, m_screenEndBossEvent,
 			m_screenUnlockGeneral, m_screenGameOver, m_screenLevelUp, m_screenDefeatTutorial, m_dialogPvP };
 		foreach (ScreenBase screen in screens)
@@ -197,6 +198,13 @@ public class ManagerUIMain : MonoBehaviour
 		{
 			m_firstPurchaseOfferShown = true;
 			EnterState(UIState.FirstPurchaseOffer);
+		}
+		// From the server's gameVars.askForReviewLevel on, the full menu asks for a review when the plugin says it is time.
+		int reviewLevel;
+		if (m_uiState == UIState.MainMenu && ManagerNetwork.m_isPlayerDataLoaded && ScreenBase.m_modalDialogActiveCounter == 0 && !m_loadingOverlay.IsVisible()
+			&& int.TryParse(PlayerProfile.gameData.gameVars.askForReviewLevel, out reviewLevel) && PlayerProfile.gameData.info.level >= reviewLevel && AskForReview.ShouldAsk())
+		{
+			EnterState(UIState.AskForReview);
 		}
 
 		// A dialog asked for while another was open comes up once that one has closed.
@@ -434,6 +442,7 @@ public class ManagerUIMain : MonoBehaviour
 			case UIState.OpenPacks: return m_windowOpenPacks;
 			case UIState.OpenPacksDebug: return m_windowOpenPacksDebug;
 			case UIState.FirstPurchaseOffer: return m_windowFirstPurchaseOffer;
+			case UIState.AskForReview: return m_windowAskForReview;
 			case UIState.Credits: return m_screenCredits;
 			case UIState.HowToPlay: return m_windowHowToPlay;
 			case UIState.HelpAndSupport: return m_windowHelpAndSupport;

@@ -22,4 +22,5 @@ public enum UIState
     Credits,
     HowToPlay,
     HelpAndSupport,
+    AskForReview,
 }

@@ -15,6 +15,8 @@ using Common.Cryptography;
 ///   --debug        or GAME_DEBUG=1: a development build (Debug.isDebugBuild), which shows the debug screens.
 ///   --editor DIR   or GAME_EDITOR_PATH: the editor's project folder; the Base scene then carries the editor
 ///                  tools (DebugScenes) and Application.dataPath is DIR/Assets, as in the editor.
+///   --seed N       the seed of UnityEngine.Random: the game's first draws (e.g. the computer's chat persona) repeat
+///                  from run to run; later ones also follow the timing of network answers.
 /// </summary>
 public static class GameStart
 {
@@ -34,6 +36,7 @@ public static class GameStart
 			if (args[i] == "--master") master = args[++i];
 			else if (args[i] == "--data") data = args[++i];
 			else if (args[i] == "--editor") DebugScenes.m_editorPath = args[++i];
+			else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
 		}
 		Configure(master, data);
 		GameScenes.Register();

@@ -87,7 +87,7 @@ public static class MenuSceneData
 		// Level up: one bar, plus and minus button and counter per colour (GameColor order), the
 		// buttons being the ones their handlers are wired to, as is the confirm button.
 		ScreenLevelUp levelUp = main.m_screenLevelUp;
-		string[] colors = System.Enum.GetNames(typeof(GameColor));
+		string[] colors = { "Yellow", "Blue", "Red" }; // the player's three energy colours, not Rainbow/Null
 		levelUp.m_bars = new UIIngameHUDBar[colors.Length];
 		levelUp.m_plusButtons = new UIButton[colors.Length];
 		levelUp.m_minusButtons = new UIButton[colors.Length];

@@ -23,7 +23,14 @@ public static class PowerScenes
 		fake.name = "m_cardFake";
 		selected.m_cardFake = fake.GetComponent<UICard>();
 		selected.m_powerLabel = Child<UILabel>(selected, "m_powerLabel");
+		// The armed power's instruction shows with the human's label, and goes when the card is used or dropped.
+		bar.m_p1InstructionPowerLabel = Child<UILabel>(selected.m_powerLabel, "m_p1InstructionPowerLabel");
 		selected.gameObject.SetActive(false);
+
+		// The in-game card selector's card area (its collider): a touch on it drags the cards, any other touch closes it.
+		GameObject area = new GameObject("Container_Main_ElementCardSelector");
+		area.transform.SetParent(main.m_windowCardSelector.transform, false);
+		area.AddComponent<BoxCollider>().size = new Vector3(720f, 400f, 1f);
 
 		// The power prefabs: how many places a power's touches pick before it can be used (the swap takes a
 		// pair, every other power one place).

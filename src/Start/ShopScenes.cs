@@ -55,6 +55,8 @@ public static class ShopScenes
 			// mesh with its material.
 			power.m_fxPosition = Child<UIPositionWidgets>(power, "m_fxPosition");
 			power.m_fxPosition.m_widget = Child<UIWidget>(power.m_fxPosition, "m_widget");
+			// Its positions: the rest one, then one per Elemental whose card is used (UISelectedPower.AnimateCard).
+			power.m_fxPosition.m_positionList = new[] { "Rest", "Fire", "Ice", "Magic" };
 			power.m_fxPosition.PopulateAnchors();
 			power.m_fxSetIceMeshRenderer = Child<MeshRenderer>(power, "m_fxSetIceMeshRenderer");
 			power.m_fxSetIceMeshRenderer.sharedMaterial = new Material() { name = "CardIce" };
@@ -126,6 +128,8 @@ public static class ShopScenes
 		}
 		Set(main.m_screenChestOpen, "m_cardPositions", places);
 		Set(main.m_screenChestOpen, "m_cardCounters", counters);
+		// The chest, whose model's Animator takes the triggers "Reset" and "OpenChest".
+		Child<Animator>(Set(main.m_screenChestOpen, "m_chest", Node(main.m_screenChestOpen, "m_chest").gameObject).transform, "Model");
 
 		// The chest button of the bottom bar opens the chest.
 		main.m_screenBarBottom.m_chestButton = Child<UIBottomBarButton>(main.m_screenBarBottom, "m_chestButton");

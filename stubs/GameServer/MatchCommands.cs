@@ -295,12 +295,12 @@ namespace GameServer
             return Relay(r, "SEL", r.f[2], "");
         }
 
-        /// <summary>MACT|match|from|turn|code|params: a shot ("0", params the angle) or a power (its code, params its message).</summary>
+        /// <summary>MACT|match|from|turn|code|params;clock: a shot ("0", params the angle) or a power (its code, params its message), then the match clock.</summary>
         private string MatchAction(Request r)
         {
             int elem, card;
             Int(r.f[2]);
-            if (r.f[3] == "0") float.Parse(r.f[4], NumberStyles.Float, CultureInfo.InvariantCulture);
+            if (r.f[3] == "0") foreach (string f in r.f[4].Split(';')) float.Parse(f, NumberStyles.Float, CultureInfo.InvariantCulture);
             else if (!Catalogue.ParseCode(r.f[3], out elem, out card)) throw new ServerError("E01");
             return Relay(r, "ACT", r.f[3], r.f[4]);
         }

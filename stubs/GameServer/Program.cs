@@ -22,8 +22,9 @@ namespace GameServer
         private const string m_masterServerAddressInfo = "MASTER_SERVER_ADDRESS_KEY";
 
         /// <summary>
-        /// GameServer [--http PORT] [--udp PORT]: 0 (the default) picks a free port. Prints "HTTP port" and "UDP port"
-        /// once listening, then serves until it is stopped.
+        /// GameServer [--http PORT] [--udp PORT] [--vars FILE]: 0 (the default) picks a free port; FILE is a JSON object
+        /// whose fields override the game vars (Catalogue.Vars). Prints "HTTP port" and "UDP port" once listening, then
+        /// serves until it is stopped.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -31,9 +32,15 @@ namespace GameServer
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 int port;
+                if (args[i] == "--vars")
+                {
+                    foreach (JsonProperty v in JsonDocument.Parse(System.IO.File.ReadAllText(args[i + 1])).RootElement.EnumerateObject())
+                        typeof(GameVars).GetField(v.Name).SetValue(Catalogue.Vars, v.Value.Deserialize(typeof(GameVars).GetField(v.Name).FieldType));
+                    continue;
+                }
                 if (!int.TryParse(args[i + 1], NumberStyles.None, CultureInfo.InvariantCulture, out port) || port > 65535 || (args[i] != "--http" && args[i] != "--udp"))
                 {
-                    Console.Error.WriteLine("Usage: GameServer [--http PORT] [--udp PORT]   (0 = a free port)");
+                    Console.Error.WriteLine("Usage: GameServer [--http PORT] [--udp PORT] [--vars FILE]   (0 = a free port)");
                     return 2;
                 }
                 if (args[i] == "--http") httpPort = port; else udpPort = port;

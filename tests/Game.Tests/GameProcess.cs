@@ -20,9 +20,10 @@ namespace Game.Tests
         public int UdpPort { get; private set; }
         public string MasterUrl { get { return "http://127.0.0.1:" + HttpPort + "/"; } }
 
-        public ServerProcess()
+        /// <summary>Starts the server; args are its other options (e.g. --vars FILE).</summary>
+        public ServerProcess(string args = "")
         {
-            m_process = GameRun.Start("GameServer.dll", "--http 0 --udp 0");
+            m_process = GameRun.Start("GameServer.dll", "--http 0 --udp 0 " + args);
             while (HttpPort == 0 || UdpPort == 0)
             {
                 string line = m_process.StandardOutput.ReadLine();

@@ -230,6 +230,32 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// On a server that asks from the first level on (gameVars.askForReviewLevel 0), the full menu asks a player past
+        /// the tutorial for a review once the first-purchase offer is closed; "later" closes it and is kept: a restart
+        /// the same day does not ask again.
+        /// </summary>
+        [Fact]
+        public void TheMenuAsksForAReviewFromTheServersLevelAndRemindsLater()
+        {
+            string vars = Path.Combine(GameRun.NewDataFolder(), "vars.json");
+            File.WriteAllText(vars, "{\"askForReviewLevel\":\"0\"}");
+            using (ServerProcess server = new ServerProcess("--vars \"" + vars + "\""))
+            {
+                string data = GameRun.NewDataFolder();
+                var tutorial = GameRun.Run(server, data, Menu + "show");
+                GameRun.PastTutorial(data);
+                var run = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nshow\nclick ButtonLater\nwait 1\nshow");
+                var again = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nshow");
+                Assert.DoesNotContain("<ButtonLater>", tutorial.Output);
+                string[] shows = run.Output.Split("[UI Root]\n");
+                Assert.Contains("<ButtonYes>\n  <ButtonLater>\n  <ButtonNo>", shows[1]);
+                Assert.Contains("clicked UI Root/ManagerUIMain/m_windowAskForReview/ButtonLater", run.Output);
+                Assert.DoesNotContain("<ButtonLater>", shows[2]);
+                Assert.DoesNotContain("<ButtonLater>", again.Output);
+            }
+        }
+
         /// <summary>The player's login as the game keeps it in its save (PlayerProfile reads it).</summary>
         static PlayerLogin SavedLogin(string data)
         {

@@ -20,6 +20,15 @@ namespace Game.Tests
             return data;
         }
 
+        /// <summary>The number of cards of a deck's JSON: the counts of its fire, ice and magic cards.</summary>
+        static int Cards(string deck)
+        {
+            int n = 0;
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(deck, "\"(fire|ice|magic)\":\\[([0-9,]*)\\]"))
+                foreach (string c in m.Groups[2].Value.Split(',')) n += int.Parse(c);
+            return n;
+        }
+
         /// <summary>The part of a show's output before the card selector's list (the screens of the UI root).</summary>
         static string Screens(string show)
         {
@@ -69,6 +78,44 @@ namespace Game.Tests
                 var run = GameRun.Run(server, PlayerPastTutorial(server), Menu + "click ButtonOk\nwait 1\nclick m_chestButton/m_button\nwait 2\nshow");
                 Assert.Contains("clicked UI Root/ManagerUIMain/m_screenBarBottom/m_chestButton/m_button", run.Output);
                 Assert.Contains("\"You need 10 keys to open the chest.\"", run.Output);
+            }
+        }
+
+        /// <summary>
+        /// A match on a stage with stickers (L006, its five stages before won as MEND reports them), on a server whose game
+        /// vars put a key in every bubble and make one key open the chest: shots find keys, the forfeit reports them; the
+        /// results lead to the level up (the XP of the won stages), whose confirm comes once both points are spent. The
+        /// next start opens the chest for one of its three cards: the card's copies added to the deck, the chest's timer started again.
+        /// </summary>
+        [Fact]
+        public void KeysFoundInAMatchOpenTheChestForACardAndTheResultsLeadToTheLevelUp()
+        {
+            string vars = System.IO.Path.Combine(GameRun.NewDataFolder(), "vars.json");
+            System.IO.File.WriteAllText(vars, "{\"chanceKey\":1,\"maxKeysPerMatch\":50,\"maxBubblesCount\":50,\"keysToOpenChest\":1}");
+            using (ServerProcess server = new ServerProcess("--vars \"" + vars + "\""))
+            {
+                string data = PlayerPastTutorial(server);
+                PlayerLogin login = GameRun.PastTutorial(data);
+                const string won = "{{\"stage\":\"L00{0}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
+                for (int n = 1; n <= 5; n++) server.Send(n + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
+                string tap = "touch 300 700\nwait 0.1\nrelease\nwait 2\ntouch 420 700\nwait 0.1\nrelease\nwait 2\n", forfeit = "click ButtonChat\nwait 1\nclick m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 4\n";
+                var match = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\n"
+                    + string.Concat(System.Linq.Enumerable.Repeat(tap, 12)) + string.Concat(System.Linq.Enumerable.Repeat(forfeit, 6)) // taps, then forfeits until the chat opens (not while the board moves)
+                    + "click m_screenEndGame/ButtonCloseClick\nwait 5\nshow\nclick ButtonPressedConfirm\nclick ButtonPressedPlusRed\nclick ButtonPressedPlusBlue\nwait 1\nshow\nclick ButtonPressedConfirm\nwait 5\nshow");
+                string[] shows = Shows(match.Output);
+                Assert.Contains("\"Level up! You have 2 energy points to spend.\"", shows[1]);
+                Assert.DoesNotContain("<ButtonPressedConfirm>", shows[1]);
+                Assert.Contains("no such button ButtonPressedConfirm", match.Output);
+                Assert.Contains("\"10\"\n  \"10+1\"\n  <ButtonPressedMinusBlue>\n  \"10+1\"\n  <ButtonPressedMinusRed>", shows[2]);
+                Assert.Contains("<m_uiPlayerPortrait>\n    \"410\"\n    \"2\"", shows[3]); // level 2 kept in the menu
+                string deck = System.Text.RegularExpressions.Regex.Match(server.Send("8|SIGNIN|1.5|" + login.id + "|" + login.passcode), "\"deck\":\\{[^}]*\\}").Value;
+                var chest = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick m_chestButton/m_button\nwait 3\nclick ButtonPressedChest\nwait 3\nshow\n"
+                    + "click m_widget/PowerCard(Clone)/ButtonSelf\nwait 3\ntouch 360 640\nwait 0.1\nrelease\nwait 2\nshow");
+                foreach (string card in new[] { "Burn Color", "Freeze Color", "Cycle Chain Colors" }) Assert.Contains("\"" + card + "\"\n  \"x3\"", Shows(chest.Output)[1]);
+                Assert.Contains("clicked UI Root/ManagerUIMain/m_screenChestOpen/m_widget/PowerCard(Clone)/ButtonSelf", chest.Output);
+                string signIn = server.Send("9|SIGNIN|1.5|" + login.id + "|" + login.passcode);
+                Assert.Matches("\"chest\":\\{\"readyOn\":2[0-9]{4},", signIn); // the chest's timer started again
+                Assert.Equal(Cards(deck) + 3, Cards(System.Text.RegularExpressions.Regex.Match(signIn, "\"deck\":\\{[^}]*\\}").Value)); // the card chosen, cardsPerChest copies
             }
         }
 
@@ -181,6 +228,33 @@ namespace Game.Tests
                 Assert.Contains("\"Paws\"\n  \"1/4\"", shows[3]);
                 Assert.Contains("figurine_unlocked {item_id=Paws", run.Log);
                 Assert.Contains("button 000_firstItem/ButtonExchange is disabled", run.Output);
+            }
+        }
+
+        /// <summary>
+        /// Six stickers of Paws (four make the figure) found in three matches, reported as the game reports a finished
+        /// match (MEND, at most two each): two are repeats, which the collections' first button trades for two keys.
+        /// </summary>
+        [Fact]
+        public void RepeatedStickersAreTradedForKeys()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                string data = GameRun.NewDataFolder();
+                GameRun.Run(server, data, Menu);
+                PlayerLogin login = GameRun.PastTutorial(data);
+                for (int rid = 1; rid <= 3; rid++)
+                    server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||{\"stage\":\"L001\",\"stickers\":[0,0]}");
+                var run = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick m_screenStartButtonCollections/ButtonPressed\nwait 3\nshow\nclick 000_firstItem/ButtonExchange\nwait 3\nshow");
+                string[] shows = Shows(run.Output);
+                Assert.Contains("<m_button>\n  \"0\"\n  <m_button>\n  <ButtonCards>", shows[1]); // the keys of the chest button
+                Assert.Contains("\"2\"\n  \"2\"\n  \"2\"\n  <ButtonExchange>", shows[1]);
+                Assert.Contains("<m_button>\n  \"2\"\n  <m_button>\n  <ButtonCards>", shows[2]);
+                Assert.Contains("m_scrollviewCaps]\n  <m_button>\n  \"0\"\n  \"0\"\n  <m_button>", shows[2]);
+                Assert.DoesNotContain("<ButtonExchange>", shows[2]);
+                string signIn = server.Send("9|SIGNIN|1.5|" + login.id + "|" + login.passcode);
+                Assert.Matches("\"pocket\":\\{[^}]*\"keys\":2[,}]", signIn);
+                Assert.Contains("\"repeatedStickers\":0,", signIn);
             }
         }
 

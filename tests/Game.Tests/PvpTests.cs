@@ -96,11 +96,64 @@ namespace Game.Tests
                     // once his balloon is gone, B gives up through the chat menu
                     Both(a, b, "wait 10", "wait 8\nclick ButtonChat\nwait 1\nclick Forfeit\nwait 1\nclick ButtonClickYes");
                     Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("\"Your opponent gave up!\"") && sb.Contains("\"Defeat\""));
+                    // the end screen's tap goes on to the level up both have earned
+                    var closed = Both(a, b, "wait 10\nclick m_screenEndGame/ButtonCloseClick\nwait 3\nshow");
+                    foreach (string s in new[] { closed.A, closed.B }) Assert.Contains("\"Level up! You have 2 energy points to spend.\"", s);
                 }
                 string list = GameRun.Run(server, players.A, Menu + PvpList + "show").Output;
                 Assert.Contains("\"1 Wins / 0 Draws / 0 Losses\"", list);
                 // A's own card, then B's
                 Assert.Contains("\"0 Wins / 0 Draws / 1 Losses\"", list.Substring(list.IndexOf("\"" + players.LoginB.info.gameName + "\"")));
+            }
+        }
+
+        [Fact]
+        public void EachTurnPlayedInOneGameIsPlayedInTheOtherAndBothEndTheMatchAlikeAndCountIt()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var players = TwoPlayers(server);
+                int resultA;
+                using (LiveGame a = new LiveGame(server, players.A))
+                using (LiveGame b = new LiveGame(server, players.B))
+                {
+                    AddAndChallenge(a, b, players.LoginB);
+                    b.Do("click m_yes");
+                    Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("<ButtonConfirm>") && sb.Contains("<ButtonConfirm>"));
+                    Both(a, b, "click ButtonConfirm");
+                    Until(a, b, "wait 1", (sa, sb) => a.Log.Contains("ManagerGame: match begins") && b.Log.Contains("ManagerGame: match begins"));
+                    // The first player picks his fire card, which the other game shows, and burns a colour with it (a tap on a target).
+                    LiveGame first = a.Log.Contains("match begins, first player 0") ? a : b, other = first == a ? b : a;
+                    Both(first, other, "wait 6\nclick ButtonCards\nwait 1\nclick 00_Fire/ButtonSelf", "wait 7");
+                    Until(other, first, "wait 0.5\nshow", (so, sf) => so.Contains("\"Burn Color\""), 10);
+                    Both(first, other, "touch 300 560\nwait 0.1\nrelease\nwait 0.5\ntouch 420 760\nwait 0.1\nrelease\nwait 0.5\ntouch 250 900\nwait 0.1\nrelease\nwait 4", "wait 5.8");
+                    // Then both type the same each time: a drag aims (its release doesn't shoot), a tap shoots; only the game whose turn it is plays it.
+                    var shown = (A: "", B: "");
+                    for (int i = 0; i < 80 && !(shown.A.Contains("m_screenEndGame") && shown.B.Contains("m_screenEndGame")); i++)
+                    {
+                        int x = 200 + 37 * (i % 9);
+                        shown = Both(a, b, "touch 360 700\nwait 0.3\ndrag " + x + " 700\nwait 0.3\nrelease\nwait 0.2\ntouch " + x + " 700\nwait 0.1\nrelease\nwait 3\nshow");
+                    }
+                    // every turn ends with the same scores and board in both games
+                    string[] turnsA = Lines(a.Log, "ManagerGame: turn "), turnsB = Lines(b.Log, "ManagerGame: turn ");
+                    Assert.Equal(turnsA, turnsB);
+                    Assert.Matches("^ManagerGame: turn 1 over, \\S+ 0, \\S+ 0, board .*\\.", turnsA[0]); // the burnt targets, no points
+                    Assert.Matches(" [1-9][0-9]*, .* [1-9][0-9]*, board ", turnsA[turnsA.Length - 1]);
+                    Assert.Equal(Line(a.Log, "ManagerGame: match over"), Line(b.Log, "ManagerGame: match over"));
+                    // the same result in both, and the end screen's tap goes on to the level up both players have earned
+                    resultA = Array.FindIndex(Results, shown.A.Contains);
+                    Assert.Equal(2 - resultA, Array.FindIndex(Results, shown.B.Contains));
+                    var closed = Both(a, b, "wait 10\nclick m_screenEndGame/ButtonCloseClick\nwait 3\nshow");
+                    foreach (string s in new[] { closed.A, closed.B })
+                    {
+                        Assert.DoesNotMatch("\"(Victory!|Draw|Defeat)\"", s);
+                        Assert.Contains("\"Level up! You have 2 energy points to spend.\"", s);
+                    }
+                }
+                // A's own card, then B's
+                string list = GameRun.Run(server, players.A, Menu + PvpList + "show").Output;
+                Assert.Contains(Counts(resultA), list);
+                Assert.Contains(Counts(2 - resultA), list.Substring(list.IndexOf("\"" + players.LoginB.info.gameName + "\"")));
             }
         }
 
@@ -149,6 +202,21 @@ namespace Game.Tests
         static string Tail(string log)
         {
             return log.Length > 4000 ? log.Substring(log.Length - 4000) : log;
+        }
+
+        /// <summary>The end screen's titles: a win, a draw, a loss.</summary>
+        static readonly string[] Results = { "\"Victory!\"", "\"Draw\"", "\"Defeat\"" };
+
+        /// <summary>A player's PvP counts in the list after one match with this result (an index into Results).</summary>
+        static string Counts(int result)
+        {
+            return string.Format("\"{0} Wins / {1} Draws / {2} Losses\"", result == 0 ? 1 : 0, result == 1 ? 1 : 0, result == 2 ? 1 : 0);
+        }
+
+        /// <summary>The lines of the log that start with this text.</summary>
+        static string[] Lines(string log, string start)
+        {
+            return Array.FindAll(log.Split('\n'), l => l.StartsWith(start, StringComparison.Ordinal));
         }
 
         /// <summary>The first line of the log that starts with this text.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -62,6 +63,30 @@ namespace Game.Tests
                 // the opponent's energy is the server's (that of a player of about this level), not a boss's
                 Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"1", run.Output);
                 Assert.DoesNotContain("\"25\"\n  \"25\"\n  \"25\"", run.Output);
+            }
+        }
+
+        /// <summary>
+        /// The chat with the server's opponent (J7): the seed 6 makes the computer a Chatter (ChatAI: it always speaks at the
+        /// start and answers a message 7 times in 10), so its greeting shows; each "Well played!" then gets its answer (Thanks,
+        /// Good game or Sorry) or none, and eight of them get at least one. With the chat off in the settings nothing it says shows.
+        /// </summary>
+        [Fact]
+        public void TheServersOpponentChatsAndAnswersUnlessTheChatIsOff()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                const string match = "click 002_Group_Paco_L007/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow\n";
+                string data = PlayerWithStages(server, 6);
+                var run = Play(server, data, match + string.Concat(Enumerable.Repeat("click ButtonChat\nwait 0.2\nclick m_grid/WellPlayed\nwait 4.5\nshow\n", 8)), "--seed 6");
+                Assert.Contains("Computer Chat Persona: Chatter", run.Log);
+                string[] shows = run.Output.Split("clicked ");
+                Assert.Contains("<ButtonDismiss>", shows[3]);
+                Assert.Contains(shows.Skip(4), s => s.Contains("\"Thanks!\"\n  <ButtonDismiss>") || s.Contains("\"Good game!\"\n  <ButtonDismiss>") || s.Contains("\"Sorry!\"\n  <ButtonDismiss>"));
+
+                run = Play(server, data, "click ButtonSettings\nwait 1\nclick ButtonChatClick\nwait 1\nclick m_windowSettings/ButtonCloseClick\nwait 1\n" + match + "wait 5\nshow", "--seed 6");
+                Assert.Contains("Computer Chat Persona: Chatter", run.Log);
+                Assert.DoesNotContain("<ButtonDismiss>", run.Output);
             }
         }
 

@@ -18,6 +18,14 @@ public static class AskForReview
     /// <summary>The player never wants to be asked again.</summary>
     public static void UserSelected_DontAskAgain() { Remember("Never"); }
 
+    /// <summary>Whether to ask now: never after Yes or Never; after Later, once a day has passed.</summary>
+    public static bool ShouldAsk()
+    {
+        string choice = PlayerPrefs.GetString(m_choiceKey, "");
+        DateTime at;
+        return choice == "" || (choice == "Later" && DateTime.TryParse(PlayerPrefs.GetString(m_timeKey, ""), null, System.Globalization.DateTimeStyles.RoundtripKind, out at) && DateTime.UtcNow - at >= TimeSpan.FromDays(1));
+    }
+
     private static void Remember(string choice)
     {
         PlayerPrefs.SetString(m_choiceKey, choice);

@@ -3,7 +3,10 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random s_random = new System.Random();
+        private static System.Random s_random = new System.Random();
+
+        /// <summary>Starts the generator's sequence again from the seed.</summary>
+        public static void InitState(int seed) { s_random = new System.Random(seed); }
 
         /// <summary>Integer in [min, max): max excluded; min when max is not above min.</summary>
         public static int Range(int min, int max) { return max > min ? s_random.Next(min, max) : min; }
