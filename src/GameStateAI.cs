@@ -218,8 +218,8 @@ public class BoardPossibility
 
     public int[] GetTargetAmount()
     {
-        // Slots 0-2 are indexed by the GameColor value and slot 3 counts Cycle items. This assumes
-        // a non-cycle gem's colour casts to 0..2.
+        // Slots 0-2 are indexed by the GameColor value and slot 3 counts Cycle items; gems of no
+        // regular colour (bubbles, stones, flowers, rainbow) count in none.
         int[] totalColor = new int[4];
         foreach (var value in m_boardPlaces)
         {
@@ -227,7 +227,7 @@ public class BoardPossibility
             {
                 if (value.m_gem.m_item == Item.Cycle)
                     totalColor[3]++;
-                else
+                else if (value.m_gem.m_color < GameColor.Rainbow)
                     totalColor[(int)value.m_gem.m_color]++;
             }
         }

@@ -104,9 +104,9 @@ public class PowerCycleBoardColors : ActionPowerColorFocus
 		// cycle colors of all
 		foreach (TargetPlaceAIChain chain in obtatinableChains)
 		{
-			// The modulo leaves out the last GameColor value. With four values and an offset of 2,
-			// colour 2 becomes (2+2)%3 = 1.
-			chain.m_color = (GameColor)(((int)chain.m_color + colorOffset) % (System.Enum.GetValues(typeof(GameColor)).Length - 1));;
+			// The modulo keeps the regular colours (Rainbow would index the scores' arrays of three). With
+			// an offset of 2, colour 2 becomes (2+2)%3 = 1.
+			chain.m_color = (GameColor)(((int)chain.m_color + colorOffset) % Gem.m_numRegularColorTypes);;
 			
 			foreach (TargetPlaceAI place in chain.m_boardPlaces)
 			{

@@ -266,8 +266,8 @@ public class TargetPlaceAI : TargetPlace
         // reset to Null.
         if (m_gem != null && m_gem.m_item == Item.Cycle)
         {
-            // The last GameColor value is skipped, so a five-value enum tries colours 0 to 3.
-            for (int i = 0; i < Enum.GetValues(typeof(GameColor)).Length - 1; i++)
+            // Only the regular colours are tried: a chain of Rainbow (3) would index the scores' arrays of three.
+            for (int i = 0; i < Gem.m_numRegularColorTypes; i++)
             {
                 m_gem.m_color = (GameColor)i;
                 result.Add(GetChain());

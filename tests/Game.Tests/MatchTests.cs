@@ -1,4 +1,5 @@
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -35,6 +36,46 @@ namespace Game.Tests
                 var again = GameRun.Run(server, data, "wait 20\nshow\n");
                 Assert.Contains("\"30\"\n  \"25\"\n  \"25\"\n  \"25\"", again.Output);
                 Assert.Contains("<m_uiPlayerPortrait>\n    \"80\"", again.Output);
+            }
+        }
+
+        /// <summary>The debug selector's route to the level against the computer, then the script.</summary>
+        static string Level(string level, string script) => "wait 20\nclick m_screenStartTemp/ButtonCup\nwait 1\nclick " + level
+            + "\nclick ButtonWindowDialog_Start\nwait 1\nclick ButtonWindowDialog_OfflineMPConfirm\nwait 9\n" + script;
+
+        /// <summary>
+        /// Items on the board from the start (the debug selector's levels, boards of ControlTarget's fixed seed, the computer's powers
+        /// of the seed 1 where it plays; a drag turns the aim from straight up, the tap then shoots). W02_L09 (bomb, heart, jelly): the
+        /// shot at 135 degrees hits the red jelly (Bounce) in the bottom-left corner, taken for 1 point while the arrow bounces off; the
+        /// computer's shot up the middle takes the red chain carrying the heart (Health), which heals the computer's red energy by the
+        /// point the player had scored. W02_L03: the shot at 44.5 degrees takes the yellow bomb in the bottom-right corner, whose blast
+        /// takes the bottom row and right column (16 points). W01_L08: the shot at 75 degrees hits the cycle, red on the board at the
+        /// turn's start, yellow at the hit: it takes the yellow column above it (4 yellow points). W03_L10 (all six items): the
+        /// computer takes hourglasses, each an arrow more in its turn, and its AI (Swap's, Volcano Shuffle's) weighs the cycles and colourless targets without failing.
+        /// </summary>
+        [Fact]
+        public void TheItemsOfTheTargetsTakenWorkAJellyAHeartABombACycleAndHourglasses()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                const string shoot = "wait 0.5\nrelease\nwait 1\ntouch 360 700\nwait 0.1\nrelease\n";
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W02_L09", "touch 360 498\nwait 0.2\ndrag 125 401\n" + shoot + "wait 40\n"), "--debug --seed 1");
+                Assert.Matches("turn 1 over, Archer\\d+ 1, BoAndKikki 0, board BYBRRYRYYoY/BBRRRBoRYRY/YYBRBBBRRRB/YRBBRBRBBRB/YBoBYRRYRBY/oBoYRRYRYYB/\\.YYRBRBYBRR", run.Log);
+                Assert.Matches("turn 2 over, Archer\\d+ 0, BoAndKikki 6, board YYBRRYRYYoY/YBRRRBoRYRY/BYBRBBBRRRB/BRBBRB\\.BBRB/YBoBY\\.\\.YRBY/YBoY\\.\\.YRYYB/YYYRB\\.BYBRR", run.Log);
+
+                run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W02_L03", "touch 360 498\nwait 0.2\ndrag 597 399\n" + shoot + "wait 10\n"), "--debug");
+                Assert.Matches("turn 1 over, Archer\\d+ 16, BoAndKikki 0, board BYBRR\\./RYYoYBBRRR\\./oRYRYYYBRB\\./BRRRBYRBBR\\./RBRBYBoBYR\\./\\.{11}\\n", run.Log);
+
+                run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W01_L08", "touch 360 498\nwait 0.2\ndrag 446 486\n" + shoot + "wait 10\n"), "--debug");
+                Assert.Matches("turn 1 over, Archer\\d+ 4, Boss01_Paco 0, board BRYYBRY/YoRRB\\.RBB/BRBR\\.YR/RBRRR\\.RBB/RBBYR\\.BYR\\n", run.Log);
+
+                run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W03_L10", "touch 360 700\nwait 0.1\nrelease\nwait 30\n"), "--debug --seed 1");
+                string turn2 = run.Log.Substring(run.Log.IndexOf("ManagerGame: turn 1 over"));
+                turn2 = turn2.Substring(0, turn2.IndexOf("ManagerGame: turn 2 over"));
+                Assert.Equal(2, Regex.Matches(turn2, "Player Entering On State: WaitForNextShoot").Count);
+                Assert.Equal(3, Regex.Matches(turn2, "Player Entering On State: Shooting").Count);
+                Assert.DoesNotContain("PlayerScore.EndCombo", run.Log);
+                Assert.DoesNotContain("GetTargetAmount", run.Log);
             }
         }
     }

@@ -100,8 +100,8 @@ namespace Game.Tests
                 for (int n = 1; n <= 5; n++) server.Send(n + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
                 string tap = "touch 300 700\nwait 0.1\nrelease\nwait 2\ntouch 420 700\nwait 0.1\nrelease\nwait 2\n", forfeit = "click ButtonChat\nwait 1\nclick m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 4\n";
                 var match = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\n"
-                    + string.Concat(System.Linq.Enumerable.Repeat(tap, 12)) + string.Concat(System.Linq.Enumerable.Repeat(forfeit, 6)) // taps, then forfeits until the chat opens (not while the board moves)
-                    + "click m_screenEndGame/ButtonCloseClick\nwait 5\nshow\nclick ButtonPressedConfirm\nclick ButtonPressedPlusRed\nclick ButtonPressedPlusBlue\nwait 1\nshow\nclick ButtonPressedConfirm\nwait 5\nshow");
+                    + string.Concat(System.Linq.Enumerable.Repeat(tap, 24)) + string.Concat(System.Linq.Enumerable.Repeat(forfeit, 6)) // taps, then forfeits until the chat opens (not while the board moves)
+                    + "click m_screenEndGame/ButtonCloseClick\nwait 5\nshow\nclick ButtonPressedConfirm\nclick ButtonPressedPlusRed\nclick ButtonPressedPlusBlue\nwait 1\nshow\nclick ButtonPressedConfirm\nwait 5\nshow", "--seed 1");
                 string[] shows = Shows(match.Output);
                 Assert.Contains("\"Level up! You have 2 energy points to spend.\"", shows[1]);
                 Assert.DoesNotContain("<ButtonPressedConfirm>", shows[1]);
