@@ -35,7 +35,10 @@ namespace GameServer
                 if (args[i] == "--vars")
                 {
                     foreach (JsonProperty v in JsonDocument.Parse(System.IO.File.ReadAllText(args[i + 1])).RootElement.EnumerateObject())
-                        typeof(GameVars).GetField(v.Name).SetValue(Catalogue.Vars, v.Value.Deserialize(typeof(GameVars).GetField(v.Name).FieldType));
+                    {
+                        System.Reflection.FieldInfo field = typeof(GameVars).GetField(v.Name);
+                        field.SetValue(Catalogue.Vars, v.Value.Deserialize(field.FieldType));
+                    }
                     continue;
                 }
                 if (!int.TryParse(args[i + 1], NumberStyles.None, CultureInfo.InvariantCulture, out port) || port > 65535 || (args[i] != "--http" && args[i] != "--udp"))

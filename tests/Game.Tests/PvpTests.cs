@@ -57,6 +57,20 @@ namespace Game.Tests
             throw new Xunit.Sdk.XunitException("not reached in " + tries + " runs of: " + script + "\nA:\n" + Tail(a.Log) + "\nB:\n" + Tail(b.Log));
         }
 
+        /// <summary>B accepts the challenge; both games come to the card picking, whose shows this returns.</summary>
+        static (string A, string B) AcceptAndPick(LiveGame a, LiveGame b)
+        {
+            b.Do("click m_yes");
+            return Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("<ButtonConfirm>") && sb.Contains("<ButtonConfirm>"));
+        }
+
+        /// <summary>Both confirm their cards; waits until the match has begun in both.</summary>
+        static void Begin(LiveGame a, LiveGame b)
+        {
+            Both(a, b, "click ButtonConfirm");
+            Until(a, b, "wait 1", (sa, sb) => a.Log.Contains("ManagerGame: match begins") && b.Log.Contains("ManagerGame: match begins"));
+        }
+
         /// <summary>A adds B by B's PvP id from the PvP list; once B is online there, A challenges him.</summary>
         static void AddAndChallenge(LiveGame a, LiveGame b, PlayerLogin loginB)
         {
@@ -82,11 +96,9 @@ namespace Game.Tests
                 using (LiveGame b = new LiveGame(server, players.B))
                 {
                     AddAndChallenge(a, b, players.LoginB);
-                    b.Do("click m_yes");
-                    var picking = Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("<ButtonConfirm>") && sb.Contains("<ButtonConfirm>"));
+                    var picking = AcceptAndPick(a, b);
                     Assert.Contains("\"Play\"", picking.A);
-                    Both(a, b, "click ButtonConfirm");
-                    Until(a, b, "wait 1", (sa, sb) => a.Log.Contains("ManagerGame: match begins") && b.Log.Contains("ManagerGame: match begins"));
+                    Begin(a, b);
                     foreach (LiveGame g in new[] { a, b }) Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L030", g.Log);
                     string board = "MapLoader: selected ";
                     Assert.Equal(Line(a.Log, board), Line(b.Log, board));
@@ -118,10 +130,8 @@ namespace Game.Tests
                 using (LiveGame b = new LiveGame(server, players.B))
                 {
                     AddAndChallenge(a, b, players.LoginB);
-                    b.Do("click m_yes");
-                    Until(a, b, "wait 1\nshow", (sa, sb) => sa.Contains("<ButtonConfirm>") && sb.Contains("<ButtonConfirm>"));
-                    Both(a, b, "click ButtonConfirm");
-                    Until(a, b, "wait 1", (sa, sb) => a.Log.Contains("ManagerGame: match begins") && b.Log.Contains("ManagerGame: match begins"));
+                    AcceptAndPick(a, b);
+                    Begin(a, b);
                     // The first player picks his fire card, which the other game shows, and burns a colour with it (a tap on a target).
                     LiveGame first = a.Log.Contains("match begins, first player 0") ? a : b, other = first == a ? b : a;
                     Both(first, other, "wait 6\nclick ButtonCards\nwait 1\nclick 00_Fire/ButtonSelf", "wait 7");
