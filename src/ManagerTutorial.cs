@@ -473,7 +473,7 @@ public class ManagerTutorial : MonoBehaviour
         {
             won++;
         }
-        int step = Mathf.Max(Mathf.Max(progress.m_tutorialStep, PlayerProfile.gameData.login.tutorialStep), won == 0 ? 0 : GetReplayStep(won - 1) + 1);
+        int step = Mathf.Max(Mathf.Max(progress.m_tutorialStep, PlayerProfile.gameData.login.tutorialStep), won == 0 ? 0 : GetPlayStep(won - 1) + 1);
         if (step == (int)TutorialStep.Match2 || step == (int)TutorialStep.Match3 || step == (int)TutorialStep.Match4)
         {
             step--;

@@ -132,19 +132,37 @@ namespace Game.Tests
         /// <summary>
         /// Puts the player of this data folder past the tutorial, as its save keeps him: the save's tutorial step is put
         /// past the last step through the game's own PlayerProfile, and the device is signed out of Google Play so
-        /// that the cloud copy of the save made during the tutorial is not read back. Gives the player's login.
+        /// that the cloud copy of the save made during the tutorial is not read back. Gives the player's login (and no more
+        /// with pastTutorial false).
         /// </summary>
-        public static PlayerLogin PastTutorial(string dataFolder)
+        public static PlayerLogin PastTutorial(string dataFolder, bool pastTutorial = true)
         {
             lock (typeof(PlayerProfile))
             {
                 UnityEngine.Application.SetPersistentDataPath(dataFolder);
                 PlayerLogin login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
+                if (!pastTutorial) return login;
                 login.tutorialStep = (int)TutorialStep.PVP + 1;
                 PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
                 Prime31.PlayGameServices.signOut();
                 return login;
             }
+        }
+
+        /// <summary>
+        /// A new player who has won the stages L001 to L(last), as the game reports a finished match (MEND, three wins
+        /// each); past the tutorial (PastTutorial) unless pastTutorial is false, when the wins alone move the tutorial on.
+        /// </summary>
+        public static string PlayerWithStages(ServerProcess server, int last, bool pastTutorial = true)
+        {
+            string data = NewDataFolder();
+            Run(server, data, "wait 15\n");
+            PlayerLogin login = PastTutorial(data, pastTutorial);
+            const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
+            for (int n = 1, rid = 1; n <= last; n++)
+                for (int win = 0; win < 3; win++, rid++)
+                    server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
+            return data;
         }
 
         public static Process Start(string dll, string args)

@@ -39,6 +39,30 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// The fourth training match (L004, once L001-L003 are won) teaches the Rainbow Feather: the cards button, the card
+        /// centred a cell to the right and armed, a tap on the bottom target of the middle column puts the rainbow on it (a
+        /// power takes the turn's arrow); on his next turn the straight shot takes it, and its rainbow gives the full combo at once.
+        /// </summary>
+        [Fact]
+        public void TheFourthTrainingMatchTeachesTheRainbowFeatherWhoseTargetTakenGivesTheFullCombo()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var run = GameRun.Run(server, GameRun.PlayerWithStages(server, 3, false), "wait 20\nclick 000_Group_Training_L004/m_button\nwait 8\n"
+                    + "click ButtonCards\nwait 1\ntouch 360 640\ndrag 235 640\nrelease\nwait 1\nshow\nclick 04_Magic/ButtonSelf\nwait 1\ntouch 360 450\nwait 0.1\nrelease\nwait 25\n"
+                    + "touch 360 700\nwait 0.1\nrelease\nwait 5\nshow\n");
+                Assert.Contains("ManagerTutorial: step 6 (Match4)", run.Log);
+                string[] shows = run.Output.Split("[UI Root]\n");
+                Assert.Contains("\"Pick the Rainbow Feather card and shoot.\"", shows[1]);
+                Assert.Contains("\"Rainbow\"\n  \"x1\"", shows[1]);
+                Assert.Matches("used M4 on board \\S+\\n(?:.*\\n)*?ManagerGame: the power leaves board BRBBY/RRRBBRYBY/RBRRYYRRY/YRYB\\*YYRY\\n", run.Log);
+                Assert.Matches("turn 3 over, Archer\\d+ 1, Enemy04_SnowMango 0, board \\S+/YRYB\\.YYrY\\n", run.Log);
+                // The opponent's yellow bar loses the point, the player's combo is 3x where a first take gives 2x.
+                Assert.Contains("\"3\"\n  \"7\"\n  \"2\"\n  \"3x\"\n  \"1x\"", shows[2]);
+            }
+        }
+
         /// <summary>The debug selector's route to the level against the computer, then the script.</summary>
         static string Level(string level, string script) => "wait 20\nclick m_screenStartTemp/ButtonCup\nwait 1\nclick " + level
             + "\nclick ButtonWindowDialog_Start\nwait 1\nclick ButtonWindowDialog_OfflineMPConfirm\nwait 9\n" + script;
@@ -51,7 +75,8 @@ namespace Game.Tests
         /// point the player had scored. W02_L03: the shot at 44.5 degrees takes the yellow bomb in the bottom-right corner, whose blast
         /// takes the bottom row and right column (16 points). W01_L08: the shot at 75 degrees hits the cycle, red on the board at the
         /// turn's start, yellow at the hit: it takes the yellow column above it (4 yellow points). W03_L10 (all six items): the
-        /// computer takes hourglasses, each an arrow more in its turn, and its AI (Swap's, Volcano Shuffle's) weighs the cycles and colourless targets without failing.
+        /// player's shot at 102 degrees takes an hourglass, and a tap shoots the arrow more in the same turn; the computer takes
+        /// hourglasses, each an arrow more in its turn, and its AI (Swap's, Volcano Shuffle's) weighs the cycles and colourless targets without failing.
         /// </summary>
         [Fact]
         public void TheItemsOfTheTargetsTakenWorkAJellyAHeartABombACycleAndHourglasses()
@@ -68,6 +93,12 @@ namespace Game.Tests
 
                 run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W01_L08", "touch 360 498\nwait 0.2\ndrag 446 486\n" + shoot + "wait 10\n"), "--debug");
                 Assert.Matches("turn 1 over, Archer\\d+ 4, Boss01_Paco 0, board BRYYBRY/YoRRB\\.RBB/BRBR\\.YR/RBRRR\\.RBB/RBBYR\\.BYR\\n", run.Log);
+
+                run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W03_L10", "touch 360 498\nwait 0.2\ndrag 291 491\n" + shoot + "wait 4\ntouch 360 700\nwait 0.1\nrelease\nwait 10\n"), "--debug");
+                string turn1 = run.Log.Substring(run.Log.IndexOf("ManagerGame: match begins"));
+                turn1 = turn1.Substring(0, turn1.IndexOf("ManagerGame: turn 1 over"));
+                Assert.Single(Regex.Matches(turn1, "Player Entering On State: WaitForNextShoot"));
+                Assert.Equal(2, Regex.Matches(turn1, "Player Entering On State: Shooting").Count);
 
                 run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W03_L10", "touch 360 700\nwait 0.1\nrelease\nwait 30\n"), "--debug --seed 1");
                 string turn2 = run.Log.Substring(run.Log.IndexOf("ManagerGame: turn 1 over"));

@@ -71,13 +71,7 @@ namespace Game.Tests
             {
                 // A player who has won every stage up to L029, as the game reports a finished match: each stage done
                 // unlocks its card (*F1 ... *M4) with its copies.
-                string data = GameRun.NewDataFolder();
-                GameRun.Run(server, data, "wait 15\n");
-                PlayerLogin login = GameRun.PastTutorial(data);
-                const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
-                for (int n = 1, rid = 1; n <= 29; n++)
-                    for (int win = 0; win < 3; win++, rid++)
-                        server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
+                string data = GameRun.PlayerWithStages(server, 29);
                 string log = "";
                 for (int k = 1; k <= 4; k++)
                 {

@@ -16,23 +16,6 @@ namespace Game.Tests
         const string Menu = "wait 15\n";
         const string Selector = "click m_screenStartTemp/ButtonCup\nwait 1\nclick W01_L01\nclick ButtonWindowDialog_Start\nwait 1\n";
 
-        /// <summary>
-        /// A player past the tutorial who has won the stages L001 to L(last), as the game reports a finished match
-        /// (MEND, three wins each); the tutorial step is put past the last one in his save and Google Play signed out
-        /// so that the cloud copy is not read back.
-        /// </summary>
-        static string PlayerWithStages(ServerProcess server, int last)
-        {
-            string data = GameRun.NewDataFolder();
-            GameRun.Run(server, data, Menu);
-            PlayerLogin login = GameRun.PastTutorial(data);
-            const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
-            for (int n = 1, rid = 1; n <= last; n++)
-                for (int win = 0; win < 3; win++, rid++)
-                    server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
-            return data;
-        }
-
         /// <summary>A run of the start: the menu, the first-purchase offer closed, then the script.</summary>
         static (string Output, string Log) Play(ServerProcess server, string data, string script, string args = "")
         {
@@ -45,7 +28,7 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 // L001-L005 won: the carousel centres on Paco's Regular stage L006, played against Paco (Burn Color, 25 energy).
-                var run = Play(server, PlayerWithStages(server, 5), "click 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                var run = Play(server, GameRun.PlayerWithStages(server, 5), "click 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L006", run.Log);
                 Assert.Contains("ManagerGame: match begins", run.Log);
                 Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"25\"\n  \"25\"\n  \"25\"", run.Output);
@@ -57,7 +40,7 @@ namespace Game.Tests
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = Play(server, PlayerWithStages(server, 6), "click 002_Group_Paco_L007/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                var run = Play(server, GameRun.PlayerWithStages(server, 6), "click 002_Group_Paco_L007/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L007", run.Log);
                 Assert.Contains("ManagerGame: match begins", run.Log);
                 // the opponent's energy is the server's (that of a player of about this level), not a boss's
@@ -77,7 +60,7 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 const string match = "click 002_Group_Paco_L007/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow\n";
-                string data = PlayerWithStages(server, 6);
+                string data = GameRun.PlayerWithStages(server, 6);
                 var run = Play(server, data, match + string.Concat(Enumerable.Repeat("click ButtonChat\nwait 0.2\nclick m_grid/WellPlayed\nwait 4.5\nshow\n", 8)), "--seed 6");
                 Assert.Contains("Computer Chat Persona: Chatter", run.Log);
                 string[] shows = run.Output.Split("clicked ");
@@ -96,7 +79,7 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 // L007 done unlocks the challenge L008 (Paco's boss stage): the list's go button plays it against Paco.
-                var run = Play(server, PlayerWithStages(server, 7), "click ButtonEventList\nwait 3\nshow\nclick m_buttonGo\nwait 2\nshow\nwait 10\nshow");
+                var run = Play(server, GameRun.PlayerWithStages(server, 7), "click ButtonEventList\nwait 3\nshow\nclick m_buttonGo\nwait 2\nshow\nwait 10\nshow");
                 Assert.Contains("<m_buttonGo>\n  \"Group_Paco\"\n  \"Stage_L008\"", run.Output);
                 // the versus: the server's opponent is the boss, then the HUD: Paco's energy
                 Assert.Contains("\"Waiting for the other player...\"", run.Output);
@@ -112,7 +95,7 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 // The online mode plays the Ranked stage, which L014 unlocks.
-                string data = PlayerWithStages(server, 14);
+                string data = GameRun.PlayerWithStages(server, 14);
                 string[] modes = { "OfflineSPConfirm", "OfflineMPConfirm", "OnlineConfirm" };
                 string[] expected = { "Singleplayer match on stage none", "Multiplayer match on stage L001", "OnlineMultiplayer match on stage L031" };
                 for (int i = 0; i < modes.Length; i++)
