@@ -945,6 +945,12 @@ public class ManagerGame : MonoBehaviour
             }
             return;
         }
+        if (type != PowerType.None)
+        {
+            // The powers are shared: the computer's AI leaves the taps it chose in each power it weighed, which would
+            // take the place of the player's own.
+            GetPower(type).ResetAction();
+        }
         ((ControlPlayerHuman)m_singlePlayer).ActivatePowerMode(type);
         if (type != PowerType.None)
         {

@@ -15,8 +15,9 @@ using Common.Cryptography;
 ///   --debug        or GAME_DEBUG=1: a development build (Debug.isDebugBuild), which shows the debug screens.
 ///   --editor DIR   or GAME_EDITOR_PATH: the editor's project folder; the Base scene then carries the editor
 ///                  tools (DebugScenes) and Application.dataPath is DIR/Assets, as in the editor.
-///   --seed N       the seed of UnityEngine.Random: the game's first draws (e.g. the computer's chat persona) repeat
-///                  from run to run; later ones also follow the timing of network answers.
+///   --seed N       the seed of UnityEngine.Random and of the computer's AI: the game's first draws (e.g. the
+///                  computer's chat persona, whether it weighs its powers) repeat from run to run; later ones also
+///                  follow the timing of network answers.
 /// </summary>
 public static class GameStart
 {
@@ -36,7 +37,12 @@ public static class GameStart
 			if (args[i] == "--master") master = args[++i];
 			else if (args[i] == "--data") data = args[++i];
 			else if (args[i] == "--editor") DebugScenes.m_editorPath = args[++i];
-			else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
+			else if (args[i] == "--seed")
+			{
+				int seed = int.Parse(args[++i]);
+				UnityEngine.Random.InitState(seed);
+				ComputerAI.m_randControlPlayerComputer = new Troschuetz.Random.StandardGenerator(seed);
+			}
 		}
 		Configure(master, data);
 		GameScenes.Register();
