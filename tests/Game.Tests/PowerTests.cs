@@ -84,7 +84,7 @@ namespace Game.Tests
                     string uses = k == 1 ? Use("01_Ice", 0) + Use("01_Fire", -1) + Use("01_Magic", 2)
                         : Use("0" + k + "_Magic", 0, k == 2 ? "360 640;500 640" : k == 3 ? "360 400" : "360 640") + Use("0" + k + "_Ice", -1) + Use("0" + k + "_Fire", -1);
                     var run = GameRun.Run(server, data, "wait 15\nclick ButtonOk\nwait 1\n" + equip + QuickMatch.Substring(8) + uses, k == 3 ? "--debug --seed 10" : "--debug");
-                    log += run.Log; System.IO.File.WriteAllText("/tmp/pw-" + k + ".log", run.Log); System.IO.File.WriteAllText("/tmp/pw-" + k + ".out", run.Output);
+                    log += run.Log;
                     if (k == 1)
                     {
                         // Flip Board's two turns of cooldown: a turn later the card waits one more.
