@@ -77,13 +77,14 @@ namespace Game.Tests
                 {
                     // The deck's k-th card of each element is put in its slot (the selector stays on the k-th card
                     // when another element's slot is picked), then a quick match; the selector opens on the magic
-                    // card (the middle one for k = 1), and each card is used on a turn of its own. The third match's seed gives the
-                    // computer Freeze Chain too: its AI weighs the card, choosing a chain, on the turn before the player's use.
+                    // card (the middle one for k = 1), and each card is used on a turn of its own. The matches are seeded, so that the
+                    // computer's cards repeat (at random one may hide what a card did, e.g. Blizzard's snow a recolouring); in
+                    // the third it carries Freeze Chain too, which its AI weighs, choosing a chain, on the turn before the player's use.
                     string equip = "click ButtonCards\nwait 1\ntouch 360 640\ndrag " + (360 - 125 * k) + " 640\nrelease\nwait 1\nclick 0" + k + "_Fire/ButtonSelf\nwait 3\n"
                         + "click ButtonSlotPressedIce\nwait 1\nclick 0" + k + "_Ice/ButtonSelf\nwait 3\nclick ButtonSlotPressedMagic\nwait 1\nclick 0" + k + "_Magic/ButtonSelf\nwait 2\nclick ButtonConfirm\nwait 2\n";
                     string uses = k == 1 ? Use("01_Ice", 0) + Use("01_Fire", -1) + Use("01_Magic", 2)
                         : Use("0" + k + "_Magic", 0, k == 2 ? "360 640;500 640" : k == 3 ? "360 400" : "360 640") + Use("0" + k + "_Ice", -1) + Use("0" + k + "_Fire", -1);
-                    var run = GameRun.Run(server, data, "wait 15\nclick ButtonOk\nwait 1\n" + equip + QuickMatch.Substring(8) + uses, k == 3 ? "--debug --seed 10" : "--debug");
+                    var run = GameRun.Run(server, data, "wait 15\nclick ButtonOk\nwait 1\n" + equip + QuickMatch.Substring(8) + uses, "--debug --seed 10");
                     log += run.Log;
                     if (k == 1)
                     {
