@@ -132,20 +132,27 @@ namespace Game.Tests
         /// <summary>
         /// Puts the player of this data folder past the tutorial, as its save keeps him: the save's tutorial step is put
         /// past the last step through the game's own PlayerProfile, and the device is signed out of Google Play so
-        /// that the cloud copy of the save made during the tutorial is not read back. Gives the player's login (and no more
-        /// with pastTutorial false).
+        /// that the cloud copy of the save made during the tutorial is not read back. Gives the player's login.
         /// </summary>
-        public static PlayerLogin PastTutorial(string dataFolder, bool pastTutorial = true)
+        public static PlayerLogin PastTutorial(string dataFolder)
         {
             lock (typeof(PlayerProfile))
             {
-                UnityEngine.Application.SetPersistentDataPath(dataFolder);
-                PlayerLogin login = PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
-                if (!pastTutorial) return login;
+                PlayerLogin login = Login(dataFolder);
                 login.tutorialStep = (int)TutorialStep.PVP + 1;
                 PlayerProfile.SaveToPlayerPrefs(login, "PL", true);
                 Prime31.PlayGameServices.signOut();
                 return login;
+            }
+        }
+
+        /// <summary>The login the save of this data folder keeps, read through the game's own PlayerProfile.</summary>
+        public static PlayerLogin Login(string dataFolder)
+        {
+            lock (typeof(PlayerProfile))
+            {
+                UnityEngine.Application.SetPersistentDataPath(dataFolder);
+                return PlayerProfile.LoadFromPlayerPrefs<PlayerLogin>("PL", true);
             }
         }
 
@@ -157,7 +164,7 @@ namespace Game.Tests
         {
             string data = NewDataFolder();
             Run(server, data, "wait 15\n");
-            PlayerLogin login = PastTutorial(data, pastTutorial);
+            PlayerLogin login = pastTutorial ? PastTutorial(data) : Login(data);
             const string won = "{{\"stage\":\"L0{0:D2}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
             for (int n = 1, rid = 1; n <= last; n++)
                 for (int win = 0; win < 3; win++, rid++)

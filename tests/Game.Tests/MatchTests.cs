@@ -67,6 +67,13 @@ namespace Game.Tests
         static string Level(string level, string script) => "wait 20\nclick m_screenStartTemp/ButtonCup\nwait 1\nclick " + level
             + "\nclick ButtonWindowDialog_Start\nwait 1\nclick ButtonWindowDialog_OfflineMPConfirm\nwait 9\n" + script;
 
+        /// <summary>The part of the log from the first line starting with from to the next with to.</summary>
+        static string Between(string log, string from, string to)
+        {
+            string part = log.Substring(log.IndexOf(from));
+            return part.Substring(0, part.IndexOf(to));
+        }
+
         /// <summary>
         /// Items on the board from the start (the debug selector's levels, boards of ControlTarget's fixed seed, the computer's powers
         /// of the seed 1 where it plays; a drag turns the aim from straight up, the tap then shoots). W02_L09 (bomb, heart, jelly): the
@@ -95,14 +102,12 @@ namespace Game.Tests
                 Assert.Matches("turn 1 over, Archer\\d+ 4, Boss01_Paco 0, board BRYYBRY/YoRRB\\.RBB/BRBR\\.YR/RBRRR\\.RBB/RBBYR\\.BYR\\n", run.Log);
 
                 run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W03_L10", "touch 360 498\nwait 0.2\ndrag 291 491\n" + shoot + "wait 4\ntouch 360 700\nwait 0.1\nrelease\nwait 10\n"), "--debug");
-                string turn1 = run.Log.Substring(run.Log.IndexOf("ManagerGame: match begins"));
-                turn1 = turn1.Substring(0, turn1.IndexOf("ManagerGame: turn 1 over"));
+                string turn1 = Between(run.Log, "ManagerGame: match begins", "ManagerGame: turn 1 over");
                 Assert.Single(Regex.Matches(turn1, "Player Entering On State: WaitForNextShoot"));
                 Assert.Equal(2, Regex.Matches(turn1, "Player Entering On State: Shooting").Count);
 
                 run = GameRun.Run(server, GameRun.NewDataFolder(), Level("W03_L10", "touch 360 700\nwait 0.1\nrelease\nwait 30\n"), "--debug --seed 1");
-                string turn2 = run.Log.Substring(run.Log.IndexOf("ManagerGame: turn 1 over"));
-                turn2 = turn2.Substring(0, turn2.IndexOf("ManagerGame: turn 2 over"));
+                string turn2 = Between(run.Log, "ManagerGame: turn 1 over", "ManagerGame: turn 2 over");
                 Assert.Equal(2, Regex.Matches(turn2, "Player Entering On State: WaitForNextShoot").Count);
                 Assert.Equal(3, Regex.Matches(turn2, "Player Entering On State: Shooting").Count);
                 Assert.DoesNotContain("PlayerScore.EndCombo", run.Log);

@@ -95,7 +95,7 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess("--vars \"" + vars + "\""))
             {
                 string data = PlayerPastTutorial(server);
-                PlayerLogin login = GameRun.PastTutorial(data);
+                PlayerLogin login = GameRun.Login(data);
                 const string won = "{{\"stage\":\"L00{0}\",\"isWinner\":true,\"earnedStars\":3,\"starColors\":[0,1,2]}}";
                 for (int n = 1; n <= 5; n++) server.Send(n + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
                 string tap = "touch 300 700\nwait 0.1\nrelease\nwait 2\ntouch 420 700\nwait 0.1\nrelease\nwait 2\n", forfeit = "click ButtonChat\nwait 1\nclick m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 4\n";
