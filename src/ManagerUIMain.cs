@@ -109,7 +109,7 @@ public class ManagerUIMain : MonoBehaviour
 	public Material m_itemCollectionDisableMat;
 
 	[HideInInspector]
-	public UIState m_uiState = UIState.MainMenu;
+	public UIState m_uiState = UIState.Null;
 	/// <summary>
 	/// The state GetPacks was opened from; the pack opening returns there.
 	/// </summary>
@@ -160,8 +160,22 @@ public class ManagerUIMain : MonoBehaviour
 		}
 		if (m_stateStack.Count == 0)
 		{
-			EnterState(GetMenuState());
+			EnterMenuOnceLoaded();
 		}
+	}
+
+	/// <summary>
+	/// The menu's screens read the player's data: until it has arrived the loading overlay shows instead.
+	/// </summary>
+	private void EnterMenuOnceLoaded()
+	{
+		if (!ManagerNetwork.m_isPlayerDataLoaded)
+		{
+			SetupLoadingOverlay(LoadingMessageType.Loading);
+			return;
+		}
+		HideLoadingOverlay();
+		EnterState(GetMenuState());
 	}
 
 	/// <summary>
@@ -190,6 +204,10 @@ public class ManagerUIMain : MonoBehaviour
 
 	private void Update()
 	{
+		if (m_stateStack.Count == 0)
+		{
+			EnterMenuOnceLoaded();
+		}
 		UpdateBackKey();
 
 		// While the server's first-purchase offer runs, the full menu shows it once, when nothing else is open.

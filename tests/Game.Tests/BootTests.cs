@@ -14,6 +14,7 @@ namespace Game.Tests
                 Assert.Contains("Player data loaded", run.Log);
                 Assert.Contains("<ButtonSettings>", run.Output);
                 Assert.Contains("\"30\"", run.Output);
+                Assert.DoesNotContain("Exception", run.Log);
             }
         }
     }
