@@ -104,6 +104,8 @@ public static class ShopScenes
 
 		// The event carousel's page dots (their scroll bar's widgets lie below the placeholders' reach).
 		main.m_screenStartEventSelector.m_dots = Child<UIPageDotsScrollBar>(main.m_screenStartEventSelector, "m_dots");
+		main.m_screenStartEventSelector.m_noEventsLabel = Child<UILabel>(main.m_screenStartEventSelector, "m_noEventsLabel");
+		main.m_screenStartEventSelector.m_noEventsLabel.gameObject.AddComponent<UILocalize>().key = "Events_NoEvents";
 		// The event carousel's and the event list's entries are prefabs, not entries of the screens.
 		main.m_screenStartEventSelector.m_prefab = Resources.Load<GameObject>("Start/EventStartElement").GetComponent<UIEventStartElement>();
 		Set(main.m_screenEvents, "m_prefab", Resources.Load<GameObject>("Start/EventItem").GetComponent<UIEventItem>());

@@ -13,6 +13,7 @@ public static class Localization
     static string[] s_languages;
     static Dictionary<string, string[]> s_table;
     static int s_column;
+    static HashSet<string> s_missing = new HashSet<string>();
 
     static void Load()
     {
@@ -73,12 +74,17 @@ public static class Localization
         }
     }
 
-    /// <summary>The text of key in the current language; the first language's when that cell is empty; the key when missing.</summary>
+    /// <summary>The text of key in the current language; the first language's when that cell is empty; the key when missing
+    /// (with a warning, once a key).</summary>
     public static string Get(string key)
     {
         Load();
         string[] values;
-        if (key == null || !s_table.TryGetValue(key, out values)) return key;
+        if (key == null || !s_table.TryGetValue(key, out values))
+        {
+            if (key != null && s_missing.Add(key)) Debug.LogWarning("Localization key not found: " + key);
+            return key;
+        }
         if (s_column < values.Length && values[s_column].Length > 0) return values[s_column];
         return values.Length > 0 && values[0].Length > 0 ? values[0] : key;
     }

@@ -15,6 +15,7 @@ namespace Game.Tests
                 Assert.Contains("<ButtonSettings>", run.Output);
                 Assert.Contains("\"30\"", run.Output);
                 Assert.DoesNotContain("Exception", run.Log);
+                Assert.DoesNotContain("Localization key not found", run.Log);
             }
         }
     }

@@ -228,6 +228,7 @@ namespace Game.Tests
                 Assert.Contains("\"Paws\"\n  \"1/4\"", shows[3]);
                 Assert.Contains("figurine_unlocked {item_id=Paws", run.Log);
                 Assert.Contains("button 000_firstItem/ButtonExchange is disabled", run.Output);
+                Assert.DoesNotContain("Localization key not found", run.Log);
             }
         }
 

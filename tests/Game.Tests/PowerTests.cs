@@ -155,7 +155,7 @@ namespace Game.Tests
                 shows = run.Output.Split("clicked ");
                 Assert.Contains("\"You\"\n  \"Paws\"", shows[1]);
                 Assert.Contains("ManagerGame: left the match", run.Log);
-                Assert.Contains("\"Group_Training\"", shows[2]);
+                Assert.Contains("\"Training\"", shows[2]);
             }
         }
 

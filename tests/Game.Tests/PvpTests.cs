@@ -111,6 +111,7 @@ namespace Game.Tests
                     // the end screen's tap goes on to the level up both have earned
                     var closed = Both(a, b, "wait 10\nclick m_screenEndGame/ButtonCloseClick\nwait 3\nshow");
                     foreach (string s in new[] { closed.A, closed.B }) Assert.Contains("\"Level up! You have 2 energy points to spend.\"", s);
+                    foreach (LiveGame g in new[] { a, b }) Assert.DoesNotContain("Localization key not found", g.Log);
                 }
                 string list = GameRun.Run(server, players.A, Menu + PvpList + "show").Output;
                 Assert.Contains("\"1 Wins / 0 Draws / 0 Losses\"", list);

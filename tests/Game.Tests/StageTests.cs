@@ -30,6 +30,7 @@ namespace Game.Tests
                 // L001-L005 won: the carousel centres on Paco's Regular stage L006, played against Paco (Burn Color, 25 energy).
                 var run = Play(server, GameRun.PlayerWithStages(server, 5), "click 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L006", run.Log);
+                Assert.DoesNotContain("Localization key not found", run.Log);
                 Assert.Contains("ManagerGame: match begins", run.Log);
                 Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"25\"\n  \"25\"\n  \"25\"", run.Output);
             }
@@ -80,7 +81,8 @@ namespace Game.Tests
             {
                 // L007 done unlocks the challenge L008 (Paco's boss stage): the list's go button plays it against Paco.
                 var run = Play(server, GameRun.PlayerWithStages(server, 7), "click ButtonEventList\nwait 3\nshow\nclick m_buttonGo\nwait 2\nshow\nwait 10\nshow");
-                Assert.Contains("<m_buttonGo>\n  \"Group_Paco\"\n  \"Stage_L008\"", run.Output);
+                Assert.Contains("<m_buttonGo>\n  \"Paco\"\n  \"Paco Event\"", run.Output);
+                Assert.DoesNotContain("Localization key not found", run.Log);
                 // the versus: the server's opponent is the boss, then the HUD: Paco's energy
                 Assert.Contains("\"Waiting for the other player...\"", run.Output);
                 Assert.Contains("\"Paco\"", run.Output);
