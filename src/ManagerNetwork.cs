@@ -219,6 +219,8 @@ public class ManagerNetwork : MonoBehaviour
     private float m_stateTimer = 0f;
     private float m_retryTimer = 0f;
     private bool m_signInPending = false;
+    /// <summary>Set when the cloud save brought another player's login after the sign-in had begun.</summary>
+    private bool m_signInAgain = false;
     private bool m_rankingsPending = false;
     private float m_rankingsRetryTimer = 0f;
     private bool m_checkingFriends = false;
@@ -257,7 +259,12 @@ public class ManagerNetwork : MonoBehaviour
     {
         m_state = NetState.LoadingSave;
         m_stateTimer = 0f;
-        PlayerProfile.LoadGame((bool success, bool hasLoggedIn) => { m_saveLoaded = true; });
+        PlayerProfile.LoadGame((bool success, bool hasLoggedIn) =>
+        {
+            m_saveLoaded = true;
+            // The cloud save (Google Play) holds another player's login: sign in again with it and reload his data.
+            if (success && hasLoggedIn && m_state != NetState.LoadingSave) m_signInAgain = true;
+        });
     }
 
     void Update()
@@ -282,6 +289,13 @@ public class ManagerNetwork : MonoBehaviour
                 if (!m_signInPending && m_retryTimer <= 0f) SignIn();
                 break;
             case NetState.Ready:
+                if (m_signInAgain && !m_signInPending)
+                {
+                    Console.Log("Signed in to another player's save: signing in again");
+                    m_isPlayerDataLoaded = false;
+                    m_state = NetState.SigningIn;
+                    break;
+                }
                 if ((!m_clientPlayerProfile.IsInitialized() || !m_clientMatchmaking.IsInitialized()) && m_retryTimer <= 0f) StartClients();
                 break;
         }
@@ -336,6 +350,7 @@ public class ManagerNetwork : MonoBehaviour
     {
         PlayerLogin login = PlayerProfile.gameData.login;
         m_signInPending = true;
+        m_signInAgain = false;
         if (!login.IsValid())
         {
             CreateAccount();

@@ -61,7 +61,7 @@ public static class PlayerProfile
                 // and login is null.
                 PlayerLogin login = StringToObject<PlayerLogin>(data[0], data[1], "<Utils.MiniJSON>" + saveName, saveName + "<System.Collections.Generic>", true);
                 // True when the cloud login differs from the local one.
-                bool hasLoggedIn = !gameData.login.IsEqual(login);
+                bool hasLoggedIn = login != null && !gameData.login.IsEqual(login);
                 if (login != null && ApplySaveGame(login))
                 {
                     // Writes the cloud data locally only, without saving it back to the cloud.

@@ -68,7 +68,7 @@ namespace Game.Tests
 
         public LiveGame(ServerProcess server, string dataFolder)
         {
-            m_game = GameRun.Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\"");
+            m_game = GameRun.Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\"", Path.Combine(dataFolder, "GooglePlayGames"));
             m_game.OutputDataReceived += (s, e) => { lock (m_output) { m_output.Append(e.Data).Append('\n'); Monitor.PulseAll(m_output); } };
             m_game.ErrorDataReceived += (s, e) => { lock (m_log) m_log.AppendLine(e.Data); };
             m_game.BeginOutputReadLine();
@@ -172,7 +172,8 @@ namespace Game.Tests
             return data;
         }
 
-        public static Process Start(string dll, string args)
+        /// <summary>Starts the dll; cloud is the game's Google Play cloud folder (GAME_GOOGLE_PLAY_CLOUD).</summary>
+        public static Process Start(string dll, string args, string cloud = null)
         {
             ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, dll) + "\" " + args)
             {
@@ -182,13 +183,15 @@ namespace Game.Tests
                 UseShellExecute = false,
             };
             info.Environment["GAME_SPEED"] = "5";
+            if (cloud != null) info.Environment["GAME_GOOGLE_PLAY_CLOUD"] = cloud;
             return Process.Start(info);
         }
 
-        /// <summary>Runs the start against the server with the player's data folder, the script's commands and other settings (args); gives what the console printed and the log.</summary>
-        public static (string Output, string Log) Run(ServerProcess server, string dataFolder, string script, string args = "")
+        /// <summary>Runs the start against the server with the player's data folder, the script's commands and other settings (args); gives what the console printed and the log.
+        /// The device's Google Play cloud is a folder of its data folder (an account of its own) unless cloud names another.</summary>
+        public static (string Output, string Log) Run(ServerProcess server, string dataFolder, string script, string args = "", string cloud = null)
         {
-            using (Process game = Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\" " + args))
+            using (Process game = Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\" " + args, cloud ?? Path.Combine(dataFolder, "GooglePlayGames")))
             {
                 StringBuilder log = new StringBuilder();
                 game.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };

@@ -124,11 +124,14 @@ namespace Game.Tests
                 Assert.Contains("\"Connect\"\n  <m_button>\n  <m_button>\n  <m_button>\n  <m_button>\n  \"Connect\"", shows[2]);
                 Assert.Contains("\"Connect\"\n  <m_button>\n  <m_button>\n  <m_button>\n  <m_button>\n  \"Disconnect\"", shows[3]);
                 Assert.Contains("GPS_saveSnapshotSucceededEvent", run.Log);
-                string device = GameRun.NewDataFolder();
-                CopyFolder(Path.Combine(data, "GooglePlayGames"), Path.Combine(device, "GooglePlayGames"));
-                var other = GameRun.Run(server, device, Settings + "show");
+                string device = GameRun.NewDataFolder(), cloud = Path.Combine(data, "GooglePlayGames"), third = GameRun.NewDataFolder();
+                var other = GameRun.Run(server, device, Settings + "show", cloud: cloud);
                 Assert.Contains("GPS_loadSnapshotSucceededEvent", other.Log);
                 Assert.Equal(PlayerId(run.Output), PlayerId(other.Output));
+                GameRun.Run(server, third, Settings + "click ButtonGooglePlayClick");
+                var own = GameRun.Run(server, third, Settings + "click ButtonGooglePlayClick\nwait 2\nshow", cloud: cloud);
+                Assert.Contains(System.Text.RegularExpressions.Regex.Match(run.Log, "Player data loaded: .+").Value, own.Log);
+                Assert.Equal(PlayerId(run.Output), PlayerId(own.Output));
             }
         }
 
@@ -270,12 +273,6 @@ namespace Game.Tests
         {
             int at = output.LastIndexOf("\"PID:");
             return output.Substring(at, output.IndexOf(' ', at) - at);
-        }
-
-        static void CopyFolder(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
         }
     }
 }

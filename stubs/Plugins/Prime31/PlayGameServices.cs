@@ -1,4 +1,6 @@
-// Stand-in for Prime31's PlayGameServices: sign-in to a local stand-in player and snapshots kept in files under persistentDataPath.
+// Stand-in for Prime31's PlayGameServices: sign-in to a local stand-in player; its snapshots are kept in files of one cloud folder that
+// every device of this machine shares (GAME_GOOGLE_PLAY_CLOUD, default GooglePlayGamesCloud in the temp folder).
+using System;
 using System.IO;
 using UnityEngine;
 
@@ -9,8 +11,11 @@ namespace Prime31
         private const string m_playerId = "g01000000000000000001";
         private static bool m_signedIn;
 
-        /// <summary>The folder of the snapshots; it also holds the "account" file while the player stays signed in on this device.</summary>
+        /// <summary>This device's folder: it holds the "account" file while the player stays signed in on this device.</summary>
         private static string Folder { get { return Path.Combine(Application.persistentDataPath, "GooglePlayGames"); } }
+
+        /// <summary>The account's cloud: the folder of the snapshots, shared by the devices signed in to it.</summary>
+        private static string Cloud { get { return Environment.GetEnvironmentVariable("GAME_GOOGLE_PLAY_CLOUD") ?? Path.Combine(Path.GetTempPath(), "GooglePlayGamesCloud"); } }
 
         /// <summary>Interactive sign-in: the stand-in player signs in (answer in the next frame).</summary>
         public static void authenticate()
@@ -48,24 +53,25 @@ namespace Prime31
         {
             StandInCallbacks.Later(() =>
             {
-                string file = Path.Combine(Folder, name + ".snapshot");
+                string file = Path.Combine(Cloud, name + ".snapshot");
                 if (!m_signedIn) { GPGManager.LoadSnapshotFailed("SIGN_IN_REQUIRED"); }
                 else if (!File.Exists(file)) { GPGManager.LoadSnapshotFailed("Snapshot " + name + " not found"); }
                 else { GPGManager.LoadSnapshotSucceeded(new GPGSnapshot { snapshotData = File.ReadAllBytes(file) }); }
             });
         }
 
-        /// <summary>Writes the named snapshot's file (one device, so no conflict to resolve; answer in the next frame).</summary>
+        /// <summary>Writes the named snapshot's file (the last write wins, so no conflict to resolve; answer in the next frame).</summary>
         public static void saveSnapshot(string name, bool createIfMissing, byte[] data, string description, GPGSnapshotConflictPolicy conflictPolicy, long playedTime, long progressValue)
         {
             byte[] copy = (byte[])data.Clone();
             StandInCallbacks.Later(() =>
             {
-                string file = Path.Combine(Folder, name + ".snapshot");
+                string file = Path.Combine(Cloud, name + ".snapshot");
                 if (!m_signedIn) { GPGManager.SaveSnapshotFailed("SIGN_IN_REQUIRED"); }
                 else if (!createIfMissing && !File.Exists(file)) { GPGManager.SaveSnapshotFailed("Snapshot " + name + " not found"); }
                 else
                 {
+                    Directory.CreateDirectory(Cloud);
                     File.WriteAllBytes(file, copy);
                     GPGManager.SaveSnapshotSucceeded();
                 }
