@@ -412,6 +412,9 @@ public class ManagerNetwork : MonoBehaviour
         // Signed in: the player polls for PvP as available (ManagerPVP starts UNAVAILABLE).
         m_managerPVP.ResumePVP();
         Console.Log("Player data loaded: " + data.info.gameName + " (" + data.login.id + ")");
+        // The server's game vars name a newer version of the game: the player is asked to download it.
+        if (data.gameVars.AskForDownloadNewVersion() && ManagerUIMain.instance != null)
+            ManagerUIMain.instance.ShowDialogGeneric(DialogType.Information, string.Empty, Localization.Get("NewVersionDialog_Msg"));
     }
 
     /// <summary>Loads the rankings again (the player, his PvP friends and his Facebook friends).</summary>

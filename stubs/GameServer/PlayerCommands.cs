@@ -23,7 +23,6 @@ namespace GameServer
         /// <summary>NEWACCOUNT|version|deviceId: a new player with the starting data; answers his PlayerLogin.</summary>
         private string NewAccount(Request r)
         {
-            CheckVersion(r.f[0]);
             GameVars v = Catalogue.Vars;
             Player p = new Player { m_id = UniqueId("P", 10, m_players), m_passcode = RandomText(m_idChars, 20) };
             p.m_info.token = UniqueId("T", 24, m_byToken);
@@ -47,7 +46,6 @@ namespace GameServer
         /// <summary>SIGNIN|version|id|pass: the whole player data.</summary>
         private string SignIn(Request r)
         {
-            CheckVersion(r.f[0]);
             Player p = Auth(r.f[1], r.f[2]);
             return Json(new
             {
@@ -355,14 +353,6 @@ namespace GameServer
             Player p;
             if (!m_players.TryGetValue(id, out p) || p.m_passcode != passcode) throw new ServerError("E02");
             return p;
-        }
-
-        /// <summary>"E08" for a game version older than the latest.</summary>
-        private static void CheckVersion(string version)
-        {
-            double given, latest = double.Parse(Catalogue.Vars.latestGameVersion, CultureInfo.InvariantCulture);
-            if (!double.TryParse(version, NumberStyles.Float, CultureInfo.InvariantCulture, out given)) throw new ServerError("E01");
-            if (given < latest) throw new ServerError("E08");
         }
 
         /// <summary>The items of a list field "a,b,c" (empty field: none).</summary>

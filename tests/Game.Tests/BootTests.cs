@@ -14,7 +14,13 @@ namespace Game.Tests
                 Assert.Contains("Player data loaded", run.Log);
                 Assert.Contains("<ButtonSettings>", run.Output);
                 Assert.Contains("\"30\"", run.Output);
+                Assert.DoesNotContain("A new version of the game", run.Output);
             }
+            // A server whose game vars name a newer version (latestGameVersion): the player is asked to download it.
+            string vars = System.IO.Path.Combine(GameRun.NewDataFolder(), "vars.json");
+            System.IO.File.WriteAllText(vars, "{\"latestGameVersion\":\"1.6\"}");
+            using (ServerProcess newer = new ServerProcess("--vars \"" + vars + "\""))
+                Assert.Contains("\"A new version of the game is available.", GameRun.Run(newer, GameRun.NewDataFolder(), "wait 20\nshow").Output);
         }
     }
 }
