@@ -283,7 +283,7 @@ public class ManagerGame : MonoBehaviour
     {
         int serial = m_matchSerial;
         int world = stage != null ? stage.m_world : MapLoader.GetWorldNumber();
-        int level = stage != null ? stage.m_level : 0;
+        int level = stage != null ? stage.m_level : MapLoader.GetLevelNumber();
         if (ManagerScenes.instance != null)
         {
             ManagerScenes.instance.LoadGameLevel(world, level, ok =>

@@ -134,6 +134,14 @@ public static class MapLoader
     }
 
     /// <summary>
+    /// Number (from 1) of the selected level (a match with no stage, the debug level selector's, plays it).
+    /// </summary>
+    public static int GetLevelNumber()
+    {
+        return m_level;
+    }
+
+    /// <summary>
     /// Builds the selected level's board for a new match and leaves it ready to fall in: the
     /// previous board is removed; the level's items and board mode are set; one target (a copy of
     /// targetPrefab) per cell is made under the board's pivot, started, given its TargetPlaceGame

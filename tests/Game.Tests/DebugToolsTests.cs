@@ -29,13 +29,14 @@ namespace Game.Tests
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartTemp/ButtonCup\nwait 1\nshow\nclick W02_L03\nclick ButtonWindowDialog_Start\nwait 1\nshow", "--debug");
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartTemp/ButtonCup\nwait 1\nshow\nclick W02_L03\nclick ButtonWindowDialog_Start\nwait 1\nshow\nclick ButtonWindowDialog_OfflineSPConfirm\nwait 9", "--debug");
                 Assert.Contains("[UI Root/ManagerUIMain/m_windowDialogLevelSelect/Panel]\n  <ButtonWindowDialog_Start>\n  <ButtonWindowDialog_Cancel>\n  \"W: 01 - L: 01\"\n  <W01_L01>\n", run.Output);
                 MapLoader.LoadLevels(false);
                 int worlds = MapLoader.GetNumWorlds(), levels = MapLoader.GetNumLevels(worlds - 1);
                 Assert.Contains("\"W: " + worlds.ToString("00") + " - L: " + levels.ToString("00") + "\"", run.Output);
                 Assert.Contains("W02_L03 (UILabel)(TempLevelSelector) was pressed.", run.Log);
                 Assert.Contains("[UI Root/ManagerUIMain/m_windowDialogOnline/Panel]\n  <ButtonWindowDialog_OnlineConfirm>\n  <ButtonWindowDialog_OfflineSPConfirm>\n  <ButtonWindowDialog_OfflineMPConfirm>", run.Output);
+                Assert.Contains("MapLoader: built W2 L3 ", run.Log);
             }
         }
 
