@@ -30,6 +30,7 @@ public class RenderViewport : MonoBehaviour {
 	public int framenum;
 	private float lastEvent;
 	private float time;
+	private float startTime;
 
 
 	// capture a RGBA texture from a viewport and a color
@@ -117,8 +118,9 @@ public class RenderViewport : MonoBehaviour {
 
 
 
-		// Negative during the delay; lastEvent starts at 0, so nothing is captured then.
-		time = Time.time-delay;
+		// Counted from Start (the component ticked on), not from the game's start, which left nothing to capture
+		// once the game had run timeCount + delay seconds. Negative during the delay; lastEvent starts at 0, so nothing is captured then.
+		time = Time.time-startTime-delay;
 
 
 
@@ -142,6 +144,7 @@ public class RenderViewport : MonoBehaviour {
 
 	void Start(){
 		framenum = 0;
+		startTime = Time.time;
 		Time.timeScale = timeWindUp;
 	}
 

@@ -99,7 +99,7 @@ public static class DebugScenes
 	/// The editor's tools, with the folders they have in the editor: Application.dataPath is the project's
 	/// Assets folder and the working folder's "./screenshots/" is the project's screenshots folder. The file
 	/// tools sit on a root "EditorTools"; RenderViewport is disabled, as in edit mode, since its play-mode
-	/// Update runs a timed capture that slows the game's clock. The label tools sit on ManagerUIMain, so
+	/// Update runs a timed capture that slows the game's clock (the console's `enable` ticks it on). The label tools sit on ManagerUIMain, so
 	/// that they work on the screens' labels; the collector's type is a label's (a label prefab's).
 	/// </summary>
 	static void BuildEditorTools(ManagerUIMain main)

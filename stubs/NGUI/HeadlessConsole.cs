@@ -11,7 +11,8 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// Reads commands, one a line, and plays them on the running game: wait S, show, click NAME|PATH, touch X Y,
-/// drag X Y, release, key NAME, type NAME TEXT, menu NAME ITEM, quit. The end of input quits.
+/// drag X Y, release, key NAME, type NAME TEXT, menu NAME ITEM, enable NAME COMPONENT, quit. The end of input quits.
+/// The NAME of menu and enable may be a path, and is given in quotes when it has spaces ("UI Root").
 /// </summary>
 public static class HeadlessConsole
 {
@@ -53,7 +54,8 @@ public static class HeadlessConsole
                 else Input.SimulateKey(key);
                 break;
             case "type": output.WriteLine(Type(p.Length > 1 ? p[1] : "", p.Length > 2 ? p[2] : "")); break;
-            case "menu": output.WriteLine(Menu(p.Length > 1 ? p[1] : "", p.Length > 2 ? p[2] : "")); break;
+            case "menu": output.WriteLine(Menu(Named(p)[0], Named(p)[1])); break;
+            case "enable": output.WriteLine(Enable(Named(p)[0], Named(p)[1])); break;
             default: output.WriteLine("unknown command " + cmd); break;
         }
     }
@@ -65,6 +67,16 @@ public static class HeadlessConsole
     }
 
     static string Rest(string[] p, int i) { return i >= p.Length ? "" : string.Join(" ", p, i, p.Length - i); }
+
+    /// <summary>A command's NAME (its first word, or the text in quotes) and the rest of its words.</summary>
+    static string[] Named(string[] p)
+    {
+        string text = Rest(p, 1);
+        int end = text.StartsWith("\"") ? text.IndexOf('"', 1) : -1;
+        if (end > 0) return new[] { text.Substring(1, end - 1), text.Substring(end + 1).Trim() };
+        string[] words = text.Split(new[] { ' ' }, 2);
+        return new[] { words[0], words.Length > 1 ? words[1] : "" };
+    }
 
     /// <summary>The hierarchy path of an object, "Root/Child/Name".</summary>
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
@@ -275,9 +287,23 @@ public static class HeadlessConsole
                 {
                     ContextMenu attr = m.GetCustomAttribute<ContextMenu>();
                     if (attr == null || attr.menuItem != item || m.GetParameters().Length > 0) continue;
-                    m.Invoke(mb, null);
+                    // The item's own exception is reported, not the invocation's wrapper.
+                    m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null);
                     return "ran " + mb.GetType().Name + "." + m.Name + " on " + PathOf(go.transform);
                 }
         return "no menu item '" + item + "' on " + nameOrPath;
+    }
+
+    /// <summary>Enables a component (a Behaviour) of the named object, as the inspector's tick does.</summary>
+    static string Enable(string nameOrPath, string component)
+    {
+        foreach (GameObject go in FindObjects(nameOrPath))
+            foreach (Behaviour b in go.GetComponents<Behaviour>())
+            {
+                if (b.GetType().Name != component) continue;
+                b.enabled = true;
+                return "enabled " + component + " on " + PathOf(go.transform);
+            }
+        return "no component " + component + " on " + nameOrPath;
     }
 }

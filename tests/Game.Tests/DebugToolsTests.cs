@@ -75,7 +75,7 @@ namespace Game.Tests
             }
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), "wait 10\nshow\nmenu EditorTools Fuse Maps\nmenu EditorTools Shift Folder\nmenu EditorTools Capture!", "--editor \"" + project + "\"");
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), "wait 10\nshow\nmenu EditorTools Fuse Maps\nmenu EditorTools Shift Folder\nmenu EditorTools Capture!\nenable EditorTools RenderViewport\nwait 8", "--editor \"" + project + "\"");
                 Assert.DoesNotContain("<ButtonCup>", run.Output);
                 Assert.Contains("ran FuseMaps.Fuse on EditorTools\nran ShiftFramesFromFolder.ShiftFolder on EditorTools\nran RenderViewport.Capture on EditorTools", run.Output);
             }
@@ -93,6 +93,7 @@ namespace Game.Tests
             Texture2D capture = Load(Path.Combine(shots, "source00", "screenshot0000.png"));
             Assert.Equal(1024, capture.width);
             Assert.Equal(0f, capture.GetPixels()[0].a);
+            Assert.True(File.Exists(Path.Combine(shots, "source00", "screenshot0002.png")));
         }
 
         [Fact]
@@ -100,12 +101,13 @@ namespace Game.Tests
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "menu ManagerUIMain Collect Labels\nmenu ManagerUIMain Set: Symbol Style\nmenu ManagerUIMain Collect Objects\nmenu ManagerUIMain Collect by Sizes", "--editor \"" + GameRun.NewDataFolder() + "\"");
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "menu ManagerUIMain Collect Labels\nmenu ManagerUIMain Set: Symbol Style\nmenu ManagerUIMain Collect Objects\nmenu ManagerUIMain Collect by Sizes\nmenu \"UI Root\" Set iPhone X config\nmenu \"UI Root\" Reset config\nmenu EditorTools Capture!", "--editor \"" + GameRun.NewDataFolder() + "\"");
                 Assert.Contains("ran CollectLabels.CollectSprites on UI Root/ManagerUIMain\nran CollectLabels.SetSymbolStyle on UI Root/ManagerUIMain\nran CollectObjectsByType.CollectObjects on UI Root/ManagerUIMain\nran LabelFixer.CollectBySizes on UI Root/ManagerUIMain", run.Output);
                 Assert.Contains("CollectLabels: \nm_labelTokens\n", run.Log);
                 Assert.Matches("CollectLabels::SetSymbolStyle: [1-9][0-9]+ labels set;", run.Log);
                 Assert.Matches("CollectObjectsByType:: [1-9][0-9]+\n", run.Log);
                 Assert.Contains("    m_labelTokens\t: allow\tTrue,\tactive\tTrue,\t;", run.Log);
+                Assert.Contains("ran UIAppleFixer.Config_iPhoneX on UI Root\nran UIAppleFixer.Config_Reset on UI Root\nerror: Could not find a part of the path", run.Output);
             }
         }
 
