@@ -29,13 +29,14 @@ namespace Game.Tests
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartTemp/ButtonCup\nwait 1\nshow\nclick W02_L03\nclick ButtonWindowDialog_Start\nwait 1\nshow", "--debug");
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartTemp/ButtonCup\nwait 1\nshow\nclick W02_L03\nclick ButtonWindowDialog_Start\nwait 1\nshow\nclick ButtonWindowDialog_OfflineSPConfirm\nwait 9", "--debug");
                 Assert.Contains("[UI Root/ManagerUIMain/m_windowDialogLevelSelect/Panel]\n  <ButtonWindowDialog_Start>\n  <ButtonWindowDialog_Cancel>\n  \"W: 01 - L: 01\"\n  <W01_L01>\n", run.Output);
                 MapLoader.LoadLevels(false);
                 int worlds = MapLoader.GetNumWorlds(), levels = MapLoader.GetNumLevels(worlds - 1);
                 Assert.Contains("\"W: " + worlds.ToString("00") + " - L: " + levels.ToString("00") + "\"", run.Output);
                 Assert.Contains("W02_L03 (UILabel)(TempLevelSelector) was pressed.", run.Log);
                 Assert.Contains("[UI Root/ManagerUIMain/m_windowDialogOnline/Panel]\n  <ButtonWindowDialog_OnlineConfirm>\n  <ButtonWindowDialog_OfflineSPConfirm>\n  <ButtonWindowDialog_OfflineMPConfirm>", run.Output);
+                Assert.Contains("MapLoader: built W2 L3 ", run.Log);
             }
         }
 
@@ -74,7 +75,7 @@ namespace Game.Tests
             }
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), "wait 10\nshow\nmenu EditorTools Fuse Maps\nmenu EditorTools Shift Folder\nmenu EditorTools Capture!", "--editor \"" + project + "\"");
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), "wait 10\nshow\nmenu EditorTools Fuse Maps\nmenu EditorTools Shift Folder\nmenu EditorTools Capture!\nenable EditorTools RenderViewport\nwait 8", "--editor \"" + project + "\"");
                 Assert.DoesNotContain("<ButtonCup>", run.Output);
                 Assert.Contains("ran FuseMaps.Fuse on EditorTools\nran ShiftFramesFromFolder.ShiftFolder on EditorTools\nran RenderViewport.Capture on EditorTools", run.Output);
             }
@@ -92,6 +93,7 @@ namespace Game.Tests
             Texture2D capture = Load(Path.Combine(shots, "source00", "screenshot0000.png"));
             Assert.Equal(1024, capture.width);
             Assert.Equal(0f, capture.GetPixels()[0].a);
+            Assert.True(File.Exists(Path.Combine(shots, "source00", "screenshot0002.png")));
         }
 
         [Fact]
@@ -99,12 +101,13 @@ namespace Game.Tests
         {
             using (ServerProcess server = new ServerProcess())
             {
-                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "menu ManagerUIMain Collect Labels\nmenu ManagerUIMain Set: Symbol Style\nmenu ManagerUIMain Collect Objects\nmenu ManagerUIMain Collect by Sizes", "--editor \"" + GameRun.NewDataFolder() + "\"");
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "menu ManagerUIMain Collect Labels\nmenu ManagerUIMain Set: Symbol Style\nmenu ManagerUIMain Collect Objects\nmenu ManagerUIMain Collect by Sizes\nmenu \"UI Root\" Set iPhone X config\nmenu \"UI Root\" Reset config\nmenu EditorTools Capture!", "--editor \"" + GameRun.NewDataFolder() + "\"");
                 Assert.Contains("ran CollectLabels.CollectSprites on UI Root/ManagerUIMain\nran CollectLabels.SetSymbolStyle on UI Root/ManagerUIMain\nran CollectObjectsByType.CollectObjects on UI Root/ManagerUIMain\nran LabelFixer.CollectBySizes on UI Root/ManagerUIMain", run.Output);
                 Assert.Contains("CollectLabels: \nm_labelTokens\n", run.Log);
                 Assert.Matches("CollectLabels::SetSymbolStyle: [1-9][0-9]+ labels set;", run.Log);
                 Assert.Matches("CollectObjectsByType:: [1-9][0-9]+\n", run.Log);
                 Assert.Contains("    m_labelTokens\t: allow\tTrue,\tactive\tTrue,\t;", run.Log);
+                Assert.Contains("ran UIAppleFixer.Config_iPhoneX on UI Root\nran UIAppleFixer.Config_Reset on UI Root\nerror: Could not find a part of the path", run.Output);
             }
         }
 
