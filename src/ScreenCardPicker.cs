@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Deck-building screen with one slot per element, indexed by the Elemental value (0 fire, 1 ice, 2
 /// magic, as the per-element button handlers show). Edits are staged in m_tempSelCards and only
-/// reach the profile through SaveDeck.
+/// reach the profile (and the server) through SaveDeck.
 /// </summary>
 public class ScreenCardPicker : ScreenBase {
     public delegate void DecCardsCallback();
@@ -441,6 +441,8 @@ public class ScreenCardPicker : ScreenBase {
         {
             PlayerProfile.gameData.info.SetSelCardId(i, this.m_tempSelCards[i]);
         }
+        // The server keeps the deck, as each sign-in replaces the info with its copy.
+        ManagerNetwork.instance.m_clientPlayerProfile.SetPlayerInfo(PlayerProfile.gameData.login.id, PlayerProfile.gameData.login.passcode, PlayerProfile.gameData.info, null, null);
     }
 
     /// <summary>

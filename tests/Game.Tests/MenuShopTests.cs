@@ -48,7 +48,8 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 string put = "wait 1\nclick m_gridCards/00_{0}/ButtonSelf\nwait 1\n";
-                var run = GameRun.Run(server, PlayerPastTutorial(server), Menu + "click ButtonOk\nwait 1\nclick ButtonCards\nwait 2\nshow\n"
+                string data = PlayerPastTutorial(server);
+                var run = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick ButtonCards\nwait 2\nshow\n"
                     + "click ButtonSlotPressedFire\nwait 1\nshow\n" + put.Replace("{0}", "Fire")
                     + "click ButtonSlotPressedIce\nwait 1\nclick ButtonSlotPressedIce\n" + put.Replace("{0}", "Ice")
                     + "click ButtonSlotPressedMagic\nwait 1\nclick ButtonSlotPressedMagic\n" + put.Replace("{0}", "Magic") + "show\n"
@@ -64,6 +65,8 @@ namespace Game.Tests
                 Assert.Contains("Cycle Chain Colors", shows[4].Substring(Screens(shows[4]).Length));
                 Assert.Contains("\"3 cards and 1 stickers\"", shows[5]);
                 Assert.Contains("<ButtonOffer4Click>", shows[5]);
+                string restart = Screens(Shows(GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick ButtonCards\nwait 2\nshow").Output)[1]);
+                Assert.Contains("Freeze Color", restart); Assert.DoesNotContain("Cycle Chain Colors", restart); // the deck kept by the server
             }
         }
 
