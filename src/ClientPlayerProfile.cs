@@ -63,7 +63,7 @@ public class ClientPlayerProfile : ClientUdpBase
     [Serializable] private class KeysAnswer { public int keys; }
     [Serializable] private class PlayersAnswer { public RankingEntry[] items; }
     [Serializable] private class PacksAnswer { public Packs purchased; public Packs packs; }
-    [Serializable] private class OpenPackAnswer { public Deck newCards; public Deck deck; public Packs packs; public Sticker[] newStickers; public Sticker[] stickers; }
+    [Serializable] private class OpenPackAnswer { public Deck newCards; public Deck deck; public Packs packs; public Sticker[] newStickers; public Sticker[] stickers; public int repeatedStickers; }
     [Serializable] private class ChestAnswer { public Pocket pocket; public Deck deck; public Chest chest; }
     [Serializable] private class PurchaseAnswer { public Pocket purchased; public Pocket pocket; public List<GameOffer> offers; }
 
@@ -191,11 +191,11 @@ public class ClientPlayerProfile : ClientUdpBase
             (PacksAnswer a) => { if (onOk != null) onOk(a.purchased, a.packs); }, Err(onError));
     }
 
-    /// <summary>Opens a pack of that type; Ok gets (new cards, deck, packs, new stickers, all stickers).</summary>
-    public void OpenPlayerPack(string id, string passcode, string packType, Action<Deck, Deck, Packs, Sticker[], Sticker[]> onOk, PlayerProfileError onError, int retries = 3, string extra = null)
+    /// <summary>Opens a pack of that type; Ok gets (new cards, deck, packs, new stickers, all stickers, repeated stickers).</summary>
+    public void OpenPlayerPack(string id, string passcode, string packType, Action<Deck, Deck, Packs, Sticker[], Sticker[], int> onOk, PlayerProfileError onError, int retries = 3, string extra = null)
     {
         Call("OPENPACK" + Login(id, passcode) + "|" + packType, retries, extra,
-            (OpenPackAnswer a) => { if (onOk != null) onOk(a.newCards, a.deck, a.packs, a.newStickers, a.stickers); }, Err(onError));
+            (OpenPackAnswer a) => { if (onOk != null) onOk(a.newCards, a.deck, a.packs, a.newStickers, a.stickers, a.repeatedStickers); }, Err(onError));
     }
 
     /// <summary>Opens the chest taking option index; Ok gets the new pocket, deck and chest.</summary>

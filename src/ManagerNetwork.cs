@@ -460,11 +460,12 @@ public class ManagerNetwork : MonoBehaviour
     {
         if (!CheckSignedIn(onError)) return;
         PlayerLogin login = PlayerProfile.gameData.login;
-        m_clientPlayerProfile.OpenPlayerPack(login.id, login.passcode, packType, (Deck newCards, Deck deck, Packs packs, Sticker[] newStickers, Sticker[] stickers) =>
+        m_clientPlayerProfile.OpenPlayerPack(login.id, login.passcode, packType, (Deck newCards, Deck deck, Packs packs, Sticker[] newStickers, Sticker[] stickers, int repeatedStickers) =>
         {
             PlayerProfile.gameData.deck = deck;
             PlayerProfile.gameData.packs = packs;
             if (stickers != null) PlayerProfile.gameData.collection.SetStickers(stickers);
+            PlayerProfile.gameData.collection.repeatedStickers = repeatedStickers;
             if (onOk != null) onOk(newCards, deck, packs, newStickers, stickers);
         }, onError, 3, "pack " + packType);
     }

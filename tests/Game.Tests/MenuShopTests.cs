@@ -235,8 +235,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Six stickers of Paws (four make the figure) found in three matches, reported as the game reports a finished
-        /// match (MEND, at most two each): two are repeats, which the collections' first button trades for two keys.
+        /// Six stickers of Paws (four make the figure): five found in three matches, reported as the game reports a finished
+        /// match (MEND, at most two each), and one from a pack opened in the running game: two are repeats, which the
+        /// collections' first button offers at once and trades for two keys.
         /// </summary>
         [Fact]
         public void RepeatedStickersAreTradedForKeys()
@@ -247,8 +248,8 @@ namespace Game.Tests
                 GameRun.Run(server, data, Menu);
                 PlayerLogin login = GameRun.PastTutorial(data);
                 for (int rid = 1; rid <= 3; rid++)
-                    server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||{\"stage\":\"L001\",\"stickers\":[0,0]}");
-                var run = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick m_screenStartButtonCollections/ButtonPressed\nwait 3\nshow\nclick 000_firstItem/ButtonExchange\nwait 3\nshow");
+                    server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||{\"stage\":\"L001\",\"stickers\":[0" + (rid < 3 ? ",0" : "") + "]}");
+                var run = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick m_screenStartButtonShop/ButtonPressed\nwait 2\nclick ButtonOffer1Click\nwait 3\nclick m_windowOpenPacks/ButtonCloseClick\nwait 2\nclick m_screenStartButtonCollections/ButtonPressed\nwait 3\nshow\nclick 000_firstItem/ButtonExchange\nwait 3\nshow");
                 string[] shows = Shows(run.Output);
                 Assert.Contains("<m_button>\n  \"0\"\n  <m_button>\n  <ButtonCards>", shows[1]); // the keys of the chest button
                 Assert.Contains("\"2\"\n  \"2\"\n  \"2\"\n  <ButtonExchange>", shows[1]);
