@@ -413,6 +413,7 @@ public class ManagerNetwork : MonoBehaviour
                 foreach (PlayerInfoRankings p in players) PlayerProfile.gameData.AddPlayerToRankings(p);
                 MarkFacebookFriends();
                 ScreenPVP.m_refreshFriendsList = true;
+                ScreenStartLevelSelector.m_refreshRankingCoat = true;
             },
             (string errorCode) =>
             {

@@ -181,9 +181,14 @@ namespace Game.Tests
                 for (int n = 1, rid = 1; n <= 14; n++)
                     for (int win = 0; win < 3; win++, rid++)
                         server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||" + string.Format(won, n));
-                var run = GameRun.Run(server, data, Menu + "show");
+                // a player of more XP whose Facebook id is a friend's of the stand-in account the profile signs in with
+                PlayerLogin ada = JsonUtility.FromJson<PlayerLogin>(server.Send("90|NEWACCOUNT|1.5|" + new string('a', 32)).Substring(6));
+                server.Send("91|SETINFO|" + ada.id + "|" + ada.passcode + "|{\"gameName\":\"Ada\",\"fbId\":\"100000000000003\"}");
+                for (int rid = 100; rid < 150; rid++) server.Send(rid + "|MEND|" + ada.id + "|" + ada.passcode + "||" + string.Format(won, 1));
+                var run = GameRun.Run(server, data, Menu + "show\nclick ButtonLevelUp\nwait 2\nclick ButtonFacebookPressed\nwait 3\nclick ButtonCancelPressed\nwait 3\nshow");
                 // the ranked coat's row of the player: place, name, level, places moved since the last time
                 Assert.Contains("<m_button>\n  \"1\"\n  \"Robin\"\n  \"1\"\n  \"1\"\n", run.Output);
+                Assert.Contains("\"2\"\n  \"Sam Archer\"", run.Output.Split("[UI Root]\n")[2]); // the rankings reloaded in the menu
             }
         }
 
