@@ -298,8 +298,8 @@ public class ScreenPVP : ScreenBase
 			(string id, bool ok) =>
 			{
 				// Codes shorter than six characters are treated like an empty field; ok separates
-				// a confirm from a cancel.
-				if (!string.IsNullOrEmpty(id) && id.Length >= 6)
+				// a confirm from a cancel, which adds no friend.
+				if (ok && !string.IsNullOrEmpty(id) && id.Length >= 6)
 				{
 					ManagerUIMain.instance.SetupLoadingOverlay(LoadingMessageType.Loading);
 					ManagerNetwork.instance.AddPVPFriend(id, true,

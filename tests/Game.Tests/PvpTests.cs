@@ -200,11 +200,12 @@ namespace Game.Tests
                 string data = GameRun.NewDataFolder();
                 PvpPlayer(server, data);
                 string add = "click ButtonFriendPressed\nwait 1\ntype m_friendID {0}\nclick ButtonAddPressed\nwait 2\nshow\nclick ButtonClickYes\nwait 1\n";
-                var run = GameRun.Run(server, data, Menu + PvpList + string.Format(add, "ABC12") + string.Format(add, "ZZZZZZ"));
+                string cancel = "click ButtonFriendPressed\nwait 1\ntype m_friendID YYYYYY\nclick ButtonCancelPressed\nwait 2\n";
+                var run = GameRun.Run(server, data, Menu + PvpList + cancel + string.Format(add, "ABC12") + string.Format(add, "ZZZZZZ"));
                 string[] shows = run.Output.Split("[UI Root]\n");
                 Assert.Contains("\"Please enter a player ID.\"", shows[1]);
                 Assert.Contains("\"Invalid player ID\"", shows[2]);
-                Assert.Contains("Server ADDFRIEND failed: E04", run.Log);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Log, "Server ADDFRIEND failed: E04")); // the cancelled one sent nothing
             }
         }
 
