@@ -1028,9 +1028,18 @@ public class ManagerGame : MonoBehaviour
         m_resultsSent = true;
         if (m_gameMode == GameMode.OnlineMultiplayer && m_onlineReady)
         {
-            ManagerNetwork.instance.EndOnlineMatch(m_stageSelected, false, false, true, 0, new GameColor[0], null,
-                code => Console.LogError("ManagerGame: forfeit not reported: " + code));
+            // The server's results are shown as after any match end (without it, ButtonForfeit's loss).
+            int serial = m_matchSerial;
+            ManagerNetwork.instance.EndOnlineMatch(m_stageSelected, false, false, true, 0, new GameColor[0],
+                results => { if (serial == m_matchSerial) { ManagerUIMain.instance.m_lastMatchResults = results; ManagerUIMain.instance.SetupGameOver(); } },
+                code => { Console.LogError("ManagerGame: forfeit not reported: " + code); if (serial == m_matchSerial) ManagerUIMain.instance.SetupGameOver(); });
         }
+    }
+
+    /// <summary>True when the player's forfeit goes to the server, which ForfeitMatch waits for to show the results.</summary>
+    public bool ReportsForfeit()
+    {
+        return m_gameMode == GameMode.OnlineMultiplayer && m_onlineReady && m_gameState != GameState.GameOver;
     }
 
     /// <summary>

@@ -803,7 +803,8 @@ public class ManagerUIMain : MonoBehaviour
 
 	/// <summary>
 	/// The player gave up: the match counts as a loss with no stars (the end screen reads missing
-	/// stars as a forfeit) and the after-match sequence starts.
+	/// stars as a forfeit) and the after-match sequence starts (once the server has the forfeit's
+	/// report, with its results: ManagerGame.ForfeitMatch).
 	/// </summary>
 	public void ButtonForfeit()
 	{
@@ -817,7 +818,10 @@ public class ManagerUIMain : MonoBehaviour
 			new int[Enum.GetValues(typeof(GameColor)).Length], false, false, false, false);
 		m_lastMatchResults = results;
 		m_forfeit = true;
-		SetupGameOver();
+		if (!ManagerGame.instance.ReportsForfeit())
+		{
+			SetupGameOver();
+		}
 	}
 
 	/// <summary>

@@ -91,7 +91,7 @@ namespace GameServer
 
     public class Prices
     {
-        public int plantTokensGetNow = 10, chestTokensOpenNow = 20;
+        public int plantTokensGetNow = 1, chestTokensOpenNow = 20; // the collect-now dialog names 1 token (General_Qt_Token_single)
         public PackOffer[] packOffers = new PackOffer[0];
         public TokensOffer[] tokenOffers = new TokensOffer[0];
     }

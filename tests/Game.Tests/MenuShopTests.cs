@@ -87,7 +87,7 @@ namespace Game.Tests
         /// <summary>
         /// A match on a stage with stickers (L006, its five stages before won as MEND reports them), on a server whose game
         /// vars put a key in every bubble and make one key open the chest: shots find keys, the forfeit reports them; the
-        /// results lead to the level up (the XP of the won stages), whose confirm comes once both points are spent. The
+        /// server's results (the forfeit counted as a loss) lead to the level up (the XP of the won stages), whose confirm comes once both points are spent. The
         /// next start opens the chest for one of its three cards: the card's copies added to the deck, the chest's timer started again.
         /// </summary>
         [Fact]
@@ -104,8 +104,9 @@ namespace Game.Tests
                 string tap = "touch 300 700\nwait 0.1\nrelease\nwait 2\ntouch 420 700\nwait 0.1\nrelease\nwait 2\n", forfeit = "click ButtonChat\nwait 1\nclick m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 4\n";
                 var match = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 1\nclick 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\n"
                     + string.Concat(System.Linq.Enumerable.Repeat(tap, 24)) + string.Concat(System.Linq.Enumerable.Repeat(forfeit, 6)) // taps, then forfeits until the chat opens (not while the board moves)
-                    + "click m_screenEndGame/ButtonCloseClick\nwait 5\nshow\nclick ButtonPressedConfirm\nclick ButtonPressedPlusRed\nclick ButtonPressedPlusBlue\nwait 1\nshow\nclick ButtonPressedConfirm\nwait 5\nshow", "--seed 1");
-                string[] shows = Shows(match.Output);
+                    + "show\nclick m_screenEndGame/ButtonCloseClick\nwait 5\nshow\nclick ButtonPressedConfirm\nclick ButtonPressedPlusRed\nclick ButtonPressedPlusBlue\nwait 1\nshow\nclick ButtonPressedConfirm\nwait 5\nshow", "--seed 1");
+                string[] shows = Shows(match.Output)[1..]; // the end screen's show first
+                Assert.Contains("\"Defeat\"\n  \"410\"", shows[0]); // the XP with the forfeit's 10, as the server counts it
                 Assert.Contains("\"Level up! You have 2 energy points to spend.\"", shows[1]);
                 Assert.DoesNotContain("<ButtonPressedConfirm>", shows[1]);
                 Assert.Contains("no such button ButtonPressedConfirm", match.Output);
@@ -207,11 +208,11 @@ namespace Game.Tests
                 Assert.Contains("\"Plant a seed and collect 15 to 30 new seeds later.\"", shows[1]);
                 Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(shows[2], "\"119m[0-9]+s\"").Count);
                 Assert.Contains("\"Collect your seeds now for 1 token?\"", shows[3]);
-                Assert.Contains("<m_buttonGetTokens>\n  \"20\"", shows[4]);
+                Assert.Contains("<m_buttonGetTokens>\n  \"29\"", shows[4]); // the 1 token the dialog names
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(shows[4], "\"119m[0-9]+s\""));
                 Assert.Matches("\"(1[5-9]|2[0-9]|30)\"\n  <ButtonCloseClick>\n\\[", shows[4]);
                 var again = GameRun.Run(server, data, Menu + "show");
-                Assert.Matches("<m_buttonGetTokens>\n  \"20\"\n  \"20\"\n  \"(2[5-9]|3[0-9]|40)\"\n  \"10\"", again.Output); // tokens, magic, fire, ice
+                Assert.Matches("<m_buttonGetTokens>\n  \"29\"\n  \"20\"\n  \"(2[5-9]|3[0-9]|40)\"\n  \"10\"", again.Output); // tokens, magic, fire, ice
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(again.Output, "\"119m[0-9]+s\""));
             }
         }
