@@ -61,6 +61,8 @@ namespace GameServer
             public string m_firstToken;
             public List<MatchEvent> m_events = new List<MatchEvent>();
             public DateTime m_created = DateTime.UtcNow;
+            /// <summary>A PvP match counted in both players' wins/draws/losses (at its first MEND).</summary>
+            public bool m_counted;
 
             public bool IsPvp { get { return m_computer == null; } }
             public bool IsOver { get { return m_sides.Any(s => s != null && s.m_quit) || m_sides.All(s => s == null || s.m_ended); } }
@@ -335,7 +337,8 @@ namespace GameServer
         /// MEND|id|pass|match|report: the results of the player's match of a stage. A win adds one to the stage's wins (a
         /// cup loss starts the cup again); the stage done for the first time unlocks its stages and cards; each star taken
         /// gives the stage's seeds of its colour's element; XP 50 + 10 per star for a win, 20 for a draw, 10 for a loss.
-        /// In a PvP match the one whose opponent quit wins, the one who quit loses.
+        /// In a PvP match the one whose opponent quit wins, the one who quit loses; the first report counts the match in
+        /// both players' wins/draws/losses.
         /// </summary>
         private string MatchEnd(Request r)
         {
@@ -376,9 +379,12 @@ namespace GameServer
             for (int i = 0; i < 3; ++i) p.m_pocket.seeds[i] += rewards[i];
             int xp = isWinner ? 50 + 10 * stars : isDraw ? 20 : 10;
             p.m_info.xp += xp;
-            if (pvp)
+            if (pvp && !m.m_counted)
             {
-                if (isWinner) p.m_info.pvpV++; else if (isDraw) p.m_info.pvpD++; else p.m_info.pvpL++;
+                // the first report counts the match for both players, once
+                m.m_counted = true;
+                var o = other.m_player.m_info;
+                if (isWinner) { p.m_info.pvpV++; o.pvpL++; } else if (isDraw) { p.m_info.pvpD++; o.pvpD++; } else { p.m_info.pvpL++; o.pvpV++; }
             }
             p.m_pocket.keys += Math.Max(0, Math.Min(Catalogue.Vars.maxKeysPerMatch, report.keys));
             foreach (int item in (report.stickers ?? new int[0]).Take(Catalogue.Vars.maxStickersPerMatch))

@@ -111,6 +111,9 @@ namespace Game.Tests
                     // the end screen's tap goes on to the level up both have earned
                     var closed = Both(a, b, "wait 10\nclick m_screenEndGame/ButtonCloseClick\nwait 3\nshow");
                     foreach (string s in new[] { closed.A, closed.B }) Assert.Contains("\"Level up! You have 2 energy points to spend.\"", s);
+                    // B's forfeit reached the server first: A's card in B's list counts the match without a restart
+                    string listB = b.Do("click m_screenLevelUp/ButtonCloseClick\nwait 3\n" + PvpList + "show");
+                    Assert.Contains("\"1 Wins / 0 Draws / 0 Losses\"", listB); // A's card (B's own has his loss)
                 }
                 string list = GameRun.Run(server, players.A, Menu + PvpList + "show").Output;
                 Assert.Contains("\"1 Wins / 0 Draws / 0 Losses\"", list);
