@@ -111,6 +111,9 @@ namespace Game.Tests
                     // the end screen's tap goes on to the level up both have earned
                     var closed = Both(a, b, "wait 10\nclick m_screenEndGame/ButtonCloseClick\nwait 3\nshow");
                     foreach (string s in new[] { closed.A, closed.B }) Assert.Contains("\"Level up! You have 2 energy points to spend.\"", s);
+                    // B's forfeit reached the server first: A's card in B's list counts the match without a restart
+                    string listB = b.Do("click m_screenLevelUp/ButtonCloseClick\nwait 3\n" + PvpList + "show");
+                    Assert.Contains("\"1 Wins / 0 Draws / 0 Losses\"", listB); // A's card (B's own has his loss)
                     foreach (LiveGame g in new[] { a, b }) Assert.DoesNotContain("Localization key not found", g.Log);
                 }
                 string list = GameRun.Run(server, players.A, Menu + PvpList + "show").Output;
@@ -201,11 +204,12 @@ namespace Game.Tests
                 string data = GameRun.NewDataFolder();
                 PvpPlayer(server, data);
                 string add = "click ButtonFriendPressed\nwait 1\ntype m_friendID {0}\nclick ButtonAddPressed\nwait 2\nshow\nclick ButtonClickYes\nwait 1\n";
-                var run = GameRun.Run(server, data, Menu + PvpList + string.Format(add, "ABC12") + string.Format(add, "ZZZZZZ"));
+                string cancel = "click ButtonFriendPressed\nwait 1\ntype m_friendID YYYYYY\nclick ButtonCancelPressed\nwait 2\n";
+                var run = GameRun.Run(server, data, Menu + PvpList + cancel + string.Format(add, "ABC12") + string.Format(add, "ZZZZZZ"));
                 string[] shows = run.Output.Split("[UI Root]\n");
                 Assert.Contains("\"Please enter a player ID.\"", shows[1]);
                 Assert.Contains("\"Invalid player ID\"", shows[2]);
-                Assert.Contains("Server ADDFRIEND failed: E04", run.Log);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Log, "Server ADDFRIEND failed: E04")); // the cancelled one sent nothing
             }
         }
 
