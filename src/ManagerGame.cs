@@ -272,11 +272,12 @@ public class ManagerGame : MonoBehaviour
 
     /// <summary>
     /// Training, Regular and boss stages (the event challenges: the HUD and the results show the boss) are
-    /// played against their boss, run on this device.
+    /// played against their boss, run on this device; a boss without an AI of his own (Baba ... Nuru: the Cups)
+    /// is the server's opponent, set up from its answer as in a Qualifier.
     /// </summary>
     private static bool IsComputerStage(UnlockableStage stage)
     {
-        return stage != null && (stage.IsTrainingStage() || stage.m_type == StageType.Regular || stage.IsBossStage());
+        return stage != null && (stage.IsTrainingStage() || stage.m_type == StageType.Regular || stage.IsBossStage()) && stage.GetStageBossType() <= ComputerEnemyType.Muu;
     }
 
     private void LoadLevel(UnlockableStage stage)

@@ -49,6 +49,20 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ACupIsPlayedAgainstTheOpponentTheServerGivesToItsResult()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                // Baba's Cup L014 (a boss without an AI of his own) is played against the server's opponent; lost by a forfeit, the Cup's result shows.
+                string turns = string.Concat(Enumerable.Repeat("touch 360 700\nwait 0.1\nrelease\nwait 10\n", 3));
+                var run = Play(server, GameRun.PlayerWithStages(server, 13), "click 007_Group_Baba_L014/m_button\nwait 3\nclick ButtonConfirm\nwait 12\n" + turns
+                    + "click ButtonChat\nwait 1\nclick m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 8\nclick m_screenEndGame/ButtonCloseClick\nwait 5\nshow", "--seed 1");
+                Assert.Contains("ManagerGame: turn 2 over", run.Log);
+                Assert.Contains("\"You lost in Group_Baba.\"", run.Output);
+            }
+        }
+
         /// <summary>
         /// The chat with the server's opponent (J7): the seed 6 makes the computer a Chatter (ChatAI: it always speaks at the
         /// start and answers a message 7 times in 10), so its greeting shows; each "Well played!" then gets its answer (Thanks,
