@@ -176,8 +176,9 @@ namespace GameServer
 
         /// <summary>
         /// L001-L005 training (world 1 levels 1-5, one win each); then a group of three per boss (Paco ... Nuru):
-        /// Regular, Qualifiers, Cup, three wins each, except the event challenges L008 and L011 (one win, outside the
-        /// chain). The game plays a Regular stage against its boss, and has an AI (ControlPlayerComputer.SetEnemyType)
+        /// Regular (one win: the game's coat counts none and its unlock screen follows the first win), Qualifiers, Cup,
+        /// three wins each, the event challenges L008 and L011 (one win, outside the chain).
+        /// The game plays a Regular stage against its boss, and has an AI (ControlPlayerComputer.SetEnemyType)
         /// only for the bosses up to Muu: from Baba's group on, the first stage is a NormalTournament against the
         /// server's opponent. L030 is the PvP stage (unlocked with L005), L031 the Ranked stage (unlocked with L014). Stage n plays
         /// board W((n-1)/10+1) L((n-1)%10+1) of src/Resources/Levels.json (30 levels), L031 W2 L10. Done stages unlock
@@ -208,7 +209,7 @@ namespace GameServer
                     int kind = (n - 6) % 3;
                     p.group = "Group_" + bosses[(n - 6) / 3];
                     p.type = n == 8 || n == 11 ? "Event" : kind == 0 ? (n < 12 ? "Regular" : "NormalTournament") : kind == 1 ? "Qualifiers" : "Cup";
-                    p.wins = p.type == "Event" ? 1 : 3;
+                    p.wins = p.type == "Event" || p.type == "Regular" ? 1 : 3;
                     p.modes.AddRange(new[] { "Items", "Stickers" });
                     if (kind >= 1) p.modes.Add("Stones");
                     if (kind == 2) p.modes.Add("Flowers");
