@@ -65,6 +65,11 @@ public static class MatchScenes
 
 		// The tutorial's helper: a picture per WiseyState, the one of the state shown.
 		main.m_screenTutorialBox.m_wiseyTextures = Children<UITexture>(main.m_screenTutorialBox.m_panel.transform, "Wisey", System.Enum.GetValues(typeof(WiseyState)).Length);
+		// Its text is on the box that UITutorialBoxPosition moves and fades, so the box at BoxPosition.None takes it off screen.
+		ScreenTutorialBox box = main.m_screenTutorialBox;
+		box.m_tutorial = Children<UITutorialBoxPosition>(box.transform, "m_tutorial", 1)[0];
+		box.m_tutorial.m_widget = Children<UIWidget>(box.m_tutorial.transform, "m_widget", 1)[0];
+		box.m_label = Children<UILabel>(box.m_tutorial.m_widget.transform, "m_label", 1)[0];
 	}
 
 	/// <summary>
