@@ -28,7 +28,9 @@ public class ScreenUnlockGeneral : ScreenBase
     }
 
     /// <summary>
-    /// Reopening after a close shows the next queued unlock from the last match results.
+    /// Reopening after a close shows the next queued unlock from the last match results; when none is
+    /// shown (a skipped stage is left), the sequence goes on to the next screen on the next frame, once
+    /// this show has counted.
     /// </summary>
     protected override void OnEnable()
     {
@@ -36,7 +38,7 @@ public class ScreenUnlockGeneral : ScreenBase
         if (m_showAgain)
         {
             m_showAgain = false;
-            SetupUnlockGeneral(ManagerUIMain.instance.m_lastMatchResults);
+            if (!SetupUnlockGeneral(ManagerUIMain.instance.m_lastMatchResults)) ManagerUIMain.instance.Invoke("SetupGameOver", 0f);
         }
     }
 

@@ -38,14 +38,24 @@ namespace Game.Tests
         [Fact]
         public void AQualifierIsPlayedAgainstTheOpponentTheServerGives()
         {
-            using (ServerProcess server = new ServerProcess())
+            // The vars give the server's opponent 1 energy a colour and the player 30, so the player's taps win; L007 has two wins.
+            string vars = System.IO.Path.Combine(GameRun.NewDataFolder(), "vars.json");
+            System.IO.File.WriteAllText(vars, "{\"gameMaxEnergy\":1,\"gameMinEnergy\":30}");
+            using (ServerProcess server = new ServerProcess("--vars \"" + vars + "\""))
             {
-                var run = Play(server, GameRun.PlayerWithStages(server, 6), "click 002_Group_Paco_L007/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                string data = GameRun.PlayerWithStages(server, 6);
+                PlayerLogin login = GameRun.Login(data);
+                for (int rid = 1; rid <= 2; rid++) server.Send(rid + "|MEND|" + login.id + "|" + login.passcode + "||{\"stage\":\"L007\",\"isWinner\":true}");
+                string taps = string.Concat(Enumerable.Range(0, 30).Select(i => "touch " + (250 + i * 37 % 220) + " 700\nwait 0.1\nrelease\nwait 10\n"));
+                var run = Play(server, data, "click 002_Group_Paco_L007/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow\n" + taps
+                    + "click m_screenEndGame/ButtonCloseClick\nwait 5\nshow\nclick m_screenUnlockGeneral/ButtonCloseClick\nwait 5\nshow\nclick m_screenGameOver/ButtonCloseClick\nwait 5\nshow");
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L007", run.Log);
                 Assert.Contains("ManagerGame: match begins", run.Log);
-                // the opponent's energy is the server's (that of a player of about this level), not a boss's
-                Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"1", run.Output);
+                // the opponent's energy is the server's (1 by the vars), not a boss's
+                Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"30\"\n  \"30\"\n  \"30\"\n  \"1", run.Output);
                 Assert.DoesNotContain("\"25\"\n  \"25\"\n  \"25\"", run.Output);
+                // the third win: its results, the unlock of L008 (L009 is not shown), the Qualifier's result, then the level up
+                Assert.Matches("\"Group_Paco\"\n(.|\n)*clicked .*m_screenUnlockGeneral(.|\n)*\"You won Group_Paco! Qualifiers\"(.|\n)*clicked .*m_screenGameOver(.|\n)*\"Level up!", run.Output);
             }
         }
 
