@@ -56,7 +56,7 @@ namespace Game.Tests
                 Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"30\"\n  \"30\"\n  \"30\"\n  \"1", run.Output);
                 Assert.DoesNotContain("\"25\"\n  \"25\"\n  \"25\"", run.Output);
                 // the third win: its results, the unlock of L008 (L009 is not shown), the Qualifier's result, then the level up
-                Assert.Matches("\"Group_Paco\"\n(.|\n)*clicked .*m_screenUnlockGeneral(.|\n)*\"You won Group_Paco! Qualifiers\"(.|\n)*clicked .*m_screenGameOver(.|\n)*\"Level up!", run.Output);
+                Assert.Matches("\"Paco\"\n(.|\n)*clicked .*m_screenUnlockGeneral(.|\n)*\"You won Paco! Qualifiers\"(.|\n)*clicked .*m_screenGameOver(.|\n)*\"Level up!", run.Output);
             }
         }
 
@@ -70,7 +70,7 @@ namespace Game.Tests
                 var run = Play(server, GameRun.PlayerWithStages(server, 13), "click 007_Group_Baba_L014/m_button\nwait 3\nclick ButtonConfirm\nwait 12\n" + turns
                     + "click ButtonChat\nwait 1\nclick m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 8\nclick m_screenEndGame/ButtonCloseClick\nwait 5\nshow", "--seed 1");
                 Assert.Contains("ManagerGame: turn 2 over", run.Log);
-                Assert.Contains("\"You lost in Group_Baba.\"", run.Output);
+                Assert.Contains("\"You lost in Baba.\"", run.Output);
             }
         }
 
