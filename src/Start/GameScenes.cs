@@ -69,7 +69,9 @@ public static class GameScenes
 		camera.orthographicSize = 27f;
 		camera.transform.position = new Vector3(0f, 0f, -10f);
 		camera.gameObject.AddComponent<CameraMan>();
-		Root<PlayerMainMenu>("PlayerMainMenu");
+		// The menu's character is the Bo & Kikki archer, whose colour follows the profile's.
+		PlayerMainMenu menu = Root<PlayerMainMenu>("PlayerMainMenu");
+		menu.m_character = UnityEngine.Object.Instantiate(Resources.Load<ControlArcherBoAndKikki>("Archers/BoAndKikki"), menu.transform);
 
 		UIRoot uiRoot = Root<UIRoot>("UI Root");
 		uiRoot.gameObject.AddComponent<UIPanel>();

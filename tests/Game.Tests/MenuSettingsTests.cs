@@ -105,6 +105,7 @@ namespace Game.Tests
                 Assert.Contains("\"That name is not valid.  |  | (E:E03/", run.Output);
                 Assert.Contains("SetPlayerInfo: Error = E03", run.Log);
                 Assert.Contains("SetPlayerInfo: OK.", run.Log);
+                Assert.DoesNotContain("InvalidCastException", run.Log); // the menu archer (Bo & Kikki) takes the colour
                 var again = GameRun.Run(server, data, Menu + "click ButtonLevelUp\nwait 2\nshow");
                 Assert.Contains("Player data loaded: Robin Hood (", again.Log);
                 Assert.Contains("\"Robin Hood\"", again.Output);
