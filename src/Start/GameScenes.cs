@@ -58,7 +58,8 @@ public static class GameScenes
 		Root<ManagerSounds>("ManagerSounds");
 		Root<ManagerMusic>("ManagerMusic");
 		Root<GameColors>("GameColors");
-		Root<ManagerTutorial>("ManagerTutorial");
+		// The first online match's coat is None until the tutorial picks one.
+		SceneManager.LeaveNone(Root<ManagerTutorial>("ManagerTutorial"), "m_firstMultiplayerMatch");
 		Root<ManagerGame>("ManagerGame");
 
 		Camera camera = Root<Camera>("Main Camera");

@@ -110,6 +110,10 @@ namespace Game.Tests
                 Assert.Contains("Player data loaded: Robin Hood (", again.Log);
                 Assert.Contains("\"Robin Hood\"", again.Output);
                 Assert.Equal(2, SavedLogin(data).info.gameColor);
+                // At the tutorial's Menu5, before a stage is picked, the profile's OK returns to the menu.
+                var menu5 = GameRun.Run(server, GameRun.PlayerWithStages(server, 5, false), "wait 20\nclick m_screenStartPlayer/ButtonLevelUp\nwait 2\nclick ButtonOkPressed\nwait 3\nshow");
+                Assert.Contains("ManagerTutorial: step 8 (Menu5)", menu5.Log);
+                Assert.DoesNotContain("\"Loading...\"", menu5.Output.Substring(menu5.Output.IndexOf("ButtonOkPressed")));
             }
         }
 

@@ -13,6 +13,9 @@ namespace UnityEngine
         /// <summary>How deep blank children may make further blank children for their own fields.</summary>
         const int MaxDepth = 2;
 
+        /// <summary>Reference fields that the scene data leaves None (null), as (object, field name): the rules leave them unset.</summary>
+        internal static readonly HashSet<(object, string)> s_none = new HashSet<(object, string)>();
+
         /// <summary>Fills the serialized fields of the components (and of those the filling adds).</summary>
         internal static void FillScene(List<Component> components)
         {
@@ -28,6 +31,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields.Of(type))
             {
+                if (s_none.Contains((target, f.Name))) continue;
                 object v = f.GetValue(target);
                 object nv = FillValue(v, f.FieldType, f.Name, owner, depth, nesting);
                 if (!ReferenceEquals(nv, v) || f.FieldType.IsValueType) f.SetValue(target, nv);

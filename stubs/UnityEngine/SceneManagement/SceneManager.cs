@@ -29,6 +29,9 @@ namespace UnityEngine.SceneManagement
             s_registered.Add(new SceneData(buildIndex, path, build));
         }
 
+        /// <summary>Host hook of the stand-in: the scene being built leaves a reference field of target None (null), as a scene file can.</summary>
+        public static void LeaveNone(Object target, string field) { Placeholders.s_none.Add((target, field)); }
+
         /// <summary>The active scene (an empty untitled one until a scene is loaded).</summary>
         internal static SceneData ActiveSceneData
         {
