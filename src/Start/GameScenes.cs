@@ -83,6 +83,9 @@ public static class GameScenes
 		frontCamera.orthographic = true;
 		// As NGUI sets up a 2D UI camera: its rays start in front of the widgets at the root's depth.
 		frontCamera.nearClipPlane = -10f;
+		// The root's height (2048 units) fills the screen, as NGUI scales the root to the camera (a widget of
+		// 100 units is 62.5 of the 1280 pixels).
+		frontCamera.orthographicSize = uiRoot.activeHeight * 0.5f;
 		front.AddComponent<UICamera>();
 		GameObject hud = new GameObject("ManagerInGameHUD");
 		hud.transform.SetParent(uiRoot.transform, false);

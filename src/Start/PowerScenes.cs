@@ -28,9 +28,10 @@ public static class PowerScenes
 		selected.gameObject.SetActive(false);
 
 		// The in-game card selector's card area (its collider): a touch on it drags the cards, any other touch closes it.
+		// It spans the screen's width (720 by 400 of the 720 by 1280 pixels, in the root's 2048 units of height).
 		GameObject area = new GameObject("Container_Main_ElementCardSelector");
 		area.transform.SetParent(main.m_windowCardSelector.transform, false);
-		area.AddComponent<BoxCollider>().size = new Vector3(720f, 400f, 1f);
+		area.AddComponent<BoxCollider>().size = new Vector3(1152f, 640f, 1f);
 
 		// The power prefabs: how many places a power's touches pick before it can be used (the swap takes a
 		// pair, every other power one place).

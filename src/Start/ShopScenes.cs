@@ -118,14 +118,21 @@ public static class ShopScenes
 			picker.m_plumes[i] = Node(picker, "Plume" + (Elemental)i);
 		}
 
-		// The chest's three cards to choose from (ScreenChestOpen deals three): their places and counters.
+		// The chest's three cards to choose from (ScreenChestOpen deals three): their places, left to right, and
+		// counters. The card's clips Card-OutOfChest_C, _B and _A move cards 0, 1 and 2 from the chest (at the
+		// origin) out to their places.
 		Transform[] places = new Transform[3];
 		UILabel[] counters = new UILabel[3];
+		AnimationClip[] clips = new AnimationClip[3];
 		for (int i = 0; i < places.Length; i++)
 		{
 			places[i] = Node(main.m_screenChestOpen, "CardPosition" + i);
+			places[i].localPosition = new Vector3(300f * (i - 1), 0f, 0f);
+			clips[i] = new AnimationClip { name = "Card-OutOfChest_" + "CBA"[i] };
+			clips[i].SetCurve("", typeof(Transform), "localPosition.x", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, places[i].localPosition.x)));
 			counters[i] = Child<UILabel>(main.m_screenChestOpen, "CardCounter" + i);
 		}
+		Set(power.m_animation = card.GetComponent<Animation>(), "m_Animations", clips);
 		Set(main.m_screenChestOpen, "m_cardPositions", places);
 		Set(main.m_screenChestOpen, "m_cardCounters", counters);
 		// The chest, whose model's Animator takes the triggers "Reset" and "OpenChest".

@@ -108,14 +108,17 @@ namespace Game.Tests
                 Assert.Contains("no such button ButtonPressedConfirm", match.Output);
                 Assert.Contains("\"10\"\n  \"10+1\"\n  <ButtonPressedMinusBlue>\n  \"10+1\"\n  <ButtonPressedMinusRed>", shows[2]);
                 Assert.Contains("<m_uiPlayerPortrait>\n    \"410\"\n    \"2\"", shows[3]); // level 2 kept in the menu
-                string deck = System.Text.RegularExpressions.Regex.Match(server.Send("8|SIGNIN|1.5|" + login.id + "|" + login.passcode), "\"deck\":\\{[^}]*\\}").Value;
+                string before = server.Send("8|SIGNIN|1.5|" + login.id + "|" + login.passcode), deck = System.Text.RegularExpressions.Regex.Match(before, "\"deck\":\\{[^}]*\\}").Value;
                 var chest = GameRun.Run(server, data, Menu + "click ButtonOk\nwait 2\nclick m_chestButton/m_button\nwait 4\nclick ButtonPressedChest\nwait 6\nshow\n"
-                    + "click m_widget/PowerCard(Clone)/ButtonSelf\nwait 3\ntouch 360 640\nwait 0.1\nrelease\nwait 2\nshow");
+                    + "touch 548 640\nwait 0.1\nrelease\nwait 3\ntouch 360 640\nwait 0.1\nrelease\nwait 2\nshow");
                 foreach (string card in new[] { "Burn Color", "Freeze Color", "Cycle Chain Colors" }) Assert.True(Shows(chest.Output)[1].Contains("\"" + card + "\"\n  \"x3\""), chest.Output + chest.Log);
-                Assert.Contains("clicked UI Root/ManagerUIMain/m_screenChestOpen/m_widget/PowerCard(Clone)/ButtonSelf", chest.Output);
                 string signIn = server.Send("9|SIGNIN|1.5|" + login.id + "|" + login.passcode);
                 Assert.Matches("\"chest\":\\{\"readyOn\":2[0-9]{4},", signIn); // the chest's timer started again
                 Assert.Equal(Cards(deck) + 3, Cards(System.Text.RegularExpressions.Regex.Match(signIn, "\"deck\":\\{[^}]*\\}").Value)); // the card chosen, cardsPerChest copies
+                // The touch on the right-hand card takes it: the chest's third option (e.g. "M0", magic card 0) gets the copies.
+                var right = System.Text.RegularExpressions.Regex.Match(before, "\"options\":\\[\"\\w+\",\"\\w+\",\"(\\w)(\\d)\"");
+                string count = "\"deck\":\\{[^}]*\"" + new[] { "fire", "ice", "magic" }["FIM".IndexOf(right.Groups[1].Value)] + "\":\\[(?:\\d+,){" + right.Groups[2].Value + "}(\\d+)";
+                Assert.Equal(int.Parse(System.Text.RegularExpressions.Regex.Match(deck, count).Groups[1].Value) + 3, int.Parse(System.Text.RegularExpressions.Regex.Match(signIn, count).Groups[1].Value));
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: UnityEngine.Animation (legacy), play state per clip advanced in game time (nothing is animated).
+// Stand-in for Unity's engine: UnityEngine.Animation (legacy), play state per clip advanced in game time; a clip's curves (AnimationClip.SetCurve) move the transforms each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -37,9 +37,13 @@ namespace UnityEngine
             {
                 if (!s.m_playing) continue;
                 s.time += dt * s.speed;
+                s.m_clip.Sample(transform, Mathf.Clamp(s.time, 0f, s.m_clip.length));
                 if (s.time >= s.m_clip.length || s.time < 0f) { s.m_playing = false; s.time = 0f; }
             }
         }
+
+        // The playing clips move what they animate each frame.
+        private void Update() { Advance(); }
 
         /// <summary>The clip of that name.</summary>
         public AnimationClip GetClip(string name) { return State(name).m_clip; }
