@@ -65,6 +65,8 @@ public static class ShopScenes
 			face.depth = 10;
 			power.m_selfButton = face.gameObject.AddComponent<UIButton>();
 			SceneClick.Link(power.m_selfButton, power, "ButtonPressSelf");
+			// The card picker's counter swells, then shrinks back, a quarter of the way each frame.
+			power.m_decAnimCurve = new AnimationCurve(new Keyframe(0f, 0.25f), new Keyframe(1f, 0.25f));
 		}
 		main.m_powerCardPrefab = card.transform;
 		main.m_windowCardPicker.m_prefab = power;
@@ -105,10 +107,17 @@ public static class ShopScenes
 		// The event carousel's page dots (their scroll bar's widgets lie below the placeholders' reach).
 		main.m_screenStartEventSelector.m_dots = Child<UIPageDotsScrollBar>(main.m_screenStartEventSelector, "m_dots");
 		// The event carousel's and the event list's entries are prefabs, not entries of the screens.
-		main.m_screenStartEventSelector.m_prefab = Resources.Load<GameObject>("Start/EventStartElement").GetComponent<UIEventStartElement>();
+		UIEventStartElement element = Resources.Load<GameObject>("Start/EventStartElement").GetComponent<UIEventStartElement>();
+		main.m_screenStartEventSelector.m_prefab = element;
+		// The carousel's entry is a button that calls its ButtonPressed (the screen's play path).
+		if (element.GetComponents<UIButton>().Length == 0)
+		{
+			SceneClick.Link(element.gameObject.AddComponent<UIButton>(), element, "ButtonPressed");
+		}
 		Set(main.m_screenEvents, "m_prefab", Resources.Load<GameObject>("Start/EventItem").GetComponent<UIEventItem>());
 
-		// The card picker's three slots (Fire, Ice, Magic), each with its plume of cards used.
+		// The card picker's three slots (Fire, Ice, Magic), each with its plume of cards used: hidden until
+		// PlayPlumeCounter plays its tweens (it rises, grows and fades), then CallbackPlume puts it away.
 		ScreenCardPicker picker = main.m_windowCardPicker;
 		picker.m_cardSlots = new Transform[3];
 		picker.m_plumes = new Transform[3];
@@ -116,6 +125,16 @@ public static class ShopScenes
 		{
 			picker.m_cardSlots[i] = Node(picker, "CardSlot" + (Elemental)i);
 			picker.m_plumes[i] = Node(picker, "Plume" + (Elemental)i);
+			GameObject plume = picker.m_plumes[i].gameObject;
+			TweenPosition rise = plume.AddComponent<TweenPosition>();
+			rise.to = new Vector3(0f, 150f, 0f);
+			EventDelegate.Add(rise.onFinished, () => picker.CallbackPlume(plume));
+			TweenScale grow = plume.AddComponent<TweenScale>();
+			grow.to = Vector3.one * 2f;
+			TweenAlpha fade = plume.AddComponent<TweenAlpha>();
+			fade.to = 0f;
+			rise.enabled = grow.enabled = fade.enabled = false;
+			plume.SetActive(false);
 		}
 
 		// The chest's three cards to choose from (ScreenChestOpen deals three): their places, left to right, and

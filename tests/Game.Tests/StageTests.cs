@@ -86,6 +86,10 @@ namespace Game.Tests
                 Assert.Contains("\"Paco\"", run.Output);
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L008", run.Log);
                 Assert.Contains("\"25\"\n  \"25\"\n  \"25\"", run.Output);
+                // The menu carousel's event opens the card picker, whose confirm counts each card down (x5 to x4) and plays it.
+                var carousel = Play(server, GameRun.PlayerWithStages(server, 7), "click EventStartElement_0000\nwait 2\nclick ButtonConfirm\nwait 2\nshow\nwait 10");
+                Assert.Contains("\"x4\"\n", carousel.Output);
+                Assert.True(carousel.Log.Contains("ManagerGame: OnlineMultiplayer match on stage L008") && !carousel.Log.Contains("PlayPlumeCounter"), carousel.Log);
             }
         }
 
