@@ -24,10 +24,27 @@ public static class StageScenes
 		{
 			UICoat coat = Resources.Load<UICoat>("Start/Coat" + name);
 			SceneClick.Link(coat.m_button, coat, "ButtonPlay");
+			// Its palettes (an unlocked, a done and a locked stage's): plain colours.
+			coat.m_colorsBlue = Palette(new Color(0.3f, 0.6f, 1f, 1f));
+			coat.m_colorsGold = Palette(new Color(1f, 0.8f, 0.2f, 1f));
+			coat.m_colorsGray = Palette(new Color(0.6f, 0.6f, 0.6f, 1f));
 			typeof(ManagerUIMain).GetField("m_coat" + name + "Prefab").SetValue(main, coat.transform);
 		}
 		SceneClick.Link(main.m_coatRankedPrefab.GetComponent<UICoatRankedMatches>().m_button, main.m_coatRankedPrefab.GetComponent<UICoatRankedMatches>(), "ButtonPlay");
 		UIEventItem item = Resources.Load<GameObject>("Start/EventItem").GetComponent<UIEventItem>();
 		SceneClick.Link(item.m_buttonGo, item, "ButtonPressedGo");
+	}
+
+	/// <summary>
+	/// A coat palette whose every colour is color.
+	/// </summary>
+	static UICoat.UICoatColors Palette(Color color)
+	{
+		UICoat.UICoatColors palette = new UICoat.UICoatColors();
+		foreach (System.Reflection.FieldInfo field in typeof(UICoat.UICoatColors).GetFields())
+		{
+			field.SetValue(palette, color);
+		}
+		return palette;
 	}
 }

@@ -28,7 +28,8 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 // L001-L005 won: the carousel centres on Paco's Regular stage L006, played against Paco (Burn Color, 25 energy).
-                var run = Play(server, GameRun.PlayerWithStages(server, 5), "click 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                var run = Play(server, GameRun.PlayerWithStages(server, 5), "show\nclick 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                Assert.Contains("[UI Root/ManagerUIMain/m_windowLevelSelector/Panel/m_scrollview]\n  <m_button>\n  <m_button>\n  \"0/3\"", run.Output); // the coats' win counts
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L006", run.Log);
                 Assert.Contains("ManagerGame: match begins", run.Log);
                 Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"25\"\n  \"25\"\n  \"25\"", run.Output);
