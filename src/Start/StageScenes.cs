@@ -24,6 +24,8 @@ public static class StageScenes
 		{
 			UICoat coat = Resources.Load<UICoat>("Start/Coat" + name);
 			SceneClick.Link(coat.m_button, coat, "ButtonPlay");
+			// The button's widget, which a finger touches to drag the carousel.
+			coat.m_button.gameObject.AddComponent<UIWidget>();
 			// Its palettes (an unlocked, a done and a locked stage's): plain colours.
 			coat.m_colorsBlue = Palette(new Color(0.3f, 0.6f, 1f, 1f));
 			coat.m_colorsGold = Palette(new Color(1f, 0.8f, 0.2f, 1f));

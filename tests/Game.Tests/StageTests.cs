@@ -33,6 +33,9 @@ namespace Game.Tests
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L006", run.Log);
                 Assert.Contains("ManagerGame: match begins", run.Log);
                 Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"25\"\n  \"25\"\n  \"25\"", run.Output);
+                // A drag of a coat's width to the left centres the next coat, L007, whose tap is refused: it is locked.
+                var locked = Play(server, GameRun.PlayerWithStages(server, 5), "touch 360 640\ndrag 300 640\nwait 0.1\ndrag 235 640\nwait 0.1\nrelease\nwait 2\ntouch 360 640\nwait 0.1\nrelease\nwait 2");
+                Assert.Contains("STAGE L007 IS LOCKED", locked.Log);
             }
         }
 
