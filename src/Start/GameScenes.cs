@@ -58,7 +58,8 @@ public static class GameScenes
 		Root<ManagerSounds>("ManagerSounds");
 		Root<ManagerMusic>("ManagerMusic");
 		Root<GameColors>("GameColors");
-		Root<ManagerTutorial>("ManagerTutorial");
+		// The first online match's coat is None until the tutorial picks one.
+		SceneManager.LeaveNone(Root<ManagerTutorial>("ManagerTutorial"), "m_firstMultiplayerMatch");
 		Root<ManagerGame>("ManagerGame");
 
 		Camera camera = Root<Camera>("Main Camera");
@@ -69,7 +70,9 @@ public static class GameScenes
 		camera.orthographicSize = 27f;
 		camera.transform.position = new Vector3(0f, 0f, -10f);
 		camera.gameObject.AddComponent<CameraMan>();
-		Root<PlayerMainMenu>("PlayerMainMenu");
+		// The menu's character is the Bo & Kikki archer, whose colour follows the profile's.
+		PlayerMainMenu menu = Root<PlayerMainMenu>("PlayerMainMenu");
+		menu.m_character = UnityEngine.Object.Instantiate(Resources.Load<ControlArcherBoAndKikki>("Archers/BoAndKikki"), menu.transform);
 
 		UIRoot uiRoot = Root<UIRoot>("UI Root");
 		uiRoot.gameObject.AddComponent<UIPanel>();
@@ -80,6 +83,9 @@ public static class GameScenes
 		frontCamera.orthographic = true;
 		// As NGUI sets up a 2D UI camera: its rays start in front of the widgets at the root's depth.
 		frontCamera.nearClipPlane = -10f;
+		// The root's height (2048 units) fills the screen, as NGUI scales the root to the camera (a widget of
+		// 100 units is 62.5 of the 1280 pixels).
+		frontCamera.orthographicSize = uiRoot.activeHeight * 0.5f;
 		front.AddComponent<UICamera>();
 		GameObject hud = new GameObject("ManagerInGameHUD");
 		hud.transform.SetParent(uiRoot.transform, false);

@@ -105,10 +105,15 @@ namespace Game.Tests
                 Assert.Contains("\"That name is not valid.  |  | (E:E03/", run.Output);
                 Assert.Contains("SetPlayerInfo: Error = E03", run.Log);
                 Assert.Contains("SetPlayerInfo: OK.", run.Log);
+                Assert.DoesNotContain("InvalidCastException", run.Log); // the menu archer (Bo & Kikki) takes the colour
                 var again = GameRun.Run(server, data, Menu + "click ButtonLevelUp\nwait 2\nshow");
                 Assert.Contains("Player data loaded: Robin Hood (", again.Log);
                 Assert.Contains("\"Robin Hood\"", again.Output);
                 Assert.Equal(2, SavedLogin(data).info.gameColor);
+                // At the tutorial's Menu5, before a stage is picked, the profile's OK returns to the menu.
+                var menu5 = GameRun.Run(server, GameRun.PlayerWithStages(server, 5, false), "wait 20\nclick m_screenStartPlayer/ButtonLevelUp\nwait 2\nclick ButtonOkPressed\nwait 3\nshow");
+                Assert.Contains("ManagerTutorial: step 8 (Menu5)", menu5.Log);
+                Assert.DoesNotContain("\"Loading...\"", menu5.Output.Substring(menu5.Output.IndexOf("ButtonOkPressed")));
             }
         }
 

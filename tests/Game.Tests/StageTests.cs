@@ -28,11 +28,15 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 // L001-L005 won: the carousel centres on Paco's Regular stage L006, played against Paco (Burn Color, 25 energy).
-                var run = Play(server, GameRun.PlayerWithStages(server, 5), "click 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                var run = Play(server, GameRun.PlayerWithStages(server, 5), "show\nclick 001_Group_Paco_L006/m_button\nwait 3\nclick ButtonConfirm\nwait 12\nshow");
+                Assert.Contains("[UI Root/ManagerUIMain/m_windowLevelSelector/Panel/m_scrollview]\n  <m_button>\n  <m_button>\n  \"0/3\"", run.Output); // the coats' win counts
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L006", run.Log);
                 Assert.DoesNotContain("Localization key not found", run.Log);
                 Assert.Contains("ManagerGame: match begins", run.Log);
                 Assert.Contains("[UI Root/ManagerInGameHUD/m_ingameHUDBar/Panel]\n  \"10\"\n  \"10\"\n  \"10\"\n  \"25\"\n  \"25\"\n  \"25\"", run.Output);
+                // A drag of a coat's width to the left centres the next coat, L007, whose tap is refused: it is locked.
+                var locked = Play(server, GameRun.PlayerWithStages(server, 5), "touch 360 640\ndrag 300 640\nwait 0.1\ndrag 235 640\nwait 0.1\nrelease\nwait 2\ntouch 360 640\nwait 0.1\nrelease\nwait 2");
+                Assert.Contains("STAGE L007 IS LOCKED", locked.Log);
             }
         }
 
@@ -112,6 +116,10 @@ namespace Game.Tests
                 Assert.Contains("\"Paco\"", run.Output);
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L008", run.Log);
                 Assert.Contains("\"25\"\n  \"25\"\n  \"25\"", run.Output);
+                // The menu carousel's event opens the card picker, whose confirm counts each card down (x5 to x4) and plays it.
+                var carousel = Play(server, GameRun.PlayerWithStages(server, 7), "click EventStartElement_0000\nwait 2\nclick ButtonConfirm\nwait 2\nshow\nwait 10");
+                Assert.Contains("\"x4\"\n", carousel.Output);
+                Assert.True(carousel.Log.Contains("ManagerGame: OnlineMultiplayer match on stage L008") && !carousel.Log.Contains("PlayPlumeCounter"), carousel.Log);
             }
         }
 
