@@ -138,7 +138,10 @@ namespace Game.Tests
                     Begin(a, b);
                     // The first player picks his fire card, which the other game shows, and burns a colour with it (a tap on a target).
                     LiveGame first = a.Log.Contains("match begins, first player 0") ? a : b, other = first == a ? b : a;
-                    Both(first, other, "wait 6\nclick ButtonCards\nwait 1\nclick 00_Fire/ButtonSelf", "wait 7");
+                    // (once his turn has begun: a board that turned can take a few more seconds to settle)
+                    Both(first, other, "wait 6");
+                    Until(first, other, "wait 0.5", (sf, so) => first.Log.TrimEnd().EndsWith("Player Entering On State: Resting"));
+                    Both(first, other, "click ButtonCards\nwait 1\nclick 00_Fire/ButtonSelf", "wait 1");
                     Until(other, first, "wait 0.5\nshow", (so, sf) => so.Contains("\"Burn Color\""), 10);
                     Both(first, other, "touch 300 560\nwait 0.1\nrelease\nwait 0.5\ntouch 420 760\nwait 0.1\nrelease\nwait 0.5\ntouch 250 900\nwait 0.1\nrelease\nwait 4", "wait 5.8");
                     // Then both type the same each time: a drag aims (its release doesn't shoot), a tap shoots; only the game whose turn it is plays it.
