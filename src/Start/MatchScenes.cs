@@ -70,6 +70,15 @@ public static class MatchScenes
 		box.m_tutorial = Children<UITutorialBoxPosition>(box.transform, "m_tutorial", 1)[0];
 		box.m_tutorial.m_widget = Children<UIWidget>(box.m_tutorial.transform, "m_widget", 1)[0];
 		box.m_label = Children<UILabel>(box.m_tutorial.m_widget.transform, "m_label", 1)[0];
+
+		// The versus screen's waiting overlay, a screen on it (its ButtonCloseClick added with the screens'
+		// handlers), whose close button also leaves the match.
+		ScreenVersusOverlay overlay = (ScreenVersusOverlay)GameScenes.Screen(typeof(ScreenVersusOverlay), "m_versusOverlay", main.transform);
+		main.m_screenVersus.m_versusOverlay = overlay;
+		GameObject close = new GameObject("m_closeButton");
+		close.transform.SetParent(overlay.m_panel.transform, false);
+		overlay.m_closeButton = close.AddComponent<UIButton>();
+		SceneClick.Link(overlay.m_closeButton, overlay, "ButtonCloseClick");
 	}
 
 	/// <summary>

@@ -157,6 +157,15 @@ namespace Game.Tests
                 Assert.Contains("ManagerGame: left the match", run.Log);
                 Assert.Contains("\"Training\"", shows[2]);
             }
+            // A Qualifier's versus waits for the server's opponent under its overlay (here the server is gone); the overlay's close leaves the match.
+            ServerProcess gone = new ServerProcess();
+            using (LiveGame game = new LiveGame(gone, GameRun.PlayerWithStages(gone, 6)))
+            {
+                game.Do("wait 15\nclick ButtonOk\nwait 1\nclick 002_Group_Paco_L007/m_button\nwait 3");
+                gone.Dispose();
+                Assert.Contains("\"Waiting for the other player...\"", game.Do("click ButtonConfirm\nwait 4\nshow\nclick m_versusOverlay/Panel/m_closeButton\nwait 3"));
+                Assert.Contains("ManagerGame: left the match", game.Log);
+            }
         }
 
         [Fact]

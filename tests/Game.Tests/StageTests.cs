@@ -112,7 +112,6 @@ namespace Game.Tests
                 Assert.Contains("<m_buttonGo>\n  \"Paco\"\n  \"Paco Event\"", run.Output);
                 Assert.DoesNotContain("Localization key not found", run.Log);
                 // the versus: the server's opponent is the boss, then the HUD: Paco's energy
-                Assert.Contains("\"Waiting for the other player...\"", run.Output);
                 Assert.Contains("\"Paco\"", run.Output);
                 Assert.Contains("ManagerGame: OnlineMultiplayer match on stage L008", run.Log);
                 Assert.Contains("\"25\"\n  \"25\"\n  \"25\"", run.Output);
