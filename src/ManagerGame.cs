@@ -277,7 +277,13 @@ public class ManagerGame : MonoBehaviour
     /// </summary>
     private static bool IsComputerStage(UnlockableStage stage)
     {
-        return stage != null && (stage.IsTrainingStage() || stage.m_type == StageType.Regular || stage.IsBossStage()) && stage.GetStageBossType() <= ComputerEnemyType.Muu;
+        return stage != null && (stage.IsTrainingStage() || stage.m_type == StageType.Regular || stage.IsBossStage()) && HasOwnAI(stage.GetStageBossType());
+    }
+
+    /// <summary>The bosses up to Muu have an AI of their own (ControlPlayerComputer.SetEnemyType).</summary>
+    private static bool HasOwnAI(ComputerEnemyType enemy)
+    {
+        return enemy <= ComputerEnemyType.Muu;
     }
 
     private void LoadLevel(UnlockableStage stage)
@@ -377,7 +383,7 @@ public class ManagerGame : MonoBehaviour
     /// </summary>
     private void SetupComputer(ComputerEnemyType enemy, float difficulty, int archerColor)
     {
-        if (enemy > ComputerEnemyType.Muu)
+        if (!HasOwnAI(enemy))
         {
             Console.LogWarning("ManagerGame: no AI for " + enemy + ", the computer plays as a player");
             enemy = ComputerEnemyType.Player;

@@ -158,10 +158,6 @@ public class ManagerUIMain : MonoBehaviour
 		{
 			m_managerHUD.gameObject.SetActive(false);
 		}
-		if (m_stateStack.Count == 0)
-		{
-			EnterMenuOnceLoaded();
-		}
 	}
 
 	/// <summary>

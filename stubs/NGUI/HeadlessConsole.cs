@@ -54,8 +54,8 @@ public static class HeadlessConsole
                 else Input.SimulateKey(key);
                 break;
             case "type": output.WriteLine(Type(p.Length > 1 ? p[1] : "", p.Length > 2 ? p[2] : "")); break;
-            case "menu": output.WriteLine(Menu(Named(p)[0], Named(p)[1])); break;
-            case "enable": output.WriteLine(Enable(Named(p)[0], Named(p)[1])); break;
+            case "menu": { string[] n = Named(p); output.WriteLine(Menu(n[0], n[1])); break; }
+            case "enable": { string[] n = Named(p); output.WriteLine(Enable(n[0], n[1])); break; }
             default: output.WriteLine("unknown command " + cmd); break;
         }
     }

@@ -19,9 +19,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("A new version of the game", run.Output);
             }
             // A server whose game vars name a newer version (latestGameVersion): the player is asked to download it.
-            string vars = System.IO.Path.Combine(GameRun.NewDataFolder(), "vars.json");
-            System.IO.File.WriteAllText(vars, "{\"latestGameVersion\":\"1.6\"}");
-            using (ServerProcess newer = new ServerProcess("--vars \"" + vars + "\""))
+            using (ServerProcess newer = ServerProcess.WithVars("{\"latestGameVersion\":\"1.6\"}"))
                 Assert.Contains("\"A new version of the game is available.", GameRun.Run(newer, GameRun.NewDataFolder(), "wait 20\nshow").Output);
         }
     }

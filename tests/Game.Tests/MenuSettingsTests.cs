@@ -251,9 +251,7 @@ namespace Game.Tests
         [Fact]
         public void TheMenuAsksForAReviewFromTheServersLevelAndRemindsLater()
         {
-            string vars = Path.Combine(GameRun.NewDataFolder(), "vars.json");
-            File.WriteAllText(vars, "{\"askForReviewLevel\":\"0\"}");
-            using (ServerProcess server = new ServerProcess("--vars \"" + vars + "\""))
+            using (ServerProcess server = ServerProcess.WithVars("{\"askForReviewLevel\":\"0\"}"))
             {
                 string data = GameRun.NewDataFolder();
                 var tutorial = GameRun.Run(server, data, Menu + "show");

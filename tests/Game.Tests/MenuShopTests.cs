@@ -93,9 +93,7 @@ namespace Game.Tests
         [Fact]
         public void KeysFoundInAMatchOpenTheChestForACardAndTheResultsLeadToTheLevelUp()
         {
-            string vars = System.IO.Path.Combine(GameRun.NewDataFolder(), "vars.json");
-            System.IO.File.WriteAllText(vars, "{\"chanceKey\":1,\"maxKeysPerMatch\":50,\"maxBubblesCount\":50,\"keysToOpenChest\":1}");
-            using (ServerProcess server = new ServerProcess("--vars \"" + vars + "\""))
+            using (ServerProcess server = ServerProcess.WithVars("{\"chanceKey\":1,\"maxKeysPerMatch\":50,\"maxBubblesCount\":50,\"keysToOpenChest\":1}"))
             {
                 string data = PlayerPastTutorial(server);
                 PlayerLogin login = GameRun.Login(data);

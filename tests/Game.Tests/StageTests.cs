@@ -44,9 +44,7 @@ namespace Game.Tests
         public void AQualifierIsPlayedAgainstTheOpponentTheServerGives()
         {
             // The vars give the server's opponent 1 energy a colour and the player 30, so the player's taps win; L007 has two wins.
-            string vars = System.IO.Path.Combine(GameRun.NewDataFolder(), "vars.json");
-            System.IO.File.WriteAllText(vars, "{\"gameMaxEnergy\":1,\"gameMinEnergy\":30}");
-            using (ServerProcess server = new ServerProcess("--vars \"" + vars + "\""))
+            using (ServerProcess server = ServerProcess.WithVars("{\"gameMaxEnergy\":1,\"gameMinEnergy\":30}"))
             {
                 string data = GameRun.PlayerWithStages(server, 6);
                 PlayerLogin login = GameRun.Login(data);
