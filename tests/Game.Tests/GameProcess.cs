@@ -74,9 +74,9 @@ namespace Game.Tests
         readonly StringBuilder m_output = new StringBuilder(), m_log = new StringBuilder();
         int m_marks, m_read;
 
-        public LiveGame(ServerProcess server, string dataFolder)
+        public LiveGame(ServerProcess server, string dataFolder, string args = "")
         {
-            m_game = GameRun.Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\"", Path.Combine(dataFolder, "GooglePlayGames"));
+            m_game = GameRun.Start("Game.dll", "--master " + server.MasterUrl + " --data \"" + dataFolder + "\" " + args, Path.Combine(dataFolder, "GooglePlayGames"));
             m_game.OutputDataReceived += (s, e) => { lock (m_output) { m_output.Append(e.Data).Append('\n'); Monitor.PulseAll(m_output); } };
             m_game.ErrorDataReceived += (s, e) => { lock (m_log) m_log.AppendLine(e.Data); };
             m_game.BeginOutputReadLine();

@@ -68,11 +68,16 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             {
                 // Baba's Cup L014 (a boss without an AI of his own) is played against the server's opponent; lost by a forfeit, the Cup's result shows.
-                string turns = string.Concat(Enumerable.Repeat("touch 360 700\nwait 0.1\nrelease\nwait 10\n", 3));
-                var run = Play(server, GameRun.PlayerWithStages(server, 13), "click 007_Group_Baba_L014/m_button\nwait 3\nclick ButtonConfirm\nwait 12\n" + turns
-                    + "click ButtonChat\nwait 1\nclick m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 8\nclick m_screenEndGame/ButtonCloseClick\nwait 5\nshow", "--seed 1");
-                Assert.Contains("ManagerGame: turn 2 over", run.Log);
-                Assert.Contains("\"You lost in Baba.\"", run.Output);
+                // The chat opens only outside the turns' changes, so its button is pressed until it opens.
+                using (LiveGame game = new LiveGame(server, GameRun.PlayerWithStages(server, 13), "--seed 1"))
+                {
+                    game.Do(Menu + "click ButtonOk\nwait 1\nclick 007_Group_Baba_L014/m_button\nwait 3\nclick ButtonConfirm\nwait 12\n"
+                        + string.Concat(Enumerable.Repeat("touch 360 700\nwait 0.1\nrelease\nwait 10\n", 3)));
+                    for (int i = 0; i < 20 && !game.Do("click ButtonChat\nwait 1\nshow").Contains("<Forfeit>"); i++) { }
+                    string output = game.Do("click m_grid/Forfeit\nwait 1\nclick ButtonClickYes\nwait 8\nclick m_screenEndGame/ButtonCloseClick\nwait 5\nshow");
+                    Assert.Contains("ManagerGame: turn 2 over", game.Log);
+                    Assert.Contains("\"You lost in Baba.\"", output);
+                }
             }
         }
 
