@@ -1031,9 +1031,10 @@ public class ManagerGame : MonoBehaviour
     private void ForfeitMatch()
     {
         Console.Log("ManagerGame: the player left the match");
+        bool report = ReportsForfeit(); // as ButtonForfeit decided, before StopPlay ends the game
         StopPlay();
         m_resultsSent = true;
-        if (m_gameMode == GameMode.OnlineMultiplayer && m_onlineReady)
+        if (report)
         {
             // The server's results are shown as after any match end (without it, ButtonForfeit's loss).
             int serial = m_matchSerial;
