@@ -48,16 +48,16 @@ public class CollectObjectsByType : MonoBehaviour {
 
 		List<UnityEngine.Object> n=new List<UnityEngine.Object>();
 		foreach (UnityEngine.Object o in m_list) {
-			// Both stay true for types that are neither GameObject nor MonoBehaviour, so such
+			// Both stay true for types that are neither GameObject nor Component, so such
 			// objects pass both filters.
 			bool b1=true, b2=true;
 			if (o is GameObject) {
 				b1=(o as GameObject).transform.IsChildOf(transform);
 				b2=(o as GameObject).activeInHierarchy;
 			}
-			if (o is MonoBehaviour) {
-				b1=(o as MonoBehaviour).transform.IsChildOf(transform);
-				b2=(o as MonoBehaviour).gameObject.activeInHierarchy;
+			if (o is Component) {
+				b1=(o as Component).transform.IsChildOf(transform);
+				b2=(o as Component).gameObject.activeInHierarchy;
 			}
 			if (b1 || (!m_childOnly)) {
 				if (b2 || (!m_mustBeActiveInHierarchy)) {
