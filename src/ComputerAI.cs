@@ -210,13 +210,15 @@ public class ComputerAI : MonoBehaviour {
 					ap.m_scoreAI = 0.0f;
 				} else {
 					// While the board is hidden by the opponent, only the earthquake power is
-					// evaluated. Other powers keep their old m_scoreAI.
+					// evaluated. Other powers score zero this turn.
 					if (gsAI.m_currTable.m_hiddenByPlayer == HiddenByPlayer.Opponent) {
 						if (!(ap is PowerEarthquake)) {
+							ap.m_scoreAI = 0.0f;
 							continue;
 						}
 					}
 					if (ManagerTutorial.instance.IsInTutorialMatch() && computer.CheckPowerLock(ap.GetElement())) {
+						ap.m_scoreAI = 0.0f;
 						continue;
 					}
 					// Powers still on cooldown score zero, so the weighted pick below skips them.
