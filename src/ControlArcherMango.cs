@@ -212,15 +212,15 @@ public class ControlArcherMango : ControlArcher
 			switch(m_archerModel)
 			{
 			case ArcherModel.Enemy02_Mango:
-				// Hashes of bare state names are compared with fullPathHash, so they match only if
-				// these hashes equal the full paths.
-				return m_anim.GetCurrentAnimatorStateInfo(0).fullPathHash == Animator.StringToHash("VSScreenPoseMango");
+				// Hashes of bare state names are compared with shortNameHash, which excludes the
+				// layer name.
+				return m_anim.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("VSScreenPoseMango");
 			case ArcherModel.Enemy03_FireMango:
-				return m_anim.GetCurrentAnimatorStateInfo(0).fullPathHash == Animator.StringToHash("VSScreenPoseMangoFire");
+				return m_anim.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("VSScreenPoseMangoFire");
 			case ArcherModel.Enemy04_SnowMango:
-				return m_anim.GetCurrentAnimatorStateInfo(0).fullPathHash == Animator.StringToHash("VSScreenPoseMangoIce");
+				return m_anim.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("VSScreenPoseMangoIce");
 			case ArcherModel.Enemy05_GhostMango:
-				return m_anim.GetCurrentAnimatorStateInfo(0).fullPathHash == Animator.StringToHash("VSScreenPose");
+				return m_anim.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("VSScreenPose");
 			}
 		}
 		

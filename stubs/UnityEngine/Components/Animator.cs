@@ -118,6 +118,8 @@ namespace UnityEngine
 
         /// <summary>Hash of the state's full path ("Layer.State").</summary>
         public int fullPathHash { get { return m_full; } }
+        /// <summary>Hash of the state's name without its layer.</summary>
+        public int shortNameHash { get { return m_short; } }
         /// <summary>Time in the state, in loops of its one-second length.</summary>
         public float normalizedTime { get { return m_played == 0 ? 0f : m_startNorm + (Time.time - m_enterTime) * m_speed; } }
         /// <summary>Whether the name (short or full path) is this state's.</summary>
