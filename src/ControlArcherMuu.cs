@@ -149,13 +149,9 @@ public class ControlArcherMuu : ControlArcher
 		if(m_doAim)
 		{
 			// Play at the stored time each frame pins the antler pose to the current angle.
-			if(stateInfo.IsName("AimLeft"))
+			if(stateInfo.IsName("AimLeft") || stateInfo.IsName("AimRight"))
 			{
-				m_anim.Play(m_animAimLeftStateHash, 0, m_aimAmount);
-			}
-			else if(stateInfo.IsName("AimRight"))
-			{
-				m_anim.Play(m_animAimRightStateHash, 0, m_aimAmount);
+				m_anim.Play(m_aimAngle > 90.0f ? m_animAimRightStateHash : m_animAimLeftStateHash, 0, m_aimAmount);
 			}
 		}
 
@@ -284,7 +280,7 @@ public class ControlArcherMuu : ControlArcher
 	{ 
 		if(m_anim)
 		{
-			return m_anim.GetCurrentAnimatorStateInfo(0).fullPathHash == m_animStateVSScreenPoseHash;
+			return m_anim.GetCurrentAnimatorStateInfo(0).shortNameHash == m_animStateVSScreenPoseHash;
 		}
 		
 		return false ;
