@@ -515,8 +515,8 @@ public class ControlPlayer : ControlEntity
             }
             else
             {
-                arrowColorBG = GameColors.instance.m_arrowLineBackgroundColors[GameColors.instance.m_arrowLineBackgroundColors.Length - 1];
-                arrowColorFC = GameColors.instance.m_arrowLineForegroundColors[GameColors.instance.m_arrowLineForegroundColors.Length - 1];
+                arrowColorBG = Color.black;
+                arrowColorFC = Color.white;
             }
             
         }
@@ -1209,6 +1209,7 @@ public class ControlPlayer : ControlEntity
 						// Reflects only when the hit cannot be pierced; a pierceable bouncer keeps
 						// the arrow's direction.
 						dirVec = !(arrowLineControlSelect) || !arrowLineControlSelect.ArrowPierce(this) ? Vector3.Reflect(dirVec, reflectedNormal) : dirVec;
+						maxBounceOnGems--;
 
 						// Save line path details
 						pathPoints.Add(ghostPivotPos);
