@@ -99,15 +99,12 @@ public class ControlPlayerNetwork : ControlPlayer
 		case ArrowStatus.Resting:
 			if(newStatus == ArrowStatus.Aiming)
 			{
-				// Entering aim after a power card restarts only the resting timer. A fresh turn
-				// restarts the enter-screen timer instead, so the entry animation plays first.
-				if(m_usedPowerCard == true)
-				{
-					m_restingTimer = 0.0f;
-				}
-				else
+				// Entering aim after a power card keeps both timers, so no wait is repeated. A fresh
+				// turn restarts both timers, so the entry and resting animations play first.
+				if(m_usedPowerCard == false)
 				{
 					m_enterScreenTimer = 0.0f;
+					m_restingTimer = 0.0f;
 				}
 				m_usedPowerCard = false;
 			}
