@@ -841,6 +841,7 @@ public class ControlTarget : ControlEntity {
             int stickerIdx = PlayerProfile.gameData.collection.GetRandomStickerIndex(m_randControlTarget);
             if (stickerIdx < 0)
             {
+                m_isBubble = false;
                 return false;
             }
 
