@@ -402,8 +402,8 @@ public class GameStateAI
                         // found. The score is then re-added without combo counting.
                         if (!m_shootPossibilities[i].m_lastChain.IsEquals(hourglassPossibilities[h].m_lastChain))
                         {
-                            // The index used here is h, the hourglass index, not i.
-                            hourglassPos.AddTargetPlacesToPlayerScore(hourglassPos, m_isComputerTurn, m_shootPossibilities[h].m_lastChain, false);
+                            // The index used here is i, the possibility found above.
+                            hourglassPos.AddTargetPlacesToPlayerScore(hourglassPos, m_isComputerTurn, m_shootPossibilities[i].m_lastChain, false);
 
                             break;
                         }
