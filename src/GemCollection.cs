@@ -59,6 +59,7 @@ public class GemCollection
 	{
 		if (index >= size - 1)
 		{
+			List<Gem> order = new List<Gem>(current.m_gems);
 			current.UpdateCombinations();
 			if(bestCollection == null || current.m_score > bestCollection.m_score)
 			{
@@ -76,6 +77,8 @@ public class GemCollection
 					}
 				}
 			}
+			current.m_gems.Clear();
+			current.m_gems.AddRange(order);
 		}
 		else
 		{
