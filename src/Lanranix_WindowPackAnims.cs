@@ -34,9 +34,9 @@ public class WindowPackAnims : MonoBehaviour
 		//Close if some pack close their animation:
 		foreach (UICardPack pack in m_packs)
 		{
-			if (pack != null)
+			if (pack != null && pack.gameObject.activeSelf)
 			{
-				// The window hides as soon as any non-null pack reports Idle.
+				// The window hides as soon as any active pack reports Idle.
 				if (pack.GetPackState() == PackState.Idle)
 				{
 					SetVisible(false);
