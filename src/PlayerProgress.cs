@@ -364,6 +364,9 @@ public class PlayerProgress
 
         foreach (var prog in progress.progression)
         {
+            if (m_stages.ContainsKey(prog.stage) == false)
+                continue;
+
             foreach (string unlock in prog.unlocks)
             {
                 if (unlock == prog.stage)
