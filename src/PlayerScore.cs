@@ -94,7 +94,7 @@ public class PlayerScore
 		
 		m_curCombo = other.m_curCombo;
 		m_comboColor = other.m_comboColor;
-		m_lastComboGem = other.m_lastComboGem;
+		m_lastComboGem = (other.m_lastComboGem != null ? other.m_lastComboGem.GetCopy() : null);
 		m_curComboTemp = other.m_curComboTemp;
 		m_comboColorTemp = other.m_comboColorTemp;
 		
