@@ -220,7 +220,8 @@ public class PowerEarthquake : ActionPower
 
 			//if i play a normal move, how many points would my opponent get on it's next play
 			//compare to the points he would get with the earthquake from the same position
-			int pointsDeltaEnemy = newState.GetNextBestState(true, BoardAIFallMode.NoItems).GetEnemyScore().IsBetterThan(currStateNoPower.GetEnemyScore());
+			GameStateAI newStateNext = newState.GetNextBestState(true, BoardAIFallMode.NoItems);
+			int pointsDeltaEnemy = newStateNext != null ? newStateNext.GetEnemyScore().IsBetterThan(currStateNoPower.GetEnemyScore()) : 0;
 
 			m_scoreAI = Mathf.Max(0f, Mathf.Min(1f, basePoints));
 			// dont need to fake position
