@@ -186,6 +186,10 @@ public class PowerFreezeChain : ActionPowerChainFocus {
                 }
             }
 
+            if (items.Count <= 0) {
+                yield break;
+            }
+
             m_selectedPositions.Clear();
 
             // Select a random item
