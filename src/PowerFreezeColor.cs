@@ -141,10 +141,9 @@ public class PowerFreezeColor : ActionPowerColorFocus {
         currState.m_computer.m_score.GetDeadColors(out disconsiderColors, false);
 
         // If the original best shoot its the ice color, force the power to use another color!
-        int forbiddenColor = (int)currState.m_shootPossibilities[0].m_lastChain.m_color;
+        int forbiddenColor = (int)currState.m_shootPossibilities[currState.GetBestShotIndex()].m_lastChain.m_color;
         // If the colour of the computer's own best shot were frozen, that shot would be blocked,
-        // so the colour is banned here. This indexes the first shot possibility, so an empty list
-        // throws.
+        // so the colour is banned here. This reads the chain of the shot nextState follows.
         disconsiderColors[forbiddenColor] = true;
 
         float score = 0;
