@@ -275,7 +275,7 @@ public class PowerSwap : ActionPower
         {
             if (tgtPlaceAux.m_gem != null)
             {
-                if (tgtPlaceAux.m_canBeTaken && !tgtPlaceAux.m_isSmoke
+                if (tgtPlaceAux.m_canBeTaken && tgtPlaceAux.m_canDoChain && !tgtPlaceAux.m_isSmoke
                     && !tgtPlaceAux.m_isStone && !tgtPlaceAux.m_isFrozen)
                 {
                     tgtPlacesByColor[(int)tgtPlaceAux.m_gem.m_color].Add(tgtPlaceAux);
@@ -302,8 +302,8 @@ public class PowerSwap : ActionPower
             int[] diffs = new int[allPosChains.Count];
             for (int i = 0; i < allPosChains.Count; i++)
             {
-                // The color bucket is looked up by chain index i, not by chain color.
-                if (tgtPlacesByColor[i].Count > 0 || tgtPlacesByColor[tgtPlacesByColor.Length - 1].Count > 0)
+                // The color bucket is looked up by chain color.
+                if (tgtPlacesByColor[(int)allPosChains[i].m_color].Count > 0 || tgtPlacesByColor[tgtPlacesByColor.Length - 1].Count > 0)
                 {
                     PlayerScore posScore = state.m_currTable.GetPlayerPossibilityAfterMove(true, allPosChains[i]).m_playerScore;
                     diffs[i] = posScore.IsBetterThan(firstScore, 1, true);
@@ -334,9 +334,8 @@ public class PowerSwap : ActionPower
         TargetPlaceAIChain chainBestColor = chains[bestChainIndex];
         int colorIndex = (int)chainBestColor.m_color;
 
-        // Gems already in the chosen chain are not candidates to swap in. The loop stops at i > 0,
-        // so index 0 is never removed.
-        for (int i = tgtPlacesByColor[colorIndex].Count - 1; i > 0; i--)
+        // Gems already in the chosen chain are not candidates to swap in.
+        for (int i = tgtPlacesByColor[colorIndex].Count - 1; i >= 0; i--)
         {
             if (chainBestColor.m_boardPlaces.Count > 0 && chainBestColor.m_boardPlaces.Any(tgtPlace => tgtPlace.m_id == tgtPlacesByColor[colorIndex][i].m_id))
             {
@@ -361,7 +360,7 @@ public class PowerSwap : ActionPower
         ControlTarget tgt = null;
 
         List<TargetPlaceAI> itemTgtPlaces = new List<TargetPlaceAI>();
-        foreach (TargetPlaceAI tgtPlaceAux in tgtPlacesByColor[(int)chainBestColor.m_color])
+        foreach (TargetPlaceAI tgtPlaceAux in tgtPlacesByColor[colorIndex])
         {
             if(tgtPlaceAux.m_gem != null && tgtPlaceAux.m_gem.m_item != Item.Null)
             {
@@ -374,10 +373,10 @@ public class PowerSwap : ActionPower
             tgtPlaceChosen = itemTgtPlaces[ComputerAI.m_randControlPlayerComputer.Next() % itemTgtPlaces.Count];
             tgt = tgtPlaceChosen.GetTargetInGame();
         }
-        else if (tgtPlacesByColor[(int)chainBestColor.m_color].Count > 0)
+        else if (tgtPlacesByColor[colorIndex].Count > 0)
         {
-            tgtPlaceChosen = tgtPlacesByColor[(int)chainBestColor.m_color][ComputerAI.m_randControlPlayerComputer.Next()
-            % tgtPlacesByColor[(int)chainBestColor.m_color].Count];
+            tgtPlaceChosen = tgtPlacesByColor[colorIndex][ComputerAI.m_randControlPlayerComputer.Next()
+            % tgtPlacesByColor[colorIndex].Count];
             tgt = tgtPlaceChosen.GetTargetInGame();
         }
 
