@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 /// <summary>
 /// Warp hole: places a warp at a chosen board cell and assigns it to the player after a delay.
@@ -91,7 +92,7 @@ public class PowerWarpHole : ActionPower
         // The message is Vector3.ToString with parentheses, "(x, y, z)", so the first and last
         // characters are stripped before parsing.
         string[] aux = actionParams.Substring(1, actionParams.Length - 2).Split(',');
-        Vector3 pos = new Vector3(float.Parse(aux[0]), float.Parse(aux[1]), float.Parse(aux[2]));
+        Vector3 pos = new Vector3(float.Parse(aux[0], CultureInfo.InvariantCulture), float.Parse(aux[1], CultureInfo.InvariantCulture), float.Parse(aux[2], CultureInfo.InvariantCulture));
 
         Vector3? actionPos = ManagerGame.instance.m_board.BoardPosToWorldPos(pos, false);
         if (actionPos == null || !actionPos.HasValue)
@@ -171,6 +172,9 @@ public class PowerWarpHole : ActionPower
                     BoardAIFallMode.FullRespawn, true, currState.m_forceChain);
                 if (warpState.m_shootPossibilities.Count <= 0)
                 {
+                    warp.gameObject.SetActive(false);
+                    DestroyImmediate(warp.gameObject);
+                    currState.m_computer.m_playerWarp = null;
                     continue;
                 }
                 PlayerScore res = warpState.m_shootPossibilities[0].m_computer.m_playerScore;
