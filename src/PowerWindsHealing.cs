@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -83,7 +84,7 @@ public class PowerWindsHealing : ActionPowerChainFocus
 		// Removing the first and last character leaves three comma-separated floats, and any other
 		// shape throws here.
 		string[] split = actionParams.Substring(1, actionParams.Length - 2).Split(new char[] {','});
-		Vector3 position = new Vector3(float.Parse(split[0]), float.Parse(split[1]), float.Parse(split[2]));
+		Vector3 position = new Vector3(float.Parse(split[0], CultureInfo.InvariantCulture), float.Parse(split[1], CultureInfo.InvariantCulture), float.Parse(split[2], CultureInfo.InvariantCulture));
 		ControlTarget selectedPlace = null;
 
 		// Get all objects at that selection point
