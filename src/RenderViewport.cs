@@ -41,18 +41,19 @@ public class RenderViewport : MonoBehaviour {
 		//storage
 		Texture2D s2d=new Texture2D((int)texturesize.width,(int)texturesize.height,TextureFormat.RGBA32, false);
 		//screen buffer
-		RenderTexture r = new RenderTexture((int)screensize.width,(int)screensize.height, 32);
+		RenderTexture r = RenderTexture.GetTemporary((int)screensize.width,(int)screensize.height, 32);
 
 		// ReadPixels reads whichever render texture is active.
 		RenderTexture.active=r;
 		cam.targetTexture = r;
 		cam.Render ();
 
-		s2d.ReadPixels(new Rect(0, 0, r.width, r.height),0,0);
+		s2d.ReadPixels(new Rect(0, 0, Mathf.Min(r.width, s2d.width), Mathf.Min(r.height, s2d.height)),0,0);
 		s2d.Apply();
 
 		RenderTexture.active = null;
 		cam.targetTexture = null;
+		RenderTexture.ReleaseTemporary(r);
 
 		return s2d;
 	}
@@ -90,6 +91,9 @@ public class RenderViewport : MonoBehaviour {
 	void Capture () {
 		FixParams();
 
+		Discard (mainTexture);
+		Discard (proofTexture);
+		Discard (alphaTexture);
 		// Black first: GetAlpha takes its first texture as the black-background shot.
 		mainTexture = CaptureFrame (new Color (0, 0, 0, 1));
 		proofTexture = CaptureFrame (new Color (1, 1, 1, 1));
@@ -103,6 +107,11 @@ public class RenderViewport : MonoBehaviour {
 	}
 
 
+
+	private static void Discard (Object o) {
+		if (o == null) return;
+		if (Application.isPlaying) Destroy (o); else DestroyImmediate (o);
+	}
 
 	// work with resolution 
 	private void FixParams(){

@@ -17,6 +17,11 @@ namespace UnityEngine
             m_pixels = new Color[m_width * m_height];
         }
 
+        /// <summary>A render texture of the given size from the pool (a new one here: nothing is pooled).</summary>
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
+        /// <summary>Gives a texture from GetTemporary back to the pool (nothing to free here).</summary>
+        public static void ReleaseTemporary(RenderTexture temp) { }
+
         public override int width { get { return m_width; } }
         public override int height { get { return m_height; } }
 
