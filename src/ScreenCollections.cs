@@ -600,11 +600,11 @@ public class ScreenCollections : ScreenBase {
 
 			var capItem = cap as UICapItem;
 
-			// m_capNum is compared with the 1-based m_selTrohpy, while CapClick uses m_listIndex
-			// for the same purpose.
-			if ( m_selTrohpy - 1 != capItem.m_capNum ) {
+			// m_listIndex is compared with the 1-based m_selTrohpy, as CapClick does for the
+			// same purpose.
+			if ( m_selTrohpy - 1 != capItem.m_listIndex ) {
 
-				m_selTrohpy = capItem.m_capNum + 1;
+				m_selTrohpy = capItem.m_listIndex + 1;
 			}
 		}
 	}
@@ -700,9 +700,17 @@ public class ScreenCollections : ScreenBase {
 
 				}, (error) => {
 
-					// On failure m_capSel is cleared, so the count animation stops where it is and
-					// the scroll views and centering stay disabled as set in CapClick.
+					// On failure m_capSel is cleared, the counts return to their previous values and
+					// the scroll views and centering are enabled again.
 					m_capSel = null;
+					m_countSpeed = 0.3f;
+					capItem.m_count = ai.currentStickers;
+					m_meterSet.m_current = ai.doneStickers;
+					capItem.m_button.isEnabled = true;
+					m_scrollviewCaps.enabled = true;
+					m_gridCaps.GetComponent<UICenterOnChild>().enabled = true;
+					m_dots.m_scrollView.enabled = true;
+					m_dots.m_dotsGrid.GetComponent<UICenterOnChild>().enabled = true;
 					Console.LogError("ERROR DONE STICKERS! " + error);
 					ManagerUIMain.instance.HideLoadingOverlay();
 					ManagerUIMain.instance.SetupTryConnection( true );
