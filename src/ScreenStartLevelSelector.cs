@@ -56,7 +56,7 @@ public class ScreenStartLevelSelector: ScreenBase {
                     m_showFeedback = false;
                     // If the feedback window declines, the hidden coat is shown directly instead.
                     if (!ManagerUIMain.instance.SetupLevelFeedback(m_feedbackCoat, FinishFeedback))
-                        NGUITools.SetActive(m_feedbackCoat.gameObject, true);
+                        NGUITools.SetActive(m_feedbackCoat.m_masterContainer.gameObject, true);
                 }
             }
         }
@@ -195,7 +195,7 @@ public class ScreenStartLevelSelector: ScreenBase {
     void FinishFeedback() {
 
         if (m_feedbackCoat != null) {
-            NGUITools.SetActive(m_feedbackCoat.gameObject, true);
+            NGUITools.SetActive(m_feedbackCoat.m_masterContainer.gameObject, true);
 
             if (m_tweenCoat != null && m_tweenCoat.m_container.GetComponent<TweenPosition>() != null) {
                 m_tweenCoat.m_container.GetComponent<TweenPosition>().enabled = true;
