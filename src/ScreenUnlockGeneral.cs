@@ -103,7 +103,7 @@ public class ScreenUnlockGeneral : ScreenBase
             if (results.m_stage.m_type == StageType.Qualifiers || results.m_stage.m_type == StageType.Cup)
             {
                 // Qualifier and cup stages reveal stage unlocks only once the stage is fully done.
-                if (!results.m_stageDone) return false;
+                if (!results.m_stageDone) { m_unlockStages.Clear(); return false; }
             }
 
             if (m_unlockStages[0].m_type == StageType.Regular &&
@@ -118,7 +118,7 @@ public class ScreenUnlockGeneral : ScreenBase
                     }
                 }
                 if (hasChallenge == 0) {
-                    if (m_unlockStages.Count == 1) return false;
+                    if (m_unlockStages.Count == 1) { m_unlockStages.RemoveAt(0); return false; }
                     m_unlockStages.RemoveAt(0);
                 }
             }
