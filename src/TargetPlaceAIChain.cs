@@ -134,12 +134,14 @@ public class TargetPlaceAIChain
             return false;
 
         string[] otherIds = otherId.Split((string[])null, System.StringSplitOptions.RemoveEmptyEntries);
-        bool r = false;
-        for (int i = 0; i < otherIds.Length; i++)
+        string[] thisIds = thisId.Split((string[])null, System.StringSplitOptions.RemoveEmptyEntries);
+        bool r = true;
+        for (int i = 0; i < thisIds.Length; i++)
         {
-            if (thisId.Contains(otherIds[i]))
+            // Every token of this chain must appear in the other one.
+            if (!otherIds.Contains(thisIds[i]))
             {
-                r = true;
+                r = false;
                 break;
             }
         }
