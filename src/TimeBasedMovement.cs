@@ -38,9 +38,9 @@ public class TimeBasedMovement : TimeBasedBase
         {
             DoMovement();
         }
-        else
+        else if (m_startPoint)
         {
-            // Fallback for a missing setup. It still needs m_startPoint and fails when that is
+            // Fallback for a missing setup. It needs m_startPoint and is skipped when that is
             // null.
             transform.position = m_startPoint.position;
         }
