@@ -109,8 +109,6 @@ public class UIAppleFixer : MonoBehaviour
 
     void Refresh()
     {
-        m_testTop = 0f;
-        m_testBottom = 0f;
         if (m_testTop != 0 || m_testBottom != 0)
 		{
             // With top 0.0542 and bottom 0.042, content is scaled to 0.9038. At a height of 720 it
@@ -156,10 +154,16 @@ public class UIAppleFixer : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs in Awake so the statics are set before other scripts read them in Start.
+    /// Runs in Awake so the statics are set before other scripts read them in Start. Outside an iPhone X
+    /// the start clears the test margins; the context menu items set them afterwards.
     /// </summary>
     void Awake()
     {
+        if (!Is_iPhoneX())
+        {
+            m_testTop = 0f;
+            m_testBottom = 0f;
+        }
         Refresh();
     }
 }
