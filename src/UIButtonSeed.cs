@@ -76,7 +76,7 @@ public class UIButtonSeed : MonoBehaviour {
 			case UIButtonSeedStates.PlantASeed:
 				// No branch goes from PlantASeed straight to Ready; an already-grown seed appears
 				// as CollectNow first and becomes Ready on the next update.
-				if (PlayerProfile.gameData.garden.seedsCount[sideIndex] > 0 && remainingSeconds > 0) {
+				if (PlayerProfile.gameData.garden.seedsCount[sideIndex] > 0) {
 					SetState(UIButtonSeedStates.CollectNow);
 				}
 				break;
