@@ -25,10 +25,11 @@ public class UIEventItem : MonoBehaviour
 
 		private string Hex(Color c)
 		{
-			return  c.r.ToString("X2") +
-					c.g.ToString("X2") +
-					c.b.ToString("X2") +
-					c.a.ToString("X2");
+			Color32 c32 = c;
+			return  c32.r.ToString("X2") +
+					c32.g.ToString("X2") +
+					c32.b.ToString("X2") +
+					c32.a.ToString("X2");
 		}
 	}
 
