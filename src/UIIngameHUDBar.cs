@@ -332,7 +332,12 @@ public class UIIngameHUDBar : MonoBehaviour {
 
 
     private void ActivateDepletedLabel(GameColor color) {
-        NGUITools.SetActive(m_labelDepleted.gameObject, true);
+        if (m_total == 0) {
+            NGUITools.SetActive(m_labelDepleted.gameObject, true);
+        }
+        else {
+            m_playStarFX = true;
+        }
         // The tween is started only if total is still zero when the plume finishes, since health
         // may have returned meanwhile.
         if (m_labelDepletedTween != null && !m_labelDepletedTween.enabled && m_total == 0) {
