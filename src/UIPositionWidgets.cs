@@ -206,6 +206,10 @@ public class UIPositionWidgets : MonoBehaviour {
 
 
 	private void SetAnimation() {
+		if (m_previous == _position) {
+			// Returning to the start index mid-flight still needs an animation back to it.
+			m_previous = -1;
+		}
 		if (m_previous != _position) {
 			// Starts from the widget's current anchors, so a new target mid-flight continues
 			// smoothly from where it is.
