@@ -44,6 +44,7 @@ public class UIPowers : MonoBehaviour
 
     public void HidePowerButtons()
     {
+        m_currElementalIndex = -1;
         for (int i = 0; i < System.Enum.GetNames(typeof(Elemental)).Length; i++)
         {
             // Only windows that are active get their label reset and are hidden, so HideWindow is
@@ -83,11 +84,12 @@ public class UIPowers : MonoBehaviour
         if (m_currElementalIndex == (int)element)
         {
             ManagerGame.instance.SetPlayerPowerMode(PowerType.None);
-            // m_currElementalIndex is only reset in this method, never set to an element.
+            // Also cleared when the power buttons hide.
             m_currElementalIndex = -1;
         }
         else
         {
+            m_currElementalIndex = (int)element;
             m_powerSelectors[(int)element].UpdateSelector();
 
             // Blocks other UI input while the selector window is open.
