@@ -229,10 +229,14 @@ public class UITutorialBoxPosition : MonoBehaviour
 
     void SetAnimation()
     {
-        if (m_previous != _position)
+        if (m_previous != _position || IsMoving())
         {
             // The animation starts from wherever the widget is now, so a change mid-flight
             // continues smoothly from the current spot.
+            if (m_previous == _position)
+            {
+                m_previous = (BoxPosition)(-1);
+            }
             m_lastPosition = GetAnchors();
             m_state = 0.0f;
 
@@ -255,7 +259,7 @@ public class UITutorialBoxPosition : MonoBehaviour
 
             // Maps progress onto the curve's own time range, so curves whose keys do not span 0 to
             // 1 still play in full.
-            float value = Mathf.InverseLerp(m_curve.keys[0].time, m_curve.keys[m_curve.keys.Length - 1].time, m_state);
+            float value = Mathf.Lerp(m_curve.keys[0].time, m_curve.keys[m_curve.keys.Length - 1].time, m_state);
             float evaluate = m_curve.Evaluate(value);
 
             // Moving to None fades the box out; any other target fades it in.
