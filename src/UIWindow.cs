@@ -99,7 +99,8 @@ public class UIWindow : MonoBehaviour
             return false;
 
         m_showAgain = showAgain;
-        --m_currShowCounter;
+        if (m_currShowCounter > 0)
+            --m_currShowCounter;
 
         return true;
     }
@@ -328,6 +329,11 @@ public class UIWindow : MonoBehaviour
     protected virtual void OnDestroy()
     {
         m_allWindows.Remove(this);
+
+        foreach (var window in m_deactivatedWindows)
+            window.SetInputEnabled(true, gameObject);
+
+        m_deactivatedWindows.Clear();
     }
 
     private void UpdateBlur(float t)
