@@ -138,17 +138,17 @@ public class UIAnchorAnim : MonoBehaviour {
 		// the same value: state 0.3 reads the off curve at 0.7, which returns 0.3.
 		AnimationCurve curve = m_isIncreasing ? m_curveOn : m_curveOff; 
 		float state = m_isIncreasing ? m_state : 1-m_state;
-		// InverseLerp maps the state onto the span from the curve's first key time to its last, so
+		// Lerp maps the state onto the span from the curve's first key time to its last, so
 		// curves need not cover 0..1. The curve must have at least one key. Absolute anchors are
 		// whole pixels, hence RoundToInt. LerpUnclamped lets a curve overshoot past the target.
-		m_widget.leftAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteL, m_targetAbsoluteL,curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
-		m_widget.rightAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteR, m_targetAbsoluteR, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
-		m_widget.bottomAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteB, m_targetAbsoluteB, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
-		m_widget.topAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteT, m_targetAbsoluteT, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
-		m_widget.leftAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeL, m_targetRelativeL, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
-		m_widget.rightAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeR, m_targetRelativeR, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
-		m_widget.bottomAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeB, m_targetRelativeB, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
-		m_widget.topAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeT, m_targetRelativeT, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
+		m_widget.leftAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteL, m_targetAbsoluteL,curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
+		m_widget.rightAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteR, m_targetAbsoluteR, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
+		m_widget.bottomAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteB, m_targetAbsoluteB, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
+		m_widget.topAnchor.absolute = Mathf.RoundToInt(Mathf.LerpUnclamped(m_sourceAbsoluteT, m_targetAbsoluteT, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state))));
+		m_widget.leftAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeL, m_targetRelativeL, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
+		m_widget.rightAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeR, m_targetRelativeR, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
+		m_widget.bottomAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeB, m_targetRelativeB, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
+		m_widget.topAnchor.relative = Mathf.LerpUnclamped(m_sourceRelativeT, m_targetRelativeT, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
 		// The anchors are reapplied at once so the new offsets take effect this frame. SetDirty
 		// then triggers a redraw.
 		m_widget.UpdateAnchors();
@@ -158,9 +158,9 @@ public class UIAnchorAnim : MonoBehaviour {
 	private void InterpolateTransform() {
 		AnimationCurve curve = m_isIncreasing ? m_curveOn : m_curveOff; 
 		float state = m_isIncreasing ? m_state : 1-m_state;
-		transform.localPosition = Vector3.LerpUnclamped(m_sourcePosition, m_targetPosition, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
-		transform.localRotation = Quaternion.LerpUnclamped(m_sourceRotation, m_targetRotation, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
-		transform.localScale = Vector3.LerpUnclamped(m_sourceScale, m_targetScale, curve.Evaluate(Mathf.InverseLerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
+		transform.localPosition = Vector3.LerpUnclamped(m_sourcePosition, m_targetPosition, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
+		transform.localRotation = Quaternion.LerpUnclamped(m_sourceRotation, m_targetRotation, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
+		transform.localScale = Vector3.LerpUnclamped(m_sourceScale, m_targetScale, curve.Evaluate(Mathf.Lerp(curve.keys[0].time  ,curve.keys[curve.keys.Length-1].time ,state)));
 	}
 
 }

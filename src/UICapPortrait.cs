@@ -225,10 +225,10 @@ public class UICapPortrait : MonoBehaviour
 			m_sliderFXtexture.color = new Color(m_sliderFXColor.r,
 			                                           m_sliderFXColor.g,
 			                                           m_sliderFXColor.b,
-			                                           m_sliderFXAlpha.Evaluate(	Mathf.InverseLerp(	m_sliderFXAlpha.keys[0].time,
+			                                           m_sliderFXAlpha.Evaluate(	Mathf.Lerp(	m_sliderFXAlpha.keys[0].time,
 			                                                                     	          			m_sliderFXAlpha.keys[m_sliderFXAlpha.keys.Length -1].time,
 			                                                                              	 			m_sliderFXAnim) ));
-			m_sliderFXtexture.uvRect = new Rect(m_sliderFXOffset.Evaluate(	Mathf.InverseLerp(	m_sliderFXOffset.keys[0].time,
+			m_sliderFXtexture.uvRect = new Rect(m_sliderFXOffset.Evaluate(	Mathf.Lerp(	m_sliderFXOffset.keys[0].time,
 			                                                                      	  			m_sliderFXOffset.keys[m_sliderFXOffset.keys.Length -1].time,
 			                                                                         	  		1-m_sliderFXAnim )),
 			                                              	0,

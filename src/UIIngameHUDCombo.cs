@@ -166,7 +166,7 @@ public class UIIngameHUDCombo : MonoBehaviour {
 				if (usecurves){
 					// Each curve is sampled over its own key time range, so curves need not run
 					// from 0 to 1; every curve needs at least one key.
-					pos=index+curvepos.Evaluate(Mathf.InverseLerp(curvepos.keys[0].time,curvepos.keys[curvepos.keys.Length-1].time,Mathf.Clamp01(m_animPosition-index)));
+					pos=index+curvepos.Evaluate(Mathf.Lerp(curvepos.keys[0].time,curvepos.keys[curvepos.keys.Length-1].time,Mathf.Clamp01(m_animPosition-index)));
 				}else{
 					pos=index+Mathf.Clamp01(m_animPosition-index);
 				}
@@ -179,8 +179,8 @@ public class UIIngameHUDCombo : MonoBehaviour {
 				}
 				
 				if (usecurves){
-					m_levelWidgets[i].alpha=curvealpha.Evaluate(Mathf.InverseLerp(curvealpha.keys[0].time,curvealpha.keys[curvealpha.keys.Length-1].time,Mathf.Clamp01(m_animPosition-index)));
-					m_levelWidgets[i].transform.localScale=new Vector3(curvescale.Evaluate(Mathf.InverseLerp(curvescale.keys[0].time,curvescale.keys[curvescale.keys.Length-1].time,Mathf.Clamp01(m_animPosition-index))),1.0f,1.0f);
+					m_levelWidgets[i].alpha=curvealpha.Evaluate(Mathf.Lerp(curvealpha.keys[0].time,curvealpha.keys[curvealpha.keys.Length-1].time,Mathf.Clamp01(m_animPosition-index)));
+					m_levelWidgets[i].transform.localScale=new Vector3(curvescale.Evaluate(Mathf.Lerp(curvescale.keys[0].time,curvescale.keys[curvescale.keys.Length-1].time,Mathf.Clamp01(m_animPosition-index))),1.0f,1.0f);
 				}else{
 					m_levelWidgets[i].alpha=Mathf.Clamp01(m_animPosition-index);
 					m_levelWidgets[i].transform.localScale=new Vector3(Mathf.Clamp01(m_animPosition-index),1.0f,1.0f);
@@ -304,7 +304,7 @@ public class UIIngameHUDCombo : MonoBehaviour {
 		}else{
 			if ((int)m_color<GameColors.m_cycleColors.Length){
 				for(int i=0;i<m_flashWidgets.Length;++i){
-					m_flashWidgets[i].color=new Color(m_flashWidgets[i].color.r,m_flashWidgets[i].color.g,m_flashWidgets[i].color.b,m_flashAnims[i].Evaluate(Mathf.InverseLerp(m_flashAnims[i].keys[0].time,m_flashAnims[i].keys[m_flashAnims[i].keys.Length-1].time,m_cycle))*m_hlightAlpha);
+					m_flashWidgets[i].color=new Color(m_flashWidgets[i].color.r,m_flashWidgets[i].color.g,m_flashWidgets[i].color.b,m_flashAnims[i].Evaluate(Mathf.Lerp(m_flashAnims[i].keys[0].time,m_flashAnims[i].keys[m_flashAnims[i].keys.Length-1].time,m_cycle))*m_hlightAlpha);
 				}
 			}
 			if (m_hlightAlpha>1.0f){

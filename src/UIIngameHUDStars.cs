@@ -47,7 +47,7 @@ public class UIIngameHUDStars : MonoBehaviour
 			{
 				return input;
 			}
-			return Mathf.LerpUnclamped(input, output, curveIn.Evaluate(Mathf.InverseLerp(curveIn.keys[0].time, curveIn.keys[curveIn.keys.Length - 1].time, Mathf.Clamp01(time))));
+			return Mathf.LerpUnclamped(input, output, curveIn.Evaluate(Mathf.Lerp(curveIn.keys[0].time, curveIn.keys[curveIn.keys.Length - 1].time, Mathf.Clamp01(time))));
 		}
 		else
 		{
@@ -59,7 +59,7 @@ public class UIIngameHUDStars : MonoBehaviour
 			{
 				return output;
 			}
-			return Mathf.LerpUnclamped(output, input, curveOut.Evaluate(Mathf.InverseLerp(curveOut.keys[0].time, curveOut.keys[curveOut.keys.Length - 1].time, Mathf.Clamp01(time))));
+			return Mathf.LerpUnclamped(output, input, curveOut.Evaluate(Mathf.Lerp(curveOut.keys[0].time, curveOut.keys[curveOut.keys.Length - 1].time, Mathf.Clamp01(time))));
 		}
 	}
 

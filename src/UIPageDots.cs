@@ -113,6 +113,6 @@ public class UIPageDots : MonoBehaviour
 	void SetColor()
 	{
 		// The curve time range is remapped to the 0..1 state.
-		m_widget.color = Color.Lerp(m_colorInactive, m_colorActive, m_curve.Evaluate(Mathf.InverseLerp(m_curve.keys[0].time, m_curve.keys[m_curve.keys.Length - 1].time, m_state)));
+		m_widget.color = Color.Lerp(m_colorInactive, m_colorActive, m_curve.Evaluate(Mathf.Lerp(m_curve.keys[0].time, m_curve.keys[m_curve.keys.Length - 1].time, m_state)));
 	}
 }

@@ -226,7 +226,7 @@ public class UIPositionWidgets : MonoBehaviour {
 				m_state = 1f;
 				m_previous = m_position;
 			}
-			var s 	= Mathf.InverseLerp(m_curve.keys[0].time,  m_curve.keys[m_curve.keys.Length-1].time,  m_state);
+			var s 	= Mathf.Lerp(m_curve.keys[0].time,  m_curve.keys[m_curve.keys.Length-1].time,  m_state);
 			var v 	= m_curve.Evaluate(s);
 			SetWidgetPosition(BoxPositionAnchor.Lerp(m_lastPosition, m_anchors[m_position], v));
 		}
