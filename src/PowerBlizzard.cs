@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Freezes every target on the board, row by row from the top, with staggered sounds and camera
@@ -55,7 +56,7 @@ public class PowerBlizzard : ActionPower {
         // Expects "x,y,z", the form GetMessage produces after trimming the parentheses from
         // Vector3.ToString.
         string[] posSplit = actionParams.Substring(0, actionParams.Length).Split(',');
-        Vector3 pos = new Vector3(float.Parse(posSplit[0]), float.Parse(posSplit[1]), float.Parse(posSplit[2]));
+        Vector3 pos = new Vector3(float.Parse(posSplit[0], CultureInfo.InvariantCulture), float.Parse(posSplit[1], CultureInfo.InvariantCulture), float.Parse(posSplit[2], CultureInfo.InvariantCulture));
 
         float innerPowerTime = player == ManagerGame.instance.m_singlePlayer ? 0.65f : 1.0f;
         bool rumbleBool = (player != ManagerGame.instance.m_singlePlayer) ? true : false;

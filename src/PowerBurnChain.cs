@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Destroys a whole connected chain from one touched target, with per-depth delayed explosions.
@@ -63,7 +64,7 @@ public class PowerBurnChain : ActionPower {
         // Strips the first and last characters, the parentheses of Vector3.ToString, before
         // splitting.
         string[] posSplit = actionParams.Substring(1, actionParams.Length - 2).Split(',');
-        Vector3 pos = new Vector3(float.Parse(posSplit[0]), float.Parse(posSplit[1]), float.Parse(posSplit[2]));
+        Vector3 pos = new Vector3(float.Parse(posSplit[0], CultureInfo.InvariantCulture), float.Parse(posSplit[1], CultureInfo.InvariantCulture), float.Parse(posSplit[2], CultureInfo.InvariantCulture));
 
         ControlTarget target = null;
         Collider2D[] cols = Physics2D.OverlapPointAll(pos);

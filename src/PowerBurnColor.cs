@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 /// <summary>
 /// Fire power that removes every target of the touched target's colour. The human picks targets by
@@ -89,9 +90,9 @@ public class PowerBurnColor : ActionPowerColorFocus
 		// The message is a Vector3 written by ToString, so the first and last characters are the
 		// parentheses and are cut off before splitting into x, y and z.
 		string[] positions = actionParams.Substring(1,actionParams.Length-2).Split(',');
-		Vector3 pos = new Vector3(float.Parse(positions[0]), 
-			float.Parse(positions[1]), 
-			float.Parse(positions[2]));
+		Vector3 pos = new Vector3(float.Parse(positions[0], CultureInfo.InvariantCulture), 
+			float.Parse(positions[1], CultureInfo.InvariantCulture), 
+			float.Parse(positions[2], CultureInfo.InvariantCulture));
 		
 		ControlTarget target = null;
 		Collider2D[] colliders = Physics2D.OverlapPointAll(pos);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class PowerCycleBoardColors : ActionPowerColorFocus
 {
@@ -51,9 +52,9 @@ public class PowerCycleBoardColors : ActionPowerColorFocus
 		// This message has no parentheses because GetMessage trims them, so the whole string is
 		// split as is.
 		string[] positions = actionParams.Substring(0,actionParams.Length).Split(',');
-		Vector3 pos = new Vector3(float.Parse(positions[0]), 
-			float.Parse(positions[1]), 
-			float.Parse(positions[2]));
+		Vector3 pos = new Vector3(float.Parse(positions[0], CultureInfo.InvariantCulture), 
+			float.Parse(positions[1], CultureInfo.InvariantCulture), 
+			float.Parse(positions[2], CultureInfo.InvariantCulture));
 		
 		float time = 0.25f;
 		for (int i = 0; i < m_trailCount; i++)

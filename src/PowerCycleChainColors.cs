@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 public class PowerCycleChainColors : ActionPowerChainFocus
 {
@@ -81,9 +82,9 @@ public class PowerCycleChainColors : ActionPowerChainFocus
 		
 		// The message holds a Vector3 in parentheses, and they are cut off before splitting.
 		string[] positions = actionParams.Substring(1,actionParams.Length-2).Split(',');
-		Vector3 pos = new Vector3(float.Parse(positions[0]), 
-			float.Parse(positions[1]), 
-			float.Parse(positions[2]));
+		Vector3 pos = new Vector3(float.Parse(positions[0], CultureInfo.InvariantCulture), 
+			float.Parse(positions[1], CultureInfo.InvariantCulture), 
+			float.Parse(positions[2], CultureInfo.InvariantCulture));
 		
 		ControlTarget target = null;
 		Collider2D[] colliders = Physics2D.OverlapPointAll(pos);

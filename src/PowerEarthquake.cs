@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class PowerEarthquake : ActionPower
 {
@@ -62,9 +63,9 @@ public class PowerEarthquake : ActionPower
 		
 		// This message has no parentheses, since GetMessage trims them.
 		string[] positions = actionParams.Substring(0,actionParams.Length).Split(',');
-		Vector3 pos = new Vector3(float.Parse(positions[0]), 
-			float.Parse(positions[1]), 
-			float.Parse(positions[2]));
+		Vector3 pos = new Vector3(float.Parse(positions[0], CultureInfo.InvariantCulture), 
+			float.Parse(positions[1], CultureInfo.InvariantCulture), 
+			float.Parse(positions[2], CultureInfo.InvariantCulture));
 		
 		// fall board
 		ManagerGame.instance.DoEarthquake(player);

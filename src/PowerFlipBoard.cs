@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class PowerFlipBoard : ActionPower
 {
@@ -60,9 +61,9 @@ public class PowerFlipBoard : ActionPower
 		base.DoAction(player, actionParams);
 		
 		string[] positions = actionParams.Substring(0,actionParams.Length).Split(',');
-		Vector3 pos = new Vector3(float.Parse(positions[0]), 
-			float.Parse(positions[1]), 
-			float.Parse(positions[2]));
+		Vector3 pos = new Vector3(float.Parse(positions[0], CultureInfo.InvariantCulture), 
+			float.Parse(positions[1], CultureInfo.InvariantCulture), 
+			float.Parse(positions[2], CultureInfo.InvariantCulture));
 		
 		// rotate
 		ManagerGame.instance.m_board.RotateBoard(player, new Vector3(0.0f, 0.0f, 180.0f),

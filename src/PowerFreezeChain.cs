@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Freeze power aimed at one tapped gem; on the board it freezes that gem's breadth-first chain,
@@ -62,7 +63,7 @@ public class PowerFreezeChain : ActionPowerChainFocus {
 		// actionParams is expected as a bracketed Vector3 text such as "(1.0, 2.0, 0.0)": the
 		// first and last characters are dropped, then the three numbers are split on commas.
 		string [] paramsSplit = actionParams.Substring(1, actionParams.Length-2).Split(',');
-		Vector3 pos = new Vector3 (float.Parse(paramsSplit[0]), float.Parse(paramsSplit[1]), float.Parse(paramsSplit[2]));
+		Vector3 pos = new Vector3 (float.Parse(paramsSplit[0], CultureInfo.InvariantCulture), float.Parse(paramsSplit[1], CultureInfo.InvariantCulture), float.Parse(paramsSplit[2], CultureInfo.InvariantCulture));
 		
 		ControlTarget target = null;
 		Collider2D [] colliders = Physics2D.OverlapPointAll(pos);

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Freeze power that freezes every gem of the tapped gem's colour.
@@ -60,7 +61,7 @@ public class PowerFreezeColor : ActionPowerColorFocus {
 		// actionParams is a bracketed Vector3 text: the first and last characters are dropped,
 		// then the three numbers are split on commas.
 		string [] paramsSplit = actionParams.Substring(1, actionParams.Length-2).Split(',');
-		Vector3 pos = new Vector3 (float.Parse(paramsSplit[0]), float.Parse(paramsSplit[1]), float.Parse(paramsSplit[2]));
+		Vector3 pos = new Vector3 (float.Parse(paramsSplit[0], CultureInfo.InvariantCulture), float.Parse(paramsSplit[1], CultureInfo.InvariantCulture), float.Parse(paramsSplit[2], CultureInfo.InvariantCulture));
 		
 		ControlTarget target = null;
 		Collider2D [] colliders = Physics2D.OverlapPointAll(pos);

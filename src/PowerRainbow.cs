@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Power that puts a Rainbow item on the tapped gem, chosen by the AI when a rainbow improves the
@@ -58,7 +59,7 @@ public class PowerRainbow : ActionPowerChainFocus {
 		// actionParams is a bracketed Vector3 text: the first and last characters are dropped,
 		// then the three numbers are split on commas.
 		string [] paramsSplit = actionParams.Substring(1, actionParams.Length-2).Split(',');
-		Vector3 pos = new Vector3 (float.Parse(paramsSplit[0]), float.Parse(paramsSplit[1]), float.Parse(paramsSplit[2]));
+		Vector3 pos = new Vector3 (float.Parse(paramsSplit[0], CultureInfo.InvariantCulture), float.Parse(paramsSplit[1], CultureInfo.InvariantCulture), float.Parse(paramsSplit[2], CultureInfo.InvariantCulture));
 		
 		ControlTarget target = null;
 		Collider2D [] colliders = Physics2D.OverlapPointAll(pos);

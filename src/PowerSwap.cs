@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 /// <summary>
 /// Swap power: the first tap selects a gem and lifts it, and a second tap on a different gem
@@ -165,8 +166,8 @@ public class PowerSwap : ActionPower
         // actionParams is six comma-separated floats, "x1,y1,z1,x2,y2,z2", as built by GetMessage.
         // Fewer than six fields throws.
         string[] aux = actionParams.Substring(0, actionParams.Length).Split(',');
-        Vector3 pos_one = new Vector3(float.Parse(aux[0]), float.Parse(aux[1]), float.Parse(aux[2]));
-        Vector3 pos_two = new Vector3(float.Parse(aux[3]), float.Parse(aux[4]), float.Parse(aux[5]));
+        Vector3 pos_one = new Vector3(float.Parse(aux[0], CultureInfo.InvariantCulture), float.Parse(aux[1], CultureInfo.InvariantCulture), float.Parse(aux[2], CultureInfo.InvariantCulture));
+        Vector3 pos_two = new Vector3(float.Parse(aux[3], CultureInfo.InvariantCulture), float.Parse(aux[4], CultureInfo.InvariantCulture), float.Parse(aux[5], CultureInfo.InvariantCulture));
 
         ControlTarget tgtOne = null;
         ControlTarget tgtTwo = null;

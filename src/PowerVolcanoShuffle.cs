@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 /// <summary>
 /// Volcano shuffle: pairs up every living target in random order and swaps each pair, then shakes
@@ -51,7 +52,7 @@ public class PowerVolcanoShuffle : ActionPower
         base.DoAction(player, actionParams);
 
         string[] aux = actionParams.Substring(0, actionParams.Length).Split(',');
-        Vector3 pos = new Vector3(float.Parse(aux[0]), float.Parse(aux[1]), float.Parse(aux[2]));
+        Vector3 pos = new Vector3(float.Parse(aux[0], CultureInfo.InvariantCulture), float.Parse(aux[1], CultureInfo.InvariantCulture), float.Parse(aux[2], CultureInfo.InvariantCulture));
         List<ControlTarget> targets = new List<ControlTarget>();
         foreach (ControlTarget tgt in ControlTarget.m_allTargets)
         {
