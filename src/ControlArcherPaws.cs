@@ -140,7 +140,7 @@ public class ControlArcherPaws : ControlArcher
 	{
 		if (m_anim)
 		{
-			return m_anim.GetCurrentAnimatorStateInfo(0).fullPathHash == m_animStateVSScreenPoseHash;
+			return m_anim.GetCurrentAnimatorStateInfo(0).shortNameHash == m_animStateVSScreenPoseHash;
 		}
 		return false;
 	}
