@@ -219,6 +219,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASeedTheServerGivesNoTimeToGrowIsCollectedAtTheNextPress()
+        {
+            using (ServerProcess server = ServerProcess.WithVars("{\"seedsTimeToCollect\":0}"))
+            {
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartSeedsLeft/ButtonCollect\nwait 2\nclick ButtonFire\nwait 5\n"
+                    + "click m_screenStartSeedsLeft/ButtonCollect\nwait 5\nshow");
+                Assert.DoesNotContain("Plant a seed", run.Output);
+                Assert.Matches("\"(1[5-9]|2[0-9]|30)\"\n  <ButtonCloseClick>\n\\[", run.Output);
+            }
+        }
+
+        [Fact]
+        public void AConfirmationClosedByTwoPressesOpensAgain()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                var run = GameRun.Run(server, GameRun.NewDataFolder(), Menu + "click m_screenStartSeedsLeft/ButtonCollect\nwait 2\nclick ButtonFire\nwait 3\n"
+                    + "click m_screenStartSeedsLeft/ButtonCollect\nwait 2\nclick ButtonClickNo\nclick ButtonClickNo\nwait 2\nclick m_screenStartSeedsLeft/ButtonCollect\nwait 2\nshow");
+                Assert.Contains("\"Collect your seeds now for 1 token?\"", run.Output);
+            }
+        }
+
+        [Fact]
         public void AStickerFromAPackIsStuckToItsFigureAndTheTradeWaitsForRepeatedStickers()
         {
             using (ServerProcess server = new ServerProcess())

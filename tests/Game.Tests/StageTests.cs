@@ -151,6 +151,19 @@ namespace Game.Tests
         /// Paws ... Paco, MuuAI for Muu; no Regular stage has a boss without one (Baba ... Nuru).
         /// </summary>
         [Fact]
+        public void TheProgressLeavesOutAStageOfATypeItDoesNotKnowAndKeepsTheOthers()
+        {
+            Progression Stage(string id, string type, params string[] unlocks)
+            {
+                return new Progression { stage = id, group = "Group_Paco", type = type, modes = new System.Collections.Generic.List<string> { "Items" },
+                    level = "W1 L1", bonuses = new System.Collections.Generic.List<string>(), unlocks = unlocks.ToList(), wins = 1 };
+            }
+            Progress progress = new Progress { progression = new[] { Stage("L001", "Regular", "L002"), Stage("L002", "Festival", "L003"), Stage("L003", "Cup") } };
+            PlayerProgress read = new PlayerProgress(progress);
+            Assert.Equal(new[] { "L001", "L003" }, read.m_stages.Keys.OrderBy(k => k).ToArray());
+        }
+
+        [Fact]
         public void EveryStageTheGamePlaysAgainstItsBossHasABossWithAnAI()
         {
             lock (typeof(PlayerProfile))
