@@ -68,30 +68,30 @@ public class CollectLabels : MonoBehaviour {
 					if (m_labelFont.Length>0) {
 						// Null entries are ignored. When both lists have entries, include mode
 						// needs a match in each; exclude mode drops a label that matches any.
-						bool fonter=false;
+						bool fontMatches=false;
 						foreach (var f in m_labelFont) {
 							if (f!=null) {
-								fonter |= object.Equals(l.bitmapFont,f);
+								fontMatches |= object.Equals(l.bitmapFont,f);
 							}
 						}
 						if (!m_labelFontExclude) {
-							b &= fonter;
+							b &= fontMatches;
 						} else {
-							b &= !fonter;
+							b &= !fontMatches;
 						}
 					}
 					// all truetype fonts
 					if (m_labelFontUnity.Length>0) {
-						bool fonter = false;
+						bool fontMatches = false;
 						foreach (var f in m_labelFontUnity) {
 							if (f!=null) {
-								fonter |= object.Equals(l.trueTypeFont,f);
+								fontMatches |= object.Equals(l.trueTypeFont,f);
 							}
 						}
 						if (!m_labelFontExclude) {
-							b &= fonter;
+							b &= fontMatches;
 						} else {
-							b &= !fonter;
+							b &= !fontMatches;
 						}
 					}
 				}

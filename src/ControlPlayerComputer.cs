@@ -204,7 +204,7 @@ public class ControlPlayerComputer : ControlPlayerNetwork
 
     public void SetPowersAvailable(string[] selectedCards)
     {
-        List<PowerType> gh = new List<PowerType>();
+        List<PowerType> availablePowers = new List<PowerType>();
         foreach (string s in selectedCards)
         {
             // "0" marks an empty card slot and is skipped, so the available powers can be fewer
@@ -213,10 +213,10 @@ public class ControlPlayerComputer : ControlPlayerNetwork
             {
                 PowerType type = ManagerGame.instance.GetPower(s).GetPowerType();
                 Debug.Log("Computer Power: " + type);
-                gh.Add(type);
+                availablePowers.Add(type);
             }
         }
-        m_ai.m_availablePowers = gh.ToArray();
+        m_ai.m_availablePowers = availablePowers.ToArray();
     }
 
     public void ProcessAI()

@@ -183,14 +183,14 @@ public class Deck
         elem = Elemental.Fire;
         card = Card.Card1;
 
-        int soul;
+        int cardIndex;
         // Code format is an element letter then a one-digit card index, e.g. "F2" for Fire, Card
         // index 2. Codes shorter than two characters throw.
-        if (int.TryParse(string.Empty + code[1], out soul) && soul < System.Enum.GetValues(typeof(Card)).Length)
+        if (int.TryParse(string.Empty + code[1], out cardIndex) && cardIndex < System.Enum.GetValues(typeof(Card)).Length)
         {
             // card is set before the letter is checked, so a false return may still leave card
             // changed.
-            card = (Card)soul;
+            card = (Card)cardIndex;
 
             switch (char.ToUpper(code[0]))
             {

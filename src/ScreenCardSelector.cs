@@ -75,10 +75,10 @@ public class ScreenCardSelector : ScreenBase {
                     // listed names, closes the selector. ButtonSkill closes it without the close
                     // sound.
                     Ray ray = GameObject.Find("Camera_front").GetComponent<Camera>().ScreenPointToRay(position);
-                    bool flag = true;
+                    bool closeSelector = true;
                     foreach (RaycastHit hit in Physics.RaycastAll(ray, float.PositiveInfinity)) {
                         if (ManagerUIMain.instance.GetCurrUIState() == UIState.CardPicker) {
-                            flag = false;
+                            closeSelector = false;
                             break;
                         }
                         if (hit.collider.name == "ButtonSkill") {
@@ -87,12 +87,12 @@ public class ScreenCardSelector : ScreenBase {
                         }
                         // Stops at the first selector or cards-button hit. Later hits cannot
                         // reopen the close decision.
-                        flag = !(hit.collider.name == "Container_Main_ElementCardSelector" || hit.collider.name == "ButtonCards");
-                        if (!flag) {
+                        closeSelector = !(hit.collider.name == "Container_Main_ElementCardSelector" || hit.collider.name == "ButtonCards");
+                        if (!closeSelector) {
                             break;
                         }
                     }
-                    if (flag) {
+                    if (closeSelector) {
                         this.ButtonCloseClick();
                     }
                 }
@@ -104,39 +104,39 @@ public class ScreenCardSelector : ScreenBase {
         foreach (Transform transform in m_gridCards.transform) {
             Destroy(transform.gameObject);
         }
-        int num = 0;
-        int num2 = 0;
+        int cardCount = 0;
+        int slotIndex = 0;
         if (m_selectorType == SelectorType.MainMenu) {
             if (m_selectedElemental == Elemental.Fire) {
-                num = PlayerProfile.gameData.deck.fire.Length;
+                cardCount = PlayerProfile.gameData.deck.fire.Length;
             } else if (m_selectedElemental == Elemental.Ice) {
-                num = PlayerProfile.gameData.deck.ice.Length;
+                cardCount = PlayerProfile.gameData.deck.ice.Length;
             } else if (m_selectedElemental == Elemental.Magic) {
-                num = PlayerProfile.gameData.deck.magic.Length;
+                cardCount = PlayerProfile.gameData.deck.magic.Length;
             }
-            for (int i = 0; i < num; i++) {
+            for (int i = 0; i < cardCount; i++) {
                 int numCards = PlayerProfile.gameData.deck.GetNumCards(m_selectedElemental, (Card)i);
                 // Always true when counts are non-negative. Cards with zero copies are still
                 // listed, and PutCard redirects them to packs.
                 if (numCards >= 0) {
                     ActionPower power = ManagerGame.instance.GetPower(m_selectedElemental, (Card)i);
-                    Transform transform2 = NGUITools.AddChild(m_gridCards.gameObject, ManagerUIMain.instance.m_powerCardPrefab.gameObject).transform;
+                    Transform cardTransform = NGUITools.AddChild(m_gridCards.gameObject, ManagerUIMain.instance.m_powerCardPrefab.gameObject).transform;
                     // The name is the zero-padded card number plus the element, for example
                     // "03_Ice".
-                    transform2.name = ((int) power.GetCard()).ToString("D2") + "_" + m_selectedElemental.ToString();
-                    UICard component = transform2.GetComponent<UICard>();
-                    CardInfo info = new CardInfo(power, PlayerProfile.gameData.deck.GetNumCards(m_selectedElemental, (Card)i), num2, false);
-                    int index = ManagerGame.instance.m_singlePlayer.m_index;
+                    cardTransform.name = ((int) power.GetCard()).ToString("D2") + "_" + m_selectedElemental.ToString();
+                    UICard uiCard = cardTransform.GetComponent<UICard>();
+                    CardInfo cardInfo = new CardInfo(power, PlayerProfile.gameData.deck.GetNumCards(m_selectedElemental, (Card)i), slotIndex, false);
+                    int playerIndex = ManagerGame.instance.m_singlePlayer.m_index;
                     if (power) {
-                        component.OnDeckCenter = ChangeCenteredCard;
+                        uiCard.OnDeckCenter = ChangeCenteredCard;
                         if (m_selectorType == SelectorType.InGame) {
-                            component.onCardClick += ActivatePower;
+                            uiCard.onCardClick += ActivatePower;
                         } else {
-                            component.onCardClick += click;
+                            uiCard.onCardClick += click;
                         }
                     }
-                    component.SetupCard(info, CardType.Deck, 0, true);
-                    num2++;
+                    uiCard.SetupCard(cardInfo, CardType.Deck, 0, true);
+                    slotIndex++;
                 }
             }
         } else {
@@ -144,25 +144,25 @@ public class ScreenCardSelector : ScreenBase {
             // but receive no click handler.
             for (int j = 0; j < PlayerProfile.gameData.info.selCardIds.Length; j++) {
                 if (PlayerProfile.gameData.info.GetSelCardId(j) != "0") {
-                    ActionPower power2 = ManagerGame.instance.GetPower(PlayerProfile.gameData.info.GetSelCardId(j));
-                    int numCards2 = PlayerProfile.gameData.deck.GetNumCards(power2.GetElement(), power2.GetCard());
-                    Transform transform3 = NGUITools.AddChild(m_gridCards.gameObject, ManagerUIMain.instance.m_powerCardPrefab.gameObject).transform;
-                    transform3.name = ((int) power2.GetCard()).ToString("D2") + "_" + power2.GetElement().ToString();
-                    UICard component2 = transform3.GetComponent<UICard>();
+                    ActionPower power = ManagerGame.instance.GetPower(PlayerProfile.gameData.info.GetSelCardId(j));
+                    int numCards = PlayerProfile.gameData.deck.GetNumCards(power.GetElement(), power.GetCard());
+                    Transform cardTransform = NGUITools.AddChild(m_gridCards.gameObject, ManagerUIMain.instance.m_powerCardPrefab.gameObject).transform;
+                    cardTransform.name = ((int) power.GetCard()).ToString("D2") + "_" + power.GetElement().ToString();
+                    UICard uiCard = cardTransform.GetComponent<UICard>();
                     // Shows at least 1 so an equipped card never displays as empty.
-                    CardInfo info2 = new CardInfo(power2, Mathf.Max(numCards2, 1), num2, false);
-                    int index2 = ManagerGame.instance.m_singlePlayer.m_index;
-                    bool isCooldownDone = power2.IsCooldownDone(index2);
-                    if (power2 && isCooldownDone) {
-                        component2.OnDeckCenter = ChangeCenteredCard;
+                    CardInfo cardInfo = new CardInfo(power, Mathf.Max(numCards, 1), slotIndex, false);
+                    int playerIndex = ManagerGame.instance.m_singlePlayer.m_index;
+                    bool isCooldownDone = power.IsCooldownDone(playerIndex);
+                    if (power && isCooldownDone) {
+                        uiCard.OnDeckCenter = ChangeCenteredCard;
                         if (m_selectorType == SelectorType.InGame) {
-                            component2.onCardClick += ActivatePower;
+                            uiCard.onCardClick += ActivatePower;
                         } else {
-                            component2.onCardClick += click;
+                            uiCard.onCardClick += click;
                         }
                     }
-                    component2.SetupCard(info2, CardType.Deck, 0, isCooldownDone);
-                    num2++;
+                    uiCard.SetupCard(cardInfo, CardType.Deck, 0, isCooldownDone);
+                    slotIndex++;
                 }
             }
         }

@@ -353,6 +353,4 @@ public class ScreenPlayerProfile : ScreenBase
 	{
 		Console.Log("ScreenPlayerProfile.'"+ name +"': text changed to '<b>" + m_playerName.value + "</b>'");
 	}
-	
-	static private PlayerProfileError nf;
 }

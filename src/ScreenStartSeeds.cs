@@ -13,7 +13,6 @@ public class ScreenStartSeeds : ScreenBase
 
     private bool m_collectSeedRequest = false;
     private bool m_collectSeedToken = false;
-    static PlayerCollectSeedsOk nm;
 
     /// <summary>
     /// Subscribes to the plant screen so the flower icon refreshes when any slot is planted; the

@@ -11,7 +11,7 @@ public class UIControlLevelSelector : MonoBehaviour
 	public UIWindow m_windowDialogOnline;
 	
 	/// <summary>
-	/// These defaults of 1 hold until a button is picked. Picked values arrive zero-based.
+	/// These defaults of 1 hold until a button is picked. Picked values arrive one-based.
 	/// </summary>
 	private int m_worldSelect = 1;
 	private int m_levelSelect = 1;

@@ -71,8 +71,8 @@ public class UITarget : MonoBehaviour
         {
             // Example: index 2 at the halfway point gives sin(1.5) * -3, about -3 on z, which
             // lifts the hexagon towards the camera during the move.
-            float munin = Mathf.Sin(compTimer * 3f) * (-1 + (-1 * m_index));
-            transform.position = new Vector3(nextPos.x, nextPos.y, nextPos.z + munin);
+            float zLift = Mathf.Sin(compTimer * 3f) * (-1 + (-1 * m_index));
+            transform.position = new Vector3(nextPos.x, nextPos.y, nextPos.z + zLift);
         }
         else
         {
