@@ -1095,7 +1095,7 @@ public class ControlPlayer : ControlEntity
 		pathHits.Clear();
 
         Vector3 dirVec = GetArrowDir(angle);
-        ghostArrow = m_playerWarp != null && m_playerWarp.m_type == WarpType.Pivot ? true : false;
+        ghostArrow = m_playerWarp != null && m_playerWarp.m_type == WarpType.Pivot;
 
 		// Get an origin away of the arrow to be easier to test for collision
 		int wrapsAdj = 0;
@@ -1138,7 +1138,7 @@ public class ControlPlayer : ControlEntity
 				// && binds tighter than ||, so layer 19 always takes the parent, while layer 26
 				// only does so while wrapsOpp stays within the limit (ghostWrapsOpp for ghost
 				// arrows, m_maxMoves otherwise).
-				if (arrowLineHit.transform.gameObject.layer == 19 || arrowLineHit.transform.gameObject.layer == 26 && wrapsOpp <= (ghostArrow ? ghostWrapsOpp : m_maxMoves))
+				if (arrowLineHit.transform.gameObject.layer == g_Globals.m_layerWarp || arrowLineHit.transform.gameObject.layer == g_Globals.m_layerWallWarp && wrapsOpp <= (ghostArrow ? ghostWrapsOpp : m_maxMoves))
 				{
 					arrowLineControlSelect = arrowLineHit.transform.parent.GetComponent<ControlEntity>();
 				}
@@ -1179,7 +1179,7 @@ public class ControlPlayer : ControlEntity
 				else if (arrowLineControlSelect && arrowLineControlSelect is ControlWarp)
 				{
 					ControlWarp warp = (ControlWarp)arrowLineControlSelect;
-					if (arrowLineHit.transform.gameObject.layer == 19)
+					if (arrowLineHit.transform.gameObject.layer == g_Globals.m_layerWarp)
 					{
 						wrapsAdj++;
 					}

@@ -138,11 +138,11 @@ public class ControlPlayerHuman : ControlPlayer
 		RaycastHit[] hits = Physics.RaycastAll(ray, Mathf.Infinity);
 		foreach(RaycastHit hit in hits)
 		{
-			if(hit.collider.gameObject.layer == 5)
+			if(hit.collider.gameObject.layer == g_Globals.m_layerUI)
 			{
 				return true;
 			}
-			else if(hit.collider.gameObject.layer == 17)
+			else if(hit.collider.gameObject.layer == g_Globals.m_layerUIFront)
 			{
 				return true;
 			}

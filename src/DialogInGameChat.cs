@@ -56,7 +56,7 @@ public class DialogInGameChat : ScreenBase
                         }
 
 					    // ignore if hits UI
-                        gameplayClick = (hit.collider.name != "Background" && !hit.collider.name.Contains("ButtonSkill")) ? true : false;
+                        gameplayClick = hit.collider.name != "Background" && !hit.collider.name.Contains("ButtonSkill");
                         if (!gameplayClick)
 						break;
 				    }

@@ -47,7 +47,7 @@ public class DialogPvP : ScreenBase
         NGUITools.SetActive(m_close.gameObject, false);
         // Must match fullTime in LateUpdate, or the fill bar and close-button threshold drift from
         // the countdown.
-        m_timerExit = (m_isMyRequest) ? 30f : 20f;
+        m_timerExit = (m_isMyRequest) ? g_Globals.m_pvpSendingTimeoutSeconds : g_Globals.m_pvpReceivingTimeoutSeconds;
         m_timerLabel.text = m_timerExit.ToString();
         m_timerFill.fillAmount = 1f;
         NGUITools.SetActive(m_timerContainer.gameObject, true);
@@ -76,7 +76,7 @@ public class DialogPvP : ScreenBase
 
         if (m_timerExit >= 0)
         {
-            float fullTime = (m_isMyRequest) ? 30f : 20f;
+            float fullTime = (m_isMyRequest) ? g_Globals.m_pvpSendingTimeoutSeconds : g_Globals.m_pvpReceivingTimeoutSeconds;
             // Max guards the label against the last frame where the timer has gone slightly
             // negative.
             m_timerLabel.text = Mathf.Max(0, m_timerExit).ToString("00");

@@ -295,7 +295,7 @@ public class GameData
         Firebase.Analytics.Parameter[] paramsData = new Firebase.Analytics.Parameter[]
         {
             // platform
-            new Firebase.Analytics.Parameter("plt", "Android"),
+            new Firebase.Analytics.Parameter("plt", g_Globals.m_gamePlatform),
 
             // version
             new Firebase.Analytics.Parameter("ver", g_Globals.m_gameVersion),

@@ -42,7 +42,7 @@ public class CollectionAvailItem
 	/// <summary>
 	/// True when the item has no Sticker record yet; counts then read as 0.
 	/// </summary>
-	public bool noStickers { set {} get { return (sticker != null) ? false : true; } }
+	public bool noStickers { set {} get { return sticker == null; } }
 }
 
 [System.Serializable]

@@ -39,9 +39,9 @@ public class GameConfig
     public GameConfig()
     {
         // Reads the previous states.
-        soundState = (PlayerPrefs.GetInt("GameData_soundState", 1) == 0) ? false : true;
-        musicState = (PlayerPrefs.GetInt("GameData_musicState", 1) == 0) ? false : true;
-        chatState = (PlayerPrefs.GetInt("GameData_chatState", 1) == 0) ? false : true;
+        soundState = PlayerPrefs.GetInt("GameData_soundState", 1) != 0;
+        musicState = PlayerPrefs.GetInt("GameData_musicState", 1) != 0;
+        chatState = PlayerPrefs.GetInt("GameData_chatState", 1) != 0;
 
         // Reads the previous language.
         language = PlayerPrefs.GetInt("GameData_language", -1);
@@ -52,7 +52,7 @@ public class GameConfig
             bool set = false;
             // Only the first 10 available languages can be chosen, matching the clamp in
             // SetLanguageIndex.
-            for (int i = 0; i < Mathf.Min(10, g_Globals.m_availableLanguages.Length); ++i)
+            for (int i = 0; i < Mathf.Min(g_Globals.m_languagesCount, g_Globals.m_availableLanguages.Length); ++i)
             {
                 // Substring match on the lowercased system language name.
                 if (Application.systemLanguage.ToString().ToLower().Contains(g_Globals.m_availableLanguages[i].ToLower()))
@@ -163,7 +163,7 @@ public class GameConfig
 	/// <returns>The language index.</returns>
 	public int GetLanguageIndex()
 	{
-		return Mathf.Clamp(language, 0, Mathf.Min(10, g_Globals.m_availableLanguages.Length) - 1);
+		return Mathf.Clamp(language, 0, Mathf.Min(g_Globals.m_languagesCount, g_Globals.m_availableLanguages.Length) - 1);
 	}
 
 	/// <summary>
@@ -174,7 +174,7 @@ public class GameConfig
 	{
 		// Clamping keeps the index inside the list; it also sets the active localization and saves
 		// the choice.
-		language = Mathf.Clamp(i, 0, Mathf.Min(10, g_Globals.m_availableLanguages.Length) - 1);
+		language = Mathf.Clamp(i, 0, Mathf.Min(g_Globals.m_languagesCount, g_Globals.m_availableLanguages.Length) - 1);
 		Localization.language = g_Globals.m_availableLanguages[language].ToLower();
 
 		PlayerPrefs.SetInt("GameData_language", language);

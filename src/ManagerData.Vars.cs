@@ -93,7 +93,7 @@ public class GameVars
         {
             // The running build's version is fixed here, so a server latestGameVersion above it
             // means this build is out of date.
-            double currentVersion = Convert.ToDouble("1.5");
+            double currentVersion = Convert.ToDouble(g_Globals.m_gameVersion);
             double latestVersion = Convert.ToDouble(latestGameVersion);
             return (latestVersion > currentVersion);
         }

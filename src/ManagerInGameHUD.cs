@@ -102,7 +102,7 @@ public class ManagerInGameHUD : MonoBehaviour
 
     public void SetTimerLabel(ControlPlayer player, float currTime)
     {
-        NGUITools.SetActive(m_ingameHUDBar.m_timer.gameObject, !ManagerTutorial.instance.IsTutorialOn() || ManagerTutorial.instance.GetCurStepIndex() > 6);
+        NGUITools.SetActive(m_ingameHUDBar.m_timer.gameObject, !ManagerTutorial.instance.IsTutorialOn() || ManagerTutorial.instance.GetCurStepIndex() > (int)TutorialStep.Match4);
         
         if (currTime >= 0f)
         {

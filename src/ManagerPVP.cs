@@ -516,7 +516,7 @@ public class ManagerPVP
 
         if (m_playerProfile != null)
         {
-            m_playerProfile.AddPVPFriend("1.5", login.id, login.passcode, playerPVPId, isFriend, (List<PlayerInfoRankings> newPVPFriends) =>
+            m_playerProfile.AddPVPFriend(g_Globals.m_gameVersion, login.id, login.passcode, playerPVPId, isFriend, (List<PlayerInfoRankings> newPVPFriends) =>
             {
                 Console.Log("PVP Friend List Updated!");
                 foreach (PlayerInfoRankings newFriend in newPVPFriends)

@@ -55,11 +55,10 @@ public class PowerBlizzard : ActionPower {
         base.DoAction(player, actionParams);
         // Expects "x,y,z", the form GetMessage produces after trimming the parentheses from
         // Vector3.ToString.
-        string[] posSplit = actionParams.Substring(0, actionParams.Length).Split(',');
+        string[] posSplit = actionParams.Split(',');
         Vector3 pos = new Vector3(float.Parse(posSplit[0], CultureInfo.InvariantCulture), float.Parse(posSplit[1], CultureInfo.InvariantCulture), float.Parse(posSplit[2], CultureInfo.InvariantCulture));
 
         float innerPowerTime = player == ManagerGame.instance.m_singlePlayer ? 0.65f : 1.0f;
-        bool rumbleBool = (player != ManagerGame.instance.m_singlePlayer) ? true : false;
 
         float timer = 0.7f;
         float distBetweenSounds = 0.2f;

@@ -69,7 +69,7 @@ public class PowerSwap : ActionPower
         {
             Collider2D[] cols = Physics2D.OverlapPointAll(pos, LayerMask.GetMask("Target"));
             // Tapping empty board while a gem is selected cancels that selection.
-            if (cols.Length <= 0 && (bool)m_selectedTarget)
+            if (cols.Length <= 0 && m_selectedTarget)
             {
                 ResetSelectedVisual();
             }
@@ -83,7 +83,7 @@ public class PowerSwap : ActionPower
                 {
                     if (!newTarget.CanApplyPower(GetPowerType()))
                     {
-                        if ((bool)m_cantTouchParticles && (m_cantTouchParticleInstance == null))
+                        if (m_cantTouchParticles && (m_cantTouchParticleInstance == null))
                         {
                             m_cantTouchParticleInstance =
                                 ManagerGame.InstantiateFX(m_cantTouchParticles,
@@ -165,7 +165,7 @@ public class PowerSwap : ActionPower
 
         // actionParams is six comma-separated floats, "x1,y1,z1,x2,y2,z2", as built by GetMessage.
         // Fewer than six fields throws.
-        string[] aux = actionParams.Substring(0, actionParams.Length).Split(',');
+        string[] aux = actionParams.Split(',');
         Vector3 pos_one = new Vector3(float.Parse(aux[0], CultureInfo.InvariantCulture), float.Parse(aux[1], CultureInfo.InvariantCulture), float.Parse(aux[2], CultureInfo.InvariantCulture));
         Vector3 pos_two = new Vector3(float.Parse(aux[3], CultureInfo.InvariantCulture), float.Parse(aux[4], CultureInfo.InvariantCulture), float.Parse(aux[5], CultureInfo.InvariantCulture));
 

@@ -51,7 +51,7 @@ public class PowerVolcanoShuffle : ActionPower
     {
         base.DoAction(player, actionParams);
 
-        string[] aux = actionParams.Substring(0, actionParams.Length).Split(',');
+        string[] aux = actionParams.Split(',');
         Vector3 pos = new Vector3(float.Parse(aux[0], CultureInfo.InvariantCulture), float.Parse(aux[1], CultureInfo.InvariantCulture), float.Parse(aux[2], CultureInfo.InvariantCulture));
         List<ControlTarget> targets = new List<ControlTarget>();
         foreach (ControlTarget tgt in ControlTarget.m_allTargets)

@@ -67,7 +67,7 @@ public class PowerWarpHole : ActionPower
             else
             {
                 m_effectTimer = 0.5f;
-                if ((bool)m_cantTouchParticles && (m_cantTouchParticleInstance == null))
+                if (m_cantTouchParticles && (m_cantTouchParticleInstance == null))
                 {
                     m_cantTouchParticleInstance =
                         ManagerGame.InstantiateFX(m_cantTouchParticles,

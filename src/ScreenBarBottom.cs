@@ -70,7 +70,7 @@ public class ScreenBarBottom : ScreenBase
 				
                 m_showChestButton = ManagerTutorial.instance.ShowChestButton();
                 // Cards button appears only after the tutorial passes step index 9.
-                m_showCardsButton = ManagerTutorial.instance.GetCurStepIndex() > 9; // index of tut step CardsFeaturedNewbie_1
+                m_showCardsButton = ManagerTutorial.instance.GetCurStepIndex() > (int)TutorialStep.Cup;
                 m_cardsButtonEnable = m_showCardsButton;
 
 				// Buttons are hidden here and only shown again in Update once the window is

@@ -166,9 +166,9 @@ public class ScreenCardPicker : ScreenBase {
         }
         if (this.m_ignoreFrame == 0) {
             // Always true at this point, because the early return above excludes an equal element.
-            bool flag = !(ScreenCardSelector.m_selectedElemental == elem);
+            bool refresh = ScreenCardSelector.m_selectedElemental != elem;
             ScreenCardSelector.m_selectedElemental = elem;
-            ManagerUIMain.instance.ShowCardSelector(elem, flag, SelectorType.MainMenu);
+            ManagerUIMain.instance.ShowCardSelector(elem, refresh, SelectorType.MainMenu);
             ManagerSounds.Play("Button click", 0f, 1f, 0f, 1f, -1);
             // Debounces the slot buttons for 20 frames. LateUpdate counts this down.
             this.m_ignoreFrame = 20;
@@ -181,7 +181,7 @@ public class ScreenCardPicker : ScreenBase {
         }
         // Tapping a filled slot whose element is already shown in the selector empties it.
         // Otherwise the tap switches the selector to that element.
-        if (this.m_cardSlots[0].childCount > 0 && ScreenCardSelector.m_selectedElemental == Elemental.Fire) {
+        if (this.m_cardSlots[(int)Elemental.Fire].childCount > 0 && ScreenCardSelector.m_selectedElemental == Elemental.Fire) {
             this.RemoveCard(Elemental.Fire, false);
         } else {
             this.ButtonSlotPressed(Elemental.Fire);
@@ -192,7 +192,7 @@ public class ScreenCardPicker : ScreenBase {
         if (m_exitTimer > 0f) {
             return;
         }
-        if (this.m_cardSlots[2].childCount > 0 && ScreenCardSelector.m_selectedElemental == Elemental.Magic) {
+        if (this.m_cardSlots[(int)Elemental.Magic].childCount > 0 && ScreenCardSelector.m_selectedElemental == Elemental.Magic) {
             this.RemoveCard(Elemental.Magic, false);
         } else {
             this.ButtonSlotPressed(Elemental.Magic);
@@ -203,7 +203,7 @@ public class ScreenCardPicker : ScreenBase {
         if (m_exitTimer > 0f) {
             return;
         }
-        if (this.m_cardSlots[1].childCount > 0 && ScreenCardSelector.m_selectedElemental == Elemental.Ice) {
+        if (this.m_cardSlots[(int)Elemental.Ice].childCount > 0 && ScreenCardSelector.m_selectedElemental == Elemental.Ice) {
             this.RemoveCard(Elemental.Ice, false);
         } else {
             this.ButtonSlotPressed(Elemental.Ice);
@@ -357,16 +357,16 @@ public class ScreenCardPicker : ScreenBase {
             {
                 ManagerUIMain.instance.m_screenBarBottomConfirm.SetVisible(false, false, false, false);
             }
-            int num2 = 0;
+            int slotIndex = 0;
             foreach (Transform transform in this.m_cardSlots)
             {
                 if (transform.childCount > 0)
                 {
-                    transform.GetChild(0).GetComponent<UICard>().PlayDecCounterAnim(((float) num2) * 0.5f, new UICard.CallbackCardPickerPlume(this.PlayPlumeCounter));
-                    num2++;
+                    transform.GetChild(0).GetComponent<UICard>().PlayDecCounterAnim(slotIndex * 0.5f, this.PlayPlumeCounter);
+                    slotIndex++;
                 }
             }
-            m_exitTimer = (float) selCardCount;
+            m_exitTimer = selCardCount;
         }
         else
         {

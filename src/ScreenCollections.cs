@@ -301,7 +301,7 @@ public class ScreenCollections : ScreenBase {
 		case CollectionsState.Main:
 
 			m_ignoreCenter = false;
-			g_Misc.SetLayer(m_scrollviewCaps.transform, 17);
+			g_Misc.SetLayer(m_scrollviewCaps.transform, g_Globals.m_layerUIFront);
 
 			// Returning from the viewer keeps the current model and caps; they are rebuilt only
 			// when entering fresh.
@@ -323,7 +323,7 @@ public class ScreenCollections : ScreenBase {
 
 		case CollectionsState.ViewTrophy:
 			
-			g_Misc.SetLayer(m_scrollviewCaps.transform, 5);
+			g_Misc.SetLayer(m_scrollviewCaps.transform, g_Globals.m_layerUI);
 
 			m_inputIgnore = 10;
 
@@ -368,7 +368,7 @@ public class ScreenCollections : ScreenBase {
 			
 			m_modelArcBall.ResetRotation();
 
-			g_Misc.SetLayer(m_scrollviewCaps.transform, 17);
+			g_Misc.SetLayer(m_scrollviewCaps.transform, g_Globals.m_layerUIFront);
 
 			ManagerSounds.Play("Item view out");
 

@@ -35,7 +35,7 @@ public class ScreenEndBossEvent : ScreenBase {
 		m_archerGO = NGUITools.AddChild(m_bossSpawn.gameObject, loadArcher);
 		
 		// Puts the whole hierarchy on layer 17 so that the cutscene camera renders it.
-		g_Misc.SetLayer(m_archerGO.transform, 17);
+		g_Misc.SetLayer(m_archerGO.transform, g_Globals.m_layerUIFront);
 
 		ComputerEnemyType type = ((ControlPlayerComputer)ManagerGame.instance.m_singlePlayer.m_opponentPlayer).m_ai.m_enemyType;
 		

@@ -385,7 +385,7 @@ public class ScreenEndGame : ScreenBase {
 			// below goes back a step; any other result moves on.
 			if(ManagerTutorial.instance.IsTutorialOn() && ManagerTutorial.instance.GetCurStep() != TutorialStep.Cup && ManagerTutorial.instance.GetCurStep() != TutorialStep.Ranked && ManagerTutorial.instance.GetCurStep() != TutorialStep.PVP)
 			{
-				if(m_matchResults.m_isWinner == false && ManagerTutorial.instance.GetCurStepIndex() <= 8)
+				if(m_matchResults.m_isWinner == false && ManagerTutorial.instance.GetCurStepIndex() <= (int)TutorialStep.Menu5)
 				{
 					ManagerTutorial.instance.UpdatePreviousTutorialStep();
 				}

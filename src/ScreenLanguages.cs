@@ -51,10 +51,10 @@ public class ScreenLanguages : ScreenBase
 		}
 
 		// Update scroll
-		m_content.height = Mathf.Min(m_maxHeight, 10 * Mathf.RoundToInt(m_grid.cellHeight));
+		m_content.height = Mathf.Min(m_maxHeight, g_Globals.m_languagesCount * Mathf.RoundToInt(m_grid.cellHeight));
 
 		// Create a new tab for each language available
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < g_Globals.m_languagesCount; i++)
 		{
 			string text = Localization.Get("General_Language_" + g_Globals.m_availableLanguages[i]);
 			// A tab's index is its position in m_availableLanguages and is the value stored by

@@ -47,7 +47,7 @@ public class ScreenPVP : ScreenBase
 
 	private void Start()
 	{
-		g_Misc.SetLayer(m_scrollview.transform, 5);
+		g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUI);
 
 		// Default filter: all
 		m_filterType = FilterType.All;
@@ -186,7 +186,7 @@ public class ScreenPVP : ScreenBase
 			FillFriendsList();
 			// Layer 17 is used while the list is interactive and layer 5 while it is hidden behind
 			// a dialog or loading.
-			g_Misc.SetLayer(m_scrollview.transform, 17);
+			g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUIFront);
 		}
 
 		// Reposition
@@ -269,7 +269,7 @@ public class ScreenPVP : ScreenBase
 		// stays up.
 		if (!ManagerFacebook.IsLoggedIn() && !ManagerFacebook.IsLoggingIn())
 		{			
-			g_Misc.SetLayer(m_scrollview.transform, 5);
+			g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUI);
 			ManagerFacebook.LogIn(
 				// This is the FacebookLoginOk function
 				() =>
@@ -283,7 +283,7 @@ public class ScreenPVP : ScreenBase
 				{
 					ManagerUIMain.instance.ShowDialogGeneric(DialogType.Information, string.Empty, Localization.Get("Facebook_ConnectionError") + g_Misc.GetLastErrorMsg(), (bool op) =>
 					{
-						g_Misc.SetLayer(m_scrollview.transform, 17);
+						g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUIFront);
 					}, false);
 					ManagerUIMain.instance.HideLoadingOverlay();
 				}
@@ -293,7 +293,7 @@ public class ScreenPVP : ScreenBase
 
 	private void AddFriendID()
 	{
-		g_Misc.SetLayer(m_scrollview.transform, 5);
+		g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUI);
 		ManagerUIMain.instance.ShowDialogAddFriend(
 			(string id, bool ok) =>
 			{
@@ -310,7 +310,7 @@ public class ScreenPVP : ScreenBase
 							FillFriendsList();
 							ManagerUIMain.instance.ShowDialogGeneric(DialogType.Information, string.Empty, Localization.Get("PlayerVersus_FriendAdded"), (bool op) =>
 							{
-								g_Misc.SetLayer(m_scrollview.transform, 17);
+								g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUIFront);
 							}, false);
 						},
 						// This is the AddPVPFriendError function
@@ -326,7 +326,7 @@ public class ScreenPVP : ScreenBase
 							}
 							ManagerUIMain.instance.ShowDialogGeneric(DialogType.Information, string.Empty, message, (bool op) =>
 							{
-								g_Misc.SetLayer(m_scrollview.transform, 17);
+								g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUIFront);
 							}, false);
 						}
 					);
@@ -335,12 +335,12 @@ public class ScreenPVP : ScreenBase
 				{
 					ManagerUIMain.instance.ShowDialogGeneric(DialogType.Information, string.Empty, Localization.Get("PlayerVersus_EmptyField"), (bool op) =>
 					{
-						g_Misc.SetLayer(m_scrollview.transform, 17);
+						g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUIFront);
 					}, false);
 				}
 				else
 				{
-					g_Misc.SetLayer(m_scrollview.transform, 17);
+					g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUIFront);
 				}
 			}
 		);

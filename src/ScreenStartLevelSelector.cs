@@ -154,7 +154,7 @@ public class ScreenStartLevelSelector: ScreenBase {
 
                 // Unfinished playable stages, and training coats before tutorial step index 9, get
                 // a looping bob; it waits while feedback is pending.
-                if ((!stage.IsTrainingStage() && stage.m_unlocked && !allWinsCollected) || (stage.IsTrainingStage() && ManagerTutorial.instance.GetCurStepIndex() < 9)) {
+                if ((!stage.IsTrainingStage() && stage.m_unlocked && !allWinsCollected) || (stage.IsTrainingStage() && ManagerTutorial.instance.GetCurStepIndex() < (int)TutorialStep.Cup)) {
                     TweenPosition tween = coat.m_container.gameObject.AddComponent<TweenPosition>();
                     tween.from = Vector3.zero;
                     tween.to = new Vector3(0, 30, 0);
@@ -203,7 +203,7 @@ public class ScreenStartLevelSelector: ScreenBase {
 
             // After a stage is finished, the next coat is centered once the feedback coat is
             // removed.
-            if (m_feedbackCoat.m_stage.m_curWins >= m_feedbackCoat.m_stage.m_tgtWins|| (m_feedbackCoat.m_stage.IsTrainingStage() && ManagerTutorial.instance.GetCurStepIndex() > 8)) {
+            if (m_feedbackCoat.m_stage.m_curWins >= m_feedbackCoat.m_stage.m_tgtWins|| (m_feedbackCoat.m_stage.IsTrainingStage() && ManagerTutorial.instance.GetCurStepIndex() > (int)TutorialStep.Menu5)) {
                 int index = 0;
                 foreach (Transform trans in m_grid.transform) {
                     UICoatBase coat;

@@ -282,7 +282,7 @@ public class ScreenVersus : ScreenBase
 		model1.localPosition = Vector3.zero;
 		model1.localScale = Vector3.one;
 
-        g_Misc.SetLayer(model1.transform, 5);
+        g_Misc.SetLayer(model1.transform, g_Globals.m_layerUI);
 
         ControlArcher archer1 = model1.GetComponent<ControlArcher>();
         if (archer1 is ControlArcherBoAndKikki)
@@ -300,7 +300,7 @@ public class ScreenVersus : ScreenBase
 		model2.localPosition = Vector3.zero;
 		model2.localScale = Vector3.one;
 		
-        g_Misc.SetLayer(model2.transform, 5);
+        g_Misc.SetLayer(model2.transform, g_Globals.m_layerUI);
 
 		  
         ControlArcher archer2 = model2.GetComponent<ControlArcher>();

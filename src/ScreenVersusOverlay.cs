@@ -26,7 +26,7 @@ public class ScreenVersusOverlay : ScreenBase
 								 Localization.Get("MatchIntro_WaitingForOtherPlayer");
 
 		// The close button is hidden until the tutorial has passed step index 9.
-		NGUITools.SetActive(m_closeButton.gameObject, ManagerTutorial.instance.GetCurStepIndex() > 9);
+		NGUITools.SetActive(m_closeButton.gameObject, ManagerTutorial.instance.GetCurStepIndex() > (int)TutorialStep.Cup);
 
 		foreach( Transform slot in m_eventCoatSpawnPoint )
 		{

@@ -317,7 +317,7 @@ public class TargetPlaceGame : TargetPlace
                     origin,
                     direction,
                     valueMultiplier,
-                    (1 << 25));
+                    (1 << g_Globals.m_layerTargetPlace));
 
                 if (hit && hit.transform != null)
                 {
@@ -338,7 +338,7 @@ public class TargetPlaceGame : TargetPlace
                             origin,
                             direction,
                             valueMultiplier,
-                            (1 << 25));
+                            (1 << g_Globals.m_layerTargetPlace));
 
                         if (hit && hit.transform != null)
                         {

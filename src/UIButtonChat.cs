@@ -25,7 +25,7 @@ public class UIButtonChat : ScreenBase {
 	public void SetupButtonChat (BarState state) {
 		ResetChatButtonSprite();
 		// Re-evaluated on every setup, so it follows tutorial progress.
-		m_showChatButton = ManagerTutorial.instance.GetCurStepIndex() > 8;
+		m_showChatButton = ManagerTutorial.instance.GetCurStepIndex() > (int)TutorialStep.Menu5;
 		if (!m_showChatButton)
 			NGUITools.SetActive(m_chatButton.gameObject, false);
 		

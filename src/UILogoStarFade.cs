@@ -56,10 +56,10 @@ public class UILogoStarFade : MonoBehaviour
 		m_ang0.w = m_angleRight0.y + z - 90.0f;
 		// 0.0174532924 converts degrees to radians; cosines are compared with the dot product of a
 		// star's direction and local right.
-		m_normalizedAngles3 = new Vector4(Mathf.Cos(0.0174532924f * m_ang3.x), Mathf.Cos(0.0174532924f * m_ang3.y), Mathf.Cos(0.0174532924f * m_ang3.z), Mathf.Cos(0.0174532924f * m_ang3.w));
-		m_normalizedAngles2 = new Vector4(Mathf.Cos(0.0174532924f * m_ang2.x), Mathf.Cos(0.0174532924f * m_ang2.y), Mathf.Cos(0.0174532924f * m_ang2.z), Mathf.Cos(0.0174532924f * m_ang2.w));
-		m_normalizedAngles1 = new Vector4(Mathf.Cos(0.0174532924f * m_ang1.x), Mathf.Cos(0.0174532924f * m_ang1.y), Mathf.Cos(0.0174532924f * m_ang1.z), Mathf.Cos(0.0174532924f * m_ang1.w));
-		m_normalizedAngles0 = new Vector4(Mathf.Cos(0.0174532924f * m_ang0.x), Mathf.Cos(0.0174532924f * m_ang0.y), Mathf.Cos(0.0174532924f * m_ang0.z), Mathf.Cos(0.0174532924f * m_ang0.w));
+		m_normalizedAngles3 = new Vector4(Mathf.Cos(Mathf.Deg2Rad * m_ang3.x), Mathf.Cos(Mathf.Deg2Rad * m_ang3.y), Mathf.Cos(Mathf.Deg2Rad * m_ang3.z), Mathf.Cos(Mathf.Deg2Rad * m_ang3.w));
+		m_normalizedAngles2 = new Vector4(Mathf.Cos(Mathf.Deg2Rad * m_ang2.x), Mathf.Cos(Mathf.Deg2Rad * m_ang2.y), Mathf.Cos(Mathf.Deg2Rad * m_ang2.z), Mathf.Cos(Mathf.Deg2Rad * m_ang2.w));
+		m_normalizedAngles1 = new Vector4(Mathf.Cos(Mathf.Deg2Rad * m_ang1.x), Mathf.Cos(Mathf.Deg2Rad * m_ang1.y), Mathf.Cos(Mathf.Deg2Rad * m_ang1.z), Mathf.Cos(Mathf.Deg2Rad * m_ang1.w));
+		m_normalizedAngles0 = new Vector4(Mathf.Cos(Mathf.Deg2Rad * m_ang0.x), Mathf.Cos(Mathf.Deg2Rad * m_ang0.y), Mathf.Cos(Mathf.Deg2Rad * m_ang0.z), Mathf.Cos(Mathf.Deg2Rad * m_ang0.w));
 		if (m_animCurveLeft.length == 0 || m_animCurveRight.length == 0)
 		{
 			Console.LogError("UILogoStarFade.'" + name + "': One or more animation curves are not defined for this behavior.");

@@ -138,7 +138,7 @@ public class UIWindow : MonoBehaviour
     private void UpdateState()
     {
         //  UPDATE LAYER ID on/off
-        bool is_uilayer = (
+        bool onFrontLayer = (
             m_onTop &&
             (
                 m_windowState != WindowState.OnScreen ||
@@ -147,10 +147,10 @@ public class UIWindow : MonoBehaviour
         );
         // Layer 5 is Unity's built-in UI layer. The window is kept on 17 while it is on top and
         // fading, or on screen without a modal input block, and returned to 5 otherwise.
-        if (gameObject.layer == 5 && is_uilayer)
-            g_Misc.SetLayer(transform, 17);
-        else if (gameObject.layer == 17 && !is_uilayer)
-            g_Misc.SetLayer(transform, 5);
+        if (gameObject.layer == g_Globals.m_layerUI && onFrontLayer)
+            g_Misc.SetLayer(transform, g_Globals.m_layerUIFront);
+        else if (gameObject.layer == g_Globals.m_layerUIFront && !onFrontLayer)
+            g_Misc.SetLayer(transform, g_Globals.m_layerUI);
 
         //
         //  SHOW/HIDE WINDOW STATE DETECTION

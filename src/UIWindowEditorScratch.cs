@@ -35,7 +35,7 @@ public class UIWindowEditorScratch : MonoBehaviour
                 s_instance = singletonObject.AddComponent<UIWindowEditorScratch>();
             }
 
-            return (s_instance != null) ? s_instance : null;            //  return singleton instance
+            return s_instance;            //  return singleton instance
         }
     }
 
