@@ -202,12 +202,7 @@ public class ScreenCollections : ScreenBase {
 							EnterCollectionsState(CollectionsState.ViewTrophy);
 						}
 
-						m_countSpeed = 0.3f;
-						m_capSel = null;
-						m_scrollviewCaps.enabled = true;
-						m_gridCaps.GetComponent<UICenterOnChild>().enabled = true;
-						m_dots.m_scrollView.enabled = true;
-						m_dots.m_dotsGrid.GetComponent<UICenterOnChild>().enabled = true;
+						EndCapCount();
 					}
 
 				}
@@ -290,6 +285,19 @@ public class ScreenCollections : ScreenBase {
 		}
 	}
 	
+	/// <summary>
+	/// Ends a sticker count, done or failed: the next count starts slow again, and scrolling and
+	/// centering come back.
+	/// </summary>
+	void EndCapCount () {
+		m_countSpeed = 0.3f;
+		m_capSel = null;
+		m_scrollviewCaps.enabled = true;
+		m_gridCaps.GetComponent<UICenterOnChild>().enabled = true;
+		m_dots.m_scrollView.enabled = true;
+		m_dots.m_dotsGrid.GetComponent<UICenterOnChild>().enabled = true;
+	}
+
 	void EnterCollectionsState ( CollectionsState newState ) {
 		
 		LeaveCollectionsState(newState);
@@ -702,15 +710,10 @@ public class ScreenCollections : ScreenBase {
 
 					// On failure m_capSel is cleared, the counts return to their previous values and
 					// the scroll views and centering are enabled again.
-					m_capSel = null;
-					m_countSpeed = 0.3f;
+					EndCapCount();
 					capItem.m_count = ai.currentStickers;
 					m_meterSet.m_current = ai.doneStickers;
 					capItem.m_button.isEnabled = true;
-					m_scrollviewCaps.enabled = true;
-					m_gridCaps.GetComponent<UICenterOnChild>().enabled = true;
-					m_dots.m_scrollView.enabled = true;
-					m_dots.m_dotsGrid.GetComponent<UICenterOnChild>().enabled = true;
 					Console.LogError("ERROR DONE STICKERS! " + error);
 					ManagerUIMain.instance.HideLoadingOverlay();
 					ManagerUIMain.instance.SetupTryConnection( true );
