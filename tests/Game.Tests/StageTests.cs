@@ -145,11 +145,6 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>
-        /// The server's stages played against their boss on the device (training, Regular, the boss stages of the events)
-        /// have a boss that ControlPlayerComputer.SetEnemyType gives an AI and an archer of his own: ComputerAI for
-        /// Paws ... Paco, MuuAI for Muu; no Regular stage has a boss without one (Baba ... Nuru).
-        /// </summary>
         [Fact]
         public void TheProgressLeavesOutAStageOfATypeItDoesNotKnowAndKeepsTheOthers()
         {
@@ -163,6 +158,11 @@ namespace Game.Tests
             Assert.Equal(new[] { "L001", "L003" }, read.m_stages.Keys.OrderBy(k => k).ToArray());
         }
 
+        /// <summary>
+        /// The server's stages played against their boss on the device (training, Regular, the boss stages of the events)
+        /// have a boss that ControlPlayerComputer.SetEnemyType gives an AI and an archer of his own: ComputerAI for
+        /// Paws ... Paco, MuuAI for Muu; no Regular stage has a boss without one (Baba ... Nuru).
+        /// </summary>
         [Fact]
         public void EveryStageTheGamePlaysAgainstItsBossHasABossWithAnAI()
         {
