@@ -57,10 +57,10 @@ public abstract class ActionPowerChainFocus : ActionPower {
             int indexPlayed = currState.GetMoveIndex(afterPowerState.m_shootPossibilities[afterPowerState.GetBestShotIndex()].m_lastChain);
             if (indexPlayed >= 0) {
                 BoardPossibility afterState = currState.GetMoveResult(indexPlayed);
-                PlayerScore otherPlayer = afterState.m_computer.m_playerScore;
+                PlayerScore otherPlayer = currState.m_isComputerTurn ? afterState.m_computer.m_playerScore : afterState.m_enemy.m_playerScore;
                 // Compares the result against the board's own outcome for that same move, so only
-                // a gain caused by the power is counted; the baseline comes from m_computer's
-                // score.
+                // a gain caused by the power is counted; the baseline is the score of the side
+                // whose turn it is.
                 chainDeltaScore = currState.m_isComputerTurn ? afterPowerState.GetComputerScore().IsBetterThan(otherPlayer, 1, true, 1.0f) : afterPowerState.GetEnemyScore().IsBetterThan(otherPlayer, 1, true, 1.0f);
 
                 if (chainDeltaScore > 0) {
