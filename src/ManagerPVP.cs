@@ -653,10 +653,6 @@ public class ManagerPVP
         // Request times are state dependent
         float reqTime = GetRequestTime();
 
-        // GetCurrWindow advances the window index on every frame it is called, not only on frames
-        // that send a request.
-        PlayerInfoRankings[] window = m_isCheckingPlayers ? GetCurrWindow() : null;
-
         m_requestTimer += deltaTime;
 
         // Abort PVP
@@ -678,6 +674,8 @@ public class ManagerPVP
             // The timer resets after a send, so requests go out once per interval and unsent
             // deltas are not carried over.
             m_requestTimer = 0;
+            // The friends' window moves on only with a request that sends it.
+            PlayerInfoRankings[] window = m_isCheckingPlayers ? GetCurrWindow() : null;
             // Send periodic to matchmaking server
             switch (m_currState)
             {
