@@ -16,10 +16,10 @@ public class ManagerScenes : MonoBehaviour
     LoadLevelCallback m_loadLevelCallback;
     private AsyncOperation m_asyncOp;
     /// <summary>
-    /// Holds one loaded flag per SceneType, indexed by the enum's integer value; LoadOtherScenes
-    /// marks an entry before or as it starts that load.
+    /// Holds one loaded flag per SceneType, indexed by the enum's integer value; Awake marks the
+    /// manager's own scene, LoadOtherScenes an entry as it starts that load.
     /// </summary>
-    private static bool[] m_typeLoaded = new bool[2];
+    private static bool[] m_typeLoaded = new bool[3];
     /// <summary>
     /// Only selects the level and stores the callback; the actual loading is driven by Update once
     /// the loading flag is cleared.
@@ -57,6 +57,8 @@ public class ManagerScenes : MonoBehaviour
         {
             instance = this;
             Console.Log("ControlScene: " + m_type);
+            // This manager's own scene is already open, so its first pass does not load it again.
+            m_typeLoaded[(int)m_type] = true;
 
             // Records the name of the scene the game was launched from, only on the very first
             // Awake.
@@ -194,9 +196,6 @@ public class ManagerScenes : MonoBehaviour
 
         lock (m_typeLoaded)
         {
-            // This manager's own scene is already open, so it is never loaded again.
-            m_typeLoaded[(int)m_type] = true;
-
             int index = 0;
             for (int i = 0; i < SceneType.GetNames(typeof(SceneType)).Length; i++)
             {
