@@ -132,6 +132,21 @@ namespace Game.Tests
             Assert.Equal(new[] { "016 (2 labels)", "024 (1 label)", "032 (3 labels)" }, fixer.m_bySizes.ConvertAll(s => s.name));
         }
 
+        [Fact]
+        public void ShiftingFramesAlreadyNamedByTheSchemeMovesEachOnByTheShift()
+        {
+            string shots = GameRun.NewDataFolder();
+            for (int k = 1; k <= 3; k++)
+                File.WriteAllText(Path.Combine(shots, "_screenshot_000" + k + ".png"), "frame " + k);
+            ShiftFramesFromFolder shift = new GameObject("EditorTools").AddComponent<ShiftFramesFromFolder>();
+            shift.path = shots;
+            shift.shift = 1;
+            typeof(ShiftFramesFromFolder).GetMethod("ShiftFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(shift, null);
+            for (int k = 1; k <= 3; k++)
+                Assert.Equal("frame " + k, File.ReadAllText(Path.Combine(shots, "_screenshot_000" + (k % 3 + 1) + ".png")));
+            Assert.Equal(3, Directory.GetFiles(shots).Length);
+        }
+
         /// <summary>Writes frame k of a folder of frames: a 2×2 PNG of one colour.</summary>
         static void Frame(string folder, int k, Color color)
         {
