@@ -264,11 +264,11 @@ public class ScreenPVP : ScreenBase
 
 	private void AddFriendFB()
 	{
-		ManagerUIMain.instance.SetupLoadingOverlay(LoadingMessageType.Loading);
-		// Nothing happens when already logged in or mid-login, and the loading overlay shown above
-		// stays up.
+		// Nothing happens when already logged in or mid-login; the loading overlay shows only for a
+		// login that starts here, whose callbacks or friends list reply hide it.
 		if (!ManagerFacebook.IsLoggedIn() && !ManagerFacebook.IsLoggingIn())
 		{			
+			ManagerUIMain.instance.SetupLoadingOverlay(LoadingMessageType.Loading);
 			g_Misc.SetLayer(m_scrollview.transform, g_Globals.m_layerUI);
 			ManagerFacebook.LogIn(
 				// This is the FacebookLoginOk function
