@@ -22,13 +22,14 @@ namespace GameServer
         private const string m_masterServerAddressInfo = "MASTER_SERVER_ADDRESS_KEY";
 
         /// <summary>
-        /// GameServer [--http PORT] [--udp PORT] [--vars FILE]: 0 (the default) picks a free port; FILE is a JSON object
-        /// whose fields override the game vars (Catalogue.Vars). Prints "HTTP port" and "UDP port" once listening, then
+        /// GameServer [--http PORT] [--udp PORT] [--vars FILE] [--seed N]: 0 (the default) picks a free port; FILE is a JSON object
+        /// whose fields override the game vars (Catalogue.Vars); N seeds the server's draws (ids, matches' seeds and first players, computers). Prints "HTTP port" and "UDP port" once listening, then
         /// serves until it is stopped.
         /// </summary>
         public static int Main(string[] args)
         {
             int httpPort = 0, udpPort = 0;
+            Random rand = new Random();
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 int port;
@@ -41,9 +42,14 @@ namespace GameServer
                     }
                     continue;
                 }
+                if (args[i] == "--seed")
+                {
+                    rand = new Random(int.Parse(args[i + 1], CultureInfo.InvariantCulture));
+                    continue;
+                }
                 if (!int.TryParse(args[i + 1], NumberStyles.None, CultureInfo.InvariantCulture, out port) || port > 65535 || (args[i] != "--http" && args[i] != "--udp"))
                 {
-                    Console.Error.WriteLine("Usage: GameServer [--http PORT] [--udp PORT] [--vars FILE]   (0 = a free port)");
+                    Console.Error.WriteLine("Usage: GameServer [--http PORT] [--udp PORT] [--vars FILE] [--seed N]   (0 = a free port)");
                     return 2;
                 }
                 if (args[i] == "--http") httpPort = port; else udpPort = port;
@@ -58,7 +64,7 @@ namespace GameServer
             Console.WriteLine("UDP " + udpPort);
             Console.Out.Flush();
 
-            Server server = new Server();
+            Server server = new Server(rand);
             while (true)
             {
                 IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
@@ -140,10 +146,11 @@ namespace GameServer
         private readonly Dictionary<string, KeyValuePair<int, Func<Request, string>>> m_commands;
         private readonly Dictionary<string, Queue<int>> m_answeredRids = new Dictionary<string, Queue<int>>();
         private readonly Dictionary<string, List<string>> m_answers = new Dictionary<string, List<string>>();
-        private readonly Random m_rand = new Random();
+        private readonly Random m_rand;
 
-        public Server()
+        public Server(Random rand)
         {
+            m_rand = rand;
             m_commands = new Dictionary<string, KeyValuePair<int, Func<Request, string>>>();
             Add("NEWACCOUNT", 2, NewAccount); Add("SIGNIN", 3, SignIn); Add("RANKINGS", 3, GetRankings); Add("SETINFO", 3, SetInfo);
             Add("LEVELUP", 3, LevelUp); Add("PLANT", 4, Plant); Add("COLLECT", 4, Collect); Add("STICKERS", 4, StickersDone);

@@ -36,12 +36,12 @@ namespace Game.Tests
             m_process.StandardError.BaseStream.CopyToAsync(Stream.Null);
         }
 
-        /// <summary>A server whose game vars take the fields of this JSON object (--vars, from a file of its own).</summary>
-        public static ServerProcess WithVars(string json)
+        /// <summary>A server whose game vars take the fields of this JSON object (--vars, from a file of its own), and these other arguments.</summary>
+        public static ServerProcess WithVars(string json, string args = "")
         {
             string vars = Path.Combine(GameRun.NewDataFolder(), "vars.json");
             File.WriteAllText(vars, json);
-            return new ServerProcess("--vars \"" + vars + "\"");
+            return new ServerProcess("--vars \"" + vars + "\" " + args);
         }
 
         /// <summary>Sends one request datagram to the game server as the game's UDP clients do and gives its answer.</summary>

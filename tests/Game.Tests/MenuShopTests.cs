@@ -93,7 +93,7 @@ namespace Game.Tests
         [Fact]
         public void KeysFoundInAMatchOpenTheChestForACardAndTheResultsLeadToTheLevelUp()
         {
-            using (ServerProcess server = ServerProcess.WithVars("{\"chanceKey\":1,\"maxKeysPerMatch\":50,\"maxBubblesCount\":50,\"keysToOpenChest\":1}"))
+            using (ServerProcess server = ServerProcess.WithVars("{\"chanceKey\":1,\"maxKeysPerMatch\":50,\"maxBubblesCount\":50,\"keysToOpenChest\":1}", "--seed 1"))
             {
                 string data = PlayerPastTutorial(server);
                 PlayerLogin login = GameRun.Login(data);
